@@ -1,0 +1,51 @@
+using Newtonsoft.Json;
+using System.Collections.Generic;
+
+namespace PersistentDataStructures
+{
+	/// <summary>
+	/// Counts wins where the monster started the fight at or below a percentage of its maximum
+	/// life.
+	/// </summary>
+	public class ChallengeDefeatMonstersWithoutFullyRestedPercentage : ChallengeSingle, IActivateChallengeRandomly, IChallengeEventUserEndedFight, IMonsterChallenge
+	{
+		[ChallengeFieldID(41, false, 99, "")]
+		[JsonProperty(PropertyName = "chanceToGenerate")]
+		public int chanceToGenerate { get; set; }
+
+		[ChallengeFieldID(42, true, 42, "")]
+		[JsonProperty(PropertyName = "percentageOfLife")]
+		public float maxPercentageOfStartingLife;
+
+		[ChallengeFieldID(43, true, 41, "monster")]
+		public int? userMonsterId { get; set; }
+
+		public ChallengeEventResult UserEndedFight(OwnedMonster playerMonster, OwnedMonster enemyMonster, bool playerWon, FightType fightType, Place place, ChallengeFightInfo challengeFightActions)
+		{
+            ChallengeEventResult result = new ChallengeEventResult(false, false);
+			if (!userMonsterId.HasValue || userMonsterId == playerMonster.monsterId)
+			{
+                // Starting life is converted to a percentage of maximum life. For example, 30 of
+                // 120 gives 25, which qualifies when maxPercentageOfStartingLife is 25 or more.
+                // The fight must also be won, and the challenge must not yet be completed.
+                if (((challengeFightActions.player1Info.lifeOnStart * 100f)/challengeFightActions.player1Info.maxLifeOnStart) <=maxPercentageOfStartingLife && playerWon && !IsCompleted())
+				{
+					progressCount += 1;
+					result.wasUpdated = true;
+					// Progress is clamped to the target.
+					if (progressCount >= targetCount)
+					{
+						progressCount = targetCount;
+						result.wasCompleted = true;
+					}
+				}
+			}
+			return result;
+		}
+		long IActivateChallengeRandomly.id { get { return id; } set { id = value; } }
+		int IActivateChallengeRandomly.requiredLvl { get { return requiredLvl; } set { requiredLvl = value; } }
+		long IActivateChallengeRandomly.maxCompletionCount { get { return maxCompletionCount; } set { maxCompletionCount = value; } }
+		long IActivateChallengeRandomly.currentCompletionCount { get { return currentCompletionCount; } set { currentCompletionCount = value; } }
+		HashSet<DeviceFeatures> IActivateChallengeRandomly.requiredFeatures { get { return requiredFeatures; } set { requiredFeatures = value; } }
+	}
+}

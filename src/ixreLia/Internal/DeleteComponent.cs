@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace ixreLia.Internal
+{
+    /// <summary>
+    /// Does nothing.
+    /// </summary>
+    [AddComponentMenu("ixreLia/Internal/Delete Component")]
+    [ExecuteInEditMode]
+    public class DeleteComponent : MonoBehaviour
+    {
+    }
+}
