@@ -61,7 +61,7 @@ public class ARGyroCameraController : MonoBehaviour
     {
         if (!fovCalculated)
         {
-            if (CrossPlatform.IsPermissionGranted(CrossPlatform.Permissions.CAMERA) == PermissionStatus.Granted)
+            if (CrossPlatform.IsPermissionGranted(CrossPlatform.Permissions.CAMERA) == ixreLia.Permissions.BasePermissionsManager.Result.GRANTED)
             {
                 fovCalculated = true;
                 ARCameraObject.GetComponent<Camera>().fieldOfView = WebcamTextureApplier.instance.cameraFOV;

@@ -5,7 +5,8 @@ using System.Collections.Generic;
 using ixreLia.Audio;
 using GameAnalyticsSDK;
 using MiniJSON;
-using DroppedItemInDialogs;
+using static DroppedItemInDialogs;
+using System;
 
 /// <summary>
 /// Opens a chest by using, or buying and using, a consumable drink item, then grants random items.
@@ -37,7 +38,7 @@ public class ARGyroTreasureChestHolderController : ARGyroObjectHolderController
             }
 
             // Price is rounded up to a whole amount.
-            coinsAmountForBuing = Mathf.CeilToInt(currencyForItem == 1 ? chestOpenDrink.priceCurrency1 : chestOpenDrink.priceCurrency2);
+            coinsAmountForBuing = Mathf.CeilToInt((float)(currencyForItem == 1 ? chestOpenDrink.priceCurrency1 : chestOpenDrink.priceCurrency2));
         }
         GameAnalytics.NewDesignEvent("Explore:Chest:Init");
         DialogActionsBase chestDialog = null; 

@@ -1777,7 +1777,7 @@ public class AllPersistentInfo
 				SystemNotificationManager.CreateNotificationForIdleUser();
 				SystemNotificationManager.CreateNotificationForMonsterResurections();
 			}
-			if (locationNotifications && ixreLia.Permissions.CrossPlatform.IsPermissionGranted(ixreLia.Permissions.CrossPlatform.Permissions.ACCESS_FINE_LOCATION) == ixreLia.Permissions.CrossPlatform.PermissionResult.Granted)
+			if (locationNotifications && ixreLia.Permissions.CrossPlatform.IsPermissionGranted(ixreLia.Permissions.CrossPlatform.Permissions.ACCESS_FINE_LOCATION) == ixreLia.Permissions.BasePermissionsManager.Result.GRANTED)
 			{
 				ixreLia.Geofencing.CrossPlatform.EnableGeofenceBackgroundService();
 			}
@@ -2042,7 +2042,7 @@ public class AllPersistentInfo
 			}
 		}
 		bool languageSupported = false;
-		foreach (System.Collections.Generic.Tuple<string, string, string> supportedLanguage in TranslationLoader.supportedLanguages)
+		foreach (System.Tuple<string, string, string> supportedLanguage in TranslationLoader.supportedLanguages)
 		{
 			if (supportedLanguage.Item2 == allPersistentInfo.language)
 			{

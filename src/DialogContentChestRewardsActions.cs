@@ -21,7 +21,7 @@ public class DialogContentChestRewardsActions : DialogContentActionsBase
     {
         base.SetContentParams(contentParameters);
 		
-		var droppedItems = GetParameter<System.Collections.Generic.List<System.Collections.Generic.Tuple<DroppedItemInDialogs.DroppedItemType, Sprite, int>>>(contentParameters, "droppedItems");
+		var droppedItems = GetParameter<System.Collections.Generic.List<System.Tuple<DroppedItemInDialogs.DroppedItemType, Sprite, int>>>(contentParameters, "droppedItems");
 		// Items past maxDroppedItemCount are not shown.
 		int droppedItemAmount = Mathf.Min(droppedItems.Count, maxDroppedItemCount);
 		

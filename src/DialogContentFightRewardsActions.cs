@@ -50,7 +50,7 @@ public class DialogContentFightRewardsActions : DialogContentActionsBase
                 string.Format(" x{0:0.#}", coinsBoost));
 
 
-		var droppedItems = GetParameter<System.Collections.Generic.List<System.Collections.Generic.Tuple<DroppedItemInDialogs.DroppedItemType, Sprite, int>>>(contentParameters, "droppedItems");
+		var droppedItems = GetParameter<System.Collections.Generic.List<System.Tuple<DroppedItemInDialogs.DroppedItemType, Sprite, int>>>(contentParameters, "droppedItems");
 		// A null or empty list hides the dropped-items holder and adds no height.
 		if (droppedItems != null && droppedItems.Count > 0)
 		{

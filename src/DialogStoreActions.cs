@@ -241,7 +241,7 @@ public class DialogStoreActions : MonoBehaviour, IDialogActions
             tabManager.tabs[tabId].gameObject.SetActive(tabId < allStoreOffers_list_filtered.Count);
             if (tabManager.tabs[tabId].gameObject.activeSelf)
             {
-                tabManager.tabs[tabId].topTextLayer.text = TranslationManager.instance.adjustTranslationString(allStoreOffers_list_filtered[tabId].caption);
+                ((GUIButton2D_Text)tabManager.tabs[tabId]).topTextLayer.text = TranslationManager.instance.adjustTranslationString(allStoreOffers_list_filtered[tabId].caption);
                 if (allStoreOffers_list_filtered[tabId].offersListType == (int)selectedTab)
                 {
                     activeTabId = tabId;

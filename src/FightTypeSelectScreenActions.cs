@@ -5,6 +5,7 @@ using ixreLia.Internal;
 using ixreLia.Audio;
 using ixreLia.UI;
 using GameAnalyticsSDK;
+using ixreLia;
 
 public class FightTypeSelectScreenActions : MonoBehaviour
 {
@@ -67,7 +68,7 @@ public class FightTypeSelectScreenActions : MonoBehaviour
         }
         else
         {
-            IsActiveLocation(ixreLia.Permissions.CrossPlatform.IsPermissionGranted(ixreLia.Permissions.CrossPlatform.Permissions.ACCESS_FINE_LOCATION) == false && UnityEngine.Input.location.isEnabledByUser == true);
+            IsActiveLocation(ixreLia.Permissions.CrossPlatform.IsPermissionGranted(ixreLia.Permissions.CrossPlatform.Permissions.ACCESS_FINE_LOCATION) != ixreLia.Permissions.BasePermissionsManager.Result.GRANTED && UnityEngine.Input.location.isEnabledByUser == true);
         }
     }
 

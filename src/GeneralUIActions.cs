@@ -68,8 +68,8 @@ public class GeneralUIActions : MonoBehaviour
         player1_HealthText.transform.localPosition = new Vector3(player1_textWrapper.width + 0.2f, player1_HealthText.transform.localPosition.y, player1_HealthText.transform.localPosition.z);
         player1_HealthText_shadow.transform.localPosition = new Vector3(player1_HealthText.transform.localPosition.x, player1_HealthText.transform.localPosition.y, player1_HealthText_shadow.transform.localPosition.z);
         SetPlayer1Health(player1.currentHealth, player1.monster.maxHealth);
-        player1_MonsterTypeIcon.sprite = VisualItemsLoader.LoadMonsterTypeIcon(AllPersistentInfo.instance.allMonsters[player1.monster.monsterId].type);
-        player1_MonsterTypeIconBackground.color = VisualItemsLoader.LoadMonsterTypeColor(AllPersistentInfo.instance.allMonsters[player1.monster.monsterId].type);
+        player1_MonsterTypeIcon.sprite = VisualItemsLoader.LoadMonsterTypeIcon((PersistentDataStructures.TMonsterType)AllPersistentInfo.instance.allMonsters[player1.monster.monsterId].type);
+        player1_MonsterTypeIconBackground.color = VisualItemsLoader.LoadMonsterTypeColor((PersistentDataStructures.TMonsterType)AllPersistentInfo.instance.allMonsters[player1.monster.monsterId].type);
 
         player2_textWrapper = new TextMeshWrapper(player2_NameTextMesh);
         displayName = player2.monster.displayName;
@@ -79,8 +79,8 @@ public class GeneralUIActions : MonoBehaviour
         // then reads this position, so the order matters.
         player2_NameTextMesh.transform.localPosition = new Vector3(-player2_textWrapper.width, player2_NameTextMesh.transform.localPosition.y, player2_NameTextMesh.transform.localPosition.z);
         SetPlayer2Health(player2.currentHealth, player2.monster.maxHealth);
-        player2_MonsterTypeIcon.sprite = VisualItemsLoader.LoadMonsterTypeIcon(AllPersistentInfo.instance.allMonsters[player2.monster.monsterId].type);
-        player2_MonsterTypeIconBackground.color = VisualItemsLoader.LoadMonsterTypeColor(AllPersistentInfo.instance.allMonsters[player2.monster.monsterId].type);
+        player2_MonsterTypeIcon.sprite = VisualItemsLoader.LoadMonsterTypeIcon((PersistentDataStructures.TMonsterType)AllPersistentInfo.instance.allMonsters[player2.monster.monsterId].type);
+        player2_MonsterTypeIconBackground.color = VisualItemsLoader.LoadMonsterTypeColor((PersistentDataStructures.TMonsterType)AllPersistentInfo.instance.allMonsters[player2.monster.monsterId].type);
 
     }
 	

@@ -65,7 +65,7 @@ public class InternetConnectionHandler {
                 _internetDialog = null;
                 _whenInternetConnected = null;
                 if ( checkType == HandleNoInternetType.AfterFightCheck ) {
-                    LoadingScreenManager.instance.ShowLoadingScreen( UI.TranslationManager.instance.GetTranslationString( "LOADING" ), null );
+                    LoadingScreenManager.instance.ShowLoadingScreen( ixreLia.UI.TranslationManager.instance.GetTranslationString( "LOADING" ), null );
                     // Matches the fight route: with AR or network support the player goes back to
                     // fightTypeSelect, otherwise to main.
                     if ( AllPersistentInfo.supportsAR || AllPersistentInfo.supportsNetwork ) {
@@ -82,10 +82,10 @@ public class InternetConnectionHandler {
 
                 return true;
             }, null, VisualItemsLoader.LoadIcon( "error" ),
-                UI.TranslationManager.instance.GetTranslationString( "DIALOG_NO_INTERNET_TITLE" ),
-                UI.TranslationManager.instance.GetTranslationString( "DIALOG_NO_INTERNET_SUBTITLE" ), string.Empty, 
-                UI.TranslationManager.instance.GetTranslationString( "DIALOG_NO_INTERNET_TEXT" ), 
-                UI.TranslationManager.instance.GetTranslationString( buttonName ), string.Empty, 7.15f, null, false, 1f, 
+                ixreLia.UI.TranslationManager.instance.GetTranslationString( "DIALOG_NO_INTERNET_TITLE" ),
+                ixreLia.UI.TranslationManager.instance.GetTranslationString( "DIALOG_NO_INTERNET_SUBTITLE" ), string.Empty, 
+                ixreLia.UI.TranslationManager.instance.GetTranslationString( "DIALOG_NO_INTERNET_TEXT" ), 
+                ixreLia.UI.TranslationManager.instance.GetTranslationString( buttonName ), string.Empty, 7.15f, null, false, 1f, 
                 DialogsManager.BackButtonAndBackgroundAction.onCancel, true );
         }
     }

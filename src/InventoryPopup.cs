@@ -90,6 +90,10 @@ public class InventoryPopup : MonoBehaviour, IDialog
 
     public Func<bool> onCancel { get; set; } //not used
 
+    public Func<bool> onAction1 { get; set; } //not used
+
+    public Func<bool> onAction2 { get; set; } //not used
+
     public Vector3 localPosition { get; set; } //not used
 
     public void SetDialogParams(object dialogParameters = null) {} //not used
@@ -588,7 +592,7 @@ public class InventoryPopup : MonoBehaviour, IDialog
             }
 
             // Prices are rounded up to whole units for display.
-            budPrice = Mathf.CeilToInt(currencyForItem == 1 ? item.priceCurrency1 : item.priceCurrency2);
+            budPrice = Mathf.CeilToInt((float)(currencyForItem == 1 ? item.priceCurrency1 : item.priceCurrency2));
             // The confirm action returns false, so the dialog stays open until the backend result
             // hides it. Cancel releases the touch catcher.
             buyNotOwnedDialog = DialogsManager.instance.ShowDialog(() => { touchCatcher.SetActive(false); return true; }, () => { BackendCalls.instance.UseConsumableItem(item.id, item.itemType, currencyForItem, onResultFromBackend); return false; }, VisualItemsLoader.LoadItemIcon(item), item.name, TranslationManager.instance.GetTranslationString("ITEM_NAME_" + item.entityType), string.Empty, item.description + "\n\n" + TranslationManager.instance.GetTranslationString("DIALOG_NO_ITEM_TEXT"), TranslationManager.instance.GetTranslationString("CANCEL"), TranslationManager.instance.GetTranslationStringFormated("BUY_AND_USE", currencyForItem == 1 ? TranslationManager.instance.adjustTranslationString("$s$") : TranslationManager.instance.adjustTranslationString("$h$"), budPrice), 7.15f, string.Empty, true, 1.38f, DialogsManager.BackButtonAndBackgroundAction.onCancel);

@@ -49,7 +49,7 @@ public class InventoryPopupItemsListItemInfo : InventoryPopupListItemInfo
 			ixreLia.UI.TouchableGameObject component2 = slots[indexInListItem].infoButtonGO.GetComponent<ixreLia.UI.TouchableGameObject>();
 			component2.onClick = items[indexInList].infoClickHandler;
 		}
-		if (items[indexInList].slotType == InventoryPopup.SlotType.Owned)
+		if (items[indexInList].slotType == InventoryPopup.SlotType.Available)
 		{
 			slots[indexInListItem].gameObject.SetActive(true);
 			slots[indexInListItem].GetComponent<Collider>().enabled = true;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using com.branevik.riseofmonsters.global;
 using ixreLia.UI;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using com.branevik.riseofmonsters.global;
 using ixreLia.UI;
 
 public class ManageAbilitiesInfoBoxController : MonoBehaviour {

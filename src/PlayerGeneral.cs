@@ -125,7 +125,7 @@ public abstract class PlayerGeneral : IPlayer
     {
         get 
         {
-            return _monster.currentHealth; 
+            return (float)_monster.currentHealth; 
         }
 
         // Writes stamp the UTC time and clamp to 0..maxHealth, so overkill or overheal never

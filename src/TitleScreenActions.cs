@@ -16,7 +16,7 @@ public class TitleScreenActions : MonoBehaviour
 	public void StartClick(ITouchable sender, TouchAndMouse touch)
 	{
 		// On a data error, the loading screen shows first and GoNext runs as its callback.
-		if (AllPersistentInfo.userDataStatus == AllPersistentInfo.UserDataStatus.Error)
+		if (AllPersistentInfo.userDataStatus == AllPersistentInfo.UserDataStatus.NotAvailable)
 		{
 			LoadingScreenManager.instance.ShowLoadingScreen(TranslationManager.instance.GetTranslationString("LOADING_DATA_FROM_SERVER"), GoNext);
 		}

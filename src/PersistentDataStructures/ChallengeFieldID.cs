@@ -15,11 +15,11 @@ namespace PersistentDataStructures {
 		/// <summary>
 		/// An empty enumType string means the field has no enum type name.
 		/// </summary>
-		public ChallengeFieldID(int fieldID, bool exposedID, int orderInEditor, string enumType = "") {
+		public ChallengeFieldID(int fieldID, bool isOptional, int editorSortValue, string fieldLabel = "") {
 			this.fieldID = fieldID;
-			this.exposedID = exposedID;
-			this.orderInEditor = orderInEditor;
-			this.enumType = enumType;
+			this.exposedID = isOptional;
+			this.orderInEditor = editorSortValue;
+			this.enumType = fieldLabel;
 		}
 	}
 }

@@ -10,16 +10,4 @@ namespace PersistentDataStructures {
 		long currentCompletionCount { get; set; }
 		System.Collections.Generic.HashSet<DeviceFeatures> requiredFeatures { get; set; }
 	}
-
-	/// <summary>
-	/// A challenge optionally bound to one owned monster; a null id means any monster counts.
-	/// </summary>
-	public interface IMonsterChallenge {
-		int? userMonsterId { get; set; }
-		long progressCount { get; set; }
-	}
-
-	public interface IChallengeEventUserMonsterLevelUp {
-		ChallengeEventResult UserMonsterLevelUp(OwnedMonster monster);
-	}
 }

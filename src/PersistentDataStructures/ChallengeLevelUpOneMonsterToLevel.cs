@@ -17,7 +17,7 @@ namespace PersistentDataStructures {
 		public override long progressCount {
 			get {
 				// Before user data is loaded, only the stored value is used.
-				if (AllPersistentInfo.userDataStatus != default(UserDataStatus)) {
+				if (AllPersistentInfo.userDataStatus != default(AllPersistentInfo.UserDataStatus)) {
 					if (userMonsterId.HasValue) {
 						OwnedMonster ownedMonsterInfo;
 						AllPersistentInfo.instance.userOwnedMonsters.TryGetValue(userMonsterId.Value, out ownedMonsterInfo);

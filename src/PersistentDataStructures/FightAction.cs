@@ -502,7 +502,7 @@ namespace PersistentDataStructures
 								InstantiateNumberEffect(defender.statNumberEffectSpot, this.stat, defenderStatDiffForDisplay, isInstant, critRate);
 								onStatChanged(defender, this.stat, defenderStatDiffForDisplay, isInstant, false);
 
-								float timeForColorizeEffectToFinish = PlayHitOrDeathWithColorize(defender, defenderTo, ability.type, fightManager);
+								float timeForColorizeEffectToFinish = PlayHitOrDeathWithColorize(defender, defenderTo, (TAbilityType)ability.type, fightManager);
 								waitForEffectToEndInSeconds = Mathf.Max(timeForColorizeEffectToFinish, waitForEffectToEndInSeconds);
 
 								FightScreenToGameObjectLinker.instance.fight3D.GetComponent<FightCamerasController>().ShakeCameras();
@@ -552,7 +552,7 @@ namespace PersistentDataStructures
 										// animation if that point never came.
 										if (attacker.attackEffectIndicator.localScale.x >= 0.5f && !hasPlayedHit) {
 											hasPlayedHit = true;
-											float timeForColorizeEffectToFinish = PlayHitOrDeathWithColorize(defender, defenderTo, ability.type, fightManager);
+											float timeForColorizeEffectToFinish = PlayHitOrDeathWithColorize(defender, defenderTo, (TAbilityType)ability.type, fightManager);
 											waitForEffectToEndInSeconds = Mathf.Max(timeForColorizeEffectToFinish, waitForEffectToEndInSeconds);
 
 											FightScreenToGameObjectLinker.instance.fight3D.GetComponent<FightCamerasController>().ShakeCameras();
@@ -568,7 +568,7 @@ namespace PersistentDataStructures
 								}
 
 								if (!hasPlayedHit) {
-									float timeForColorizeEffectToFinish = PlayHitOrDeathWithColorize(defender, defenderTo, ability.type, fightManager);
+									float timeForColorizeEffectToFinish = PlayHitOrDeathWithColorize(defender, defenderTo, (TAbilityType)ability.type, fightManager);
 									waitForEffectToEndInSeconds = Mathf.Max(timeForColorizeEffectToFinish, waitForEffectToEndInSeconds);
 
 									FightScreenToGameObjectLinker.instance.fight3D.GetComponent<FightCamerasController>().ShakeCameras();
@@ -590,7 +590,7 @@ namespace PersistentDataStructures
 						}
 						else
 						{
-							float timeForColorizeEffectToFinish = PlayHitOrDeathWithColorize(defender, defenderTo, ability.type, fightManager);
+							float timeForColorizeEffectToFinish = PlayHitOrDeathWithColorize(defender, defenderTo, (TAbilityType)ability.type, fightManager);
 							waitForEffectToEndInSeconds = Mathf.Max(timeForColorizeEffectToFinish, waitForEffectToEndInSeconds);
 
 							yield return null;
@@ -732,7 +732,7 @@ namespace PersistentDataStructures
 				{
 					if (this.attackerFrom > this.attackerTo)
 					{
-						float timeForColorizeEffectToFinish = PlayHitOrDeathWithColorize(attacker, attackerTo, ability.type, fightManager);
+						float timeForColorizeEffectToFinish = PlayHitOrDeathWithColorize(attacker, attackerTo, (TAbilityType)ability.type, fightManager);
 						waitForEffectToEndInSeconds = Mathf.Max(timeForColorizeEffectToFinish, waitForEffectToEndInSeconds);
 						yield return null;
 						waitForEffectToEndInSeconds = Mathf.Max(HowLongTillHitOrDeathEnd(attacker), waitForEffectToEndInSeconds);

@@ -99,7 +99,7 @@ namespace PersistentDataStructures {
     /// concrete item types.
     /// </summary>
     public static T GetItem<T>(int id) where T : Item {
-      if(AllPersistentInfo.isInstanceLoaded == true && AllPersistentInfo.userDataStatus != default(AllPersistentInfo.Status)) {
+      if(AllPersistentInfo.isInstanceLoaded == true && AllPersistentInfo.userDataStatus != default(AllPersistentInfo.UserDataStatus)) {
         if(typeof(T) == typeof(ItemIngredient)) {
           ItemIngredient item;
           if(AllPersistentInfo.instance.allItemIngredients.TryGetValue(id, out item)) {
@@ -128,7 +128,7 @@ namespace PersistentDataStructures {
     /// dictionaries.
     /// </summary>
     public static Item GetItem(int id, ItemType itemType) {
-      if(AllPersistentInfo.isInstanceLoaded == true && AllPersistentInfo.userDataStatus != default(AllPersistentInfo.Status) && id > -1) {
+      if(AllPersistentInfo.isInstanceLoaded == true && AllPersistentInfo.userDataStatus != default(AllPersistentInfo.UserDataStatus) && id > -1) {
         if(itemType == ItemType.Ingredient) {
           ItemIngredient itemI;
           if(AllPersistentInfo.instance.allItemIngredients.TryGetValue(id, out itemI)) {
@@ -160,7 +160,7 @@ namespace PersistentDataStructures {
     /// Items the player has never held count as 0. The same result is given before data is loaded.
     /// </summary>
     public static int GetOwnedItemCount(int id, ItemType itemType) {
-      if(AllPersistentInfo.isInstanceLoaded == true && AllPersistentInfo.userDataStatus != default(AllPersistentInfo.Status) && id > -1) {
+      if(AllPersistentInfo.isInstanceLoaded == true && AllPersistentInfo.userDataStatus != default(AllPersistentInfo.UserDataStatus) && id > -1) {
         if(itemType == ItemType.Ingredient) {
           OwnedItem<ItemIngredient> item;
           if(AllPersistentInfo.instance.userOwnedItemIngredients.TryGetValue(id, out item)) {
@@ -195,7 +195,7 @@ namespace PersistentDataStructures {
     /// data is loaded.
     /// </summary>
     public static void AddToOwnedCount(int id, ItemType itemType, int howMuch) {
-      if(AllPersistentInfo.isInstanceLoaded == true && AllPersistentInfo.userDataStatus != default(AllPersistentInfo.Status) && id > -1) {
+      if(AllPersistentInfo.isInstanceLoaded == true && AllPersistentInfo.userDataStatus != default(AllPersistentInfo.UserDataStatus) && id > -1) {
         if(itemType == ItemType.Ingredient) {
           OwnedItem<ItemIngredient> item;
           if(AllPersistentInfo.instance.userOwnedItemIngredients.TryGetValue(id, out item)) {
@@ -234,7 +234,7 @@ namespace PersistentDataStructures {
     /// list but do not take up a slot.
     /// </summary>
     public static int GetUsedSlotsCount(ItemType itemType) {
-      if(AllPersistentInfo.isInstanceLoaded == true && AllPersistentInfo.userDataStatus != default(AllPersistentInfo.Status)) {
+      if(AllPersistentInfo.isInstanceLoaded == true && AllPersistentInfo.userDataStatus != default(AllPersistentInfo.UserDataStatus)) {
         if(itemType == ItemType.Ingredient) {
           int sum = 0;
           foreach(var item in AllPersistentInfo.instance.userOwnedItemIngredients_list) {

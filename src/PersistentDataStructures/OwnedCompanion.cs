@@ -12,7 +12,7 @@ namespace PersistentDataStructures {
             }
             set {
                 _companionId = value;
-                if (AllPersistentInfo.userDataStatus != PersistenDataStatus.NoValidData) {
+                if (AllPersistentInfo.userDataStatus != AllPersistentInfo.UserDataStatus.NotAvailable) {
                     if (AllPersistentInfo.instance.allCompanions.ContainsKey(_companionId)) {
                         _baseCompanion = AllPersistentInfo.instance.allCompanions[_companionId];
                     } else {
@@ -29,7 +29,7 @@ namespace PersistentDataStructures {
         [JsonIgnore]
         public Companion baseCompanion {
             get {
-                if (_baseCompanion == null && AllPersistentInfo.userDataStatus != PersistenDataStatus.NoValidData) {
+                if (_baseCompanion == null && AllPersistentInfo.userDataStatus != AllPersistentInfo.UserDataStatus.NotAvailable) {
                     if (AllPersistentInfo.instance.allCompanions.ContainsKey(_companionId)) {
                         _baseCompanion = AllPersistentInfo.instance.allCompanions[_companionId];
                     } else {

@@ -199,7 +199,8 @@ namespace PersistentDataStructures
     SoftCurency = 1,
     HardCurrency = 2,
     MonsterSlots = 3,
-    SpecialOffers = 4
+    SpecialOffers = 4,
+    MonthlyCardsForCurrency2 = 5
   }
 
   public enum TAbilityType

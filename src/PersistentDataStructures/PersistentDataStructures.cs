@@ -64,7 +64,7 @@ namespace PersistentDataStructures {
 				_monsterId = value;
 				// The base monster is not looked up while logged out. The baseMonster getter fills
 				// it in lazily later.
-				if ( AllPersistentInfo.userDataStatus != AllPersistentInfo.UserDataStatus.Logged_Out )
+				if ( AllPersistentInfo.userDataStatus != AllPersistentInfo.UserDataStatus.NotAvailable )
 					_baseMonster = AllPersistentInfo.instance.allMonsters[_monsterId];
 			}
 		}
@@ -192,8 +192,8 @@ namespace PersistentDataStructures {
 				if (SendToBackend)
 				{		
 					AllPersistentInfo.instance.UpdateUserOwnedMonster(	monsterId,
-																		currentHealth : (float?)currentHealth,
-																		currentHealthSetTime : currentHealthSetTime);
+																		currenthealth : (float?)currentHealth,
+																		currenthealthsettime : currentHealthSetTime);
 				}
 				return true;
 			}
@@ -213,7 +213,7 @@ namespace PersistentDataStructures {
 		[IgnoreProperty]
 		public Monster baseMonster {
 			get {
-				if ( _baseMonster == null && AllPersistentInfo.userDataStatus != AllPersistentInfo.UserDataStatus.Logged_Out )
+				if ( _baseMonster == null && AllPersistentInfo.userDataStatus != AllPersistentInfo.UserDataStatus.NotAvailable )
 					_baseMonster = AllPersistentInfo.instance.allMonsters[_monsterId];
 				return _baseMonster;
 			}
@@ -345,7 +345,7 @@ namespace PersistentDataStructures {
 			}
 			set {
 				_monsterId = value;
-				if ( AllPersistentInfo.userDataStatus != AllPersistentInfo.UserDataStatus.Logged_Out )
+				if ( AllPersistentInfo.userDataStatus != AllPersistentInfo.UserDataStatus.NotAvailable )
 					_baseMonster = AllPersistentInfo.instance.allMonsters[_monsterId];
 			}
 		}
@@ -357,7 +357,7 @@ namespace PersistentDataStructures {
 		[JsonIgnore]
 		public Monster baseMonster {
 			get {
-				if ( _baseMonster == null && AllPersistentInfo.userDataStatus != AllPersistentInfo.UserDataStatus.Logged_Out )
+				if ( _baseMonster == null && AllPersistentInfo.userDataStatus != AllPersistentInfo.UserDataStatus.NotAvailable )
 					_baseMonster = AllPersistentInfo.instance.allMonsters[_monsterId];
 				return _baseMonster;
 			}

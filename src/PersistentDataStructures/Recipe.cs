@@ -122,7 +122,7 @@ namespace PersistentDataStructures {
     /// </summary>
     public static System.Collections.Generic.List<Recipe> GetAvailableRecipesFor(Item item) {
       var ret = new System.Collections.Generic.List<Recipe>();
-      if(AllPersistentInfo.isInstanceLoaded == true && AllPersistentInfo.userDataStatus != default(AllPersistentInfo.Status)) {
+      if(AllPersistentInfo.isInstanceLoaded == true && AllPersistentInfo.userDataStatus != default(AllPersistentInfo.UserDataStatus)) {
         foreach(var recipe in AllPersistentInfo.instance.allRecipes_list) {
           // Matches the recipe output by both type and id, because ids are only unique within one
           // item type.

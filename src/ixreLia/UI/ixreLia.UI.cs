@@ -28,6 +28,8 @@ namespace ixreLia.UI
 
   public interface ITouchable
   {
+    GameObject gameObject { get; }
+
     /// <summary>
     /// Used to choose between overlapping touchables.
     /// </summary>
