@@ -417,6 +417,7 @@ namespace PersistentDataStructures {
 			return this;
 		}
 
+		[JsonIgnore]
 		public virtual long progressCount {
 			get {
 				return _progressCount;

@@ -1,0 +1,7 @@
+namespace PersistentDataStructures {
+	public enum FightType {
+		RandomPlayer,
+		GPSRandomSpot,
+		GPSPOISpot
+	}
+}

@@ -1,0 +1,12 @@
+namespace PersistentDataStructures {
+	/// <summary>
+	/// Members needed to decide whether a challenge starts when the player enters an area.
+	/// </summary>
+	public interface IActivateChallengeOnGPSCoordinates {
+		long id { get; set; }
+		int requiredLvl { get; set; }
+		long maxCompletionCount { get; set; }
+		long currentCompletionCount { get; set; }
+		System.Collections.Generic.HashSet<DeviceFeatures> requiredFeatures { get; set; }
+	}
+}
