@@ -522,7 +522,6 @@ public class FightManager : MonoBehaviour
 
         if (playerWon)
         {
-            AllPersistentInfo.instance.userInfo.totalWonFights++;
             AllPersistentInfo.instance.rateWins++;
 
             // A beaten monster leaves its map spot.
@@ -573,6 +572,8 @@ public class FightManager : MonoBehaviour
         List<Tuple<DroppedItemInDialogs.DroppedItemType, Sprite, int>> droppedItemsVisual = new List<Tuple<DroppedItemInDialogs.DroppedItemType, Sprite, int>>();
         if (playerWon)
         {
+            BackendCalls.instance.UpdateUserData(totalWonFights: info.userInfo.totalWonFights + 1);
+
             List<Tuple<int, int, int>> droppedItems = GenerateDroppedItems(droppedItemsVisual);
             if (droppedItems.Count > 0)
             {

@@ -64,6 +64,7 @@ namespace UnityEngine {
 		object waitingOn;
 		float resumeAt = float.NegativeInfinity;
 		bool realtime;
+		int steppedFrame = -1;
 
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName) {
 			this.owner = owner; this.routine = routine; this.methodName = methodName;
@@ -75,12 +76,14 @@ namespace UnityEngine {
 			if (done || atEndOfFrame != endOfFrame) return false;
 			if (waitingOn is Coroutine c) return c.done;
 			if (waitingOn is AsyncOperation op) return op.isDone;
+			if (!endOfFrame && steppedFrame == Time.frameCount) return false;
 			return (realtime ? Time.realtimeSinceStartup : Time.time) >= resumeAt;
 		}
 
 		// Runs the routine up to its next yield; nested routines run on a stack as Unity does.
 		internal void Step() {
 			waitingOn = null; atEndOfFrame = false; resumeAt = float.NegativeInfinity; realtime = false;
+			steppedFrame = Time.frameCount;
 			while (!done) {
 				if (owner == null) { done = true; break; }
 				var top = stack.Peek();

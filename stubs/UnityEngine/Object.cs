@@ -71,9 +71,7 @@ namespace UnityEngine {
 				if (go.destroyed || !go.activeInHierarchy) continue;
 				if (type.IsAssignableFrom(typeof(GameObject))) { found.Add(go); continue; }
 				foreach (var c in go.components) {
-					if (c.destroyed || !type.IsInstanceOfType(c)) continue;
-					if (c is Behaviour b && !b.enabled) continue;
-					found.Add(c);
+					if (!c.destroyed && type.IsInstanceOfType(c)) found.Add(c);
 				}
 			}
 			return found.ToArray();
@@ -135,8 +133,9 @@ namespace UnityEngine {
 				go.AttachComponent(copy);
 			}
 			foreach (Transform child in src.transform) {
-				var childCopy = CopyTree(child.gameObject, map);
-				childCopy.transform.SetParent(t, false);
+				var childCopy = CopyTree(child.gameObject, map).transform;
+				childCopy.parentValue = t;
+				t.children.Add(childCopy);
 			}
 			return go;
 		}
@@ -160,10 +159,10 @@ namespace UnityEngine {
 		static bool Serializable(Type t, int depth) {
 			if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
 			if (typeof(Delegate).IsAssignableFrom(t) || t.IsInterface || t.IsAbstract || t.IsPointer) return false;
-			if (t.Assembly == typeof(Object).Assembly) return t.IsValueType;
 			if (depth == 0 && t.IsArray && t.GetArrayRank() == 1) return Serializable(t.GetElementType(), 1);
 			if (depth == 0 && t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(t.GetGenericArguments()[0], 1);
 			if (t.IsGenericType || t.IsArray) return false;
+			if (t.Assembly == typeof(Object).Assembly) return t.IsValueType;
 			var asm = t.Assembly.GetName().Name;
 			if (asm == "System.Private.CoreLib" || asm.StartsWith("System.") || asm == "netstandard") return false;
 			return t.IsDefined(typeof(SerializableAttribute), false);

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: renderers, sprites, materials, shaders, textures, fonts, TextMesh, meshes (data holders; bounds computed)
+// Stand-in for the Unity engine: renderers, sprites, materials, shaders, textures, fonts, TextMesh, meshes, Animator, audio, particles (data holders; bounds and play time computed)
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -48,7 +48,7 @@ namespace Game.Tests
         [Fact]
         public void CheckedIntReturnsDefaultOnceMemoryIsTampered()
         {
-            var coins = new CheckedInt((int)VariableType.currency1, 120);
+            var coins = new CheckedInt((int)VariableType.CoinsCollected, 120);
             Assert.Equal(120, coins.Get());
             coins.Set(80);
             Assert.Equal(80, coins.Get());
