@@ -155,6 +155,10 @@ public class BackendAPI
 	}
 
 	void Send<TReq, TResp>(string call, TReq payload, Action<TResp> onResponse, Action onFail = null) {
+		// A new install names itself with its first own call; until then it only reads the catalogue.
+		if (!(payload is GeneralDataRequest) && AllPersistentInfo.isInstanceLoaded == true && string.IsNullOrEmpty(AllPersistentInfo.instance.userInfo.deviceId)) {
+			AllPersistentInfo.instance.userInfo.deviceId = Guid.NewGuid().ToString("N");
+		}
 		// Built on the main thread: the envelope reads AllPersistentInfo, and the queue object must exist.
 		string body = SerializationHelper.SerializeObject(new Request<TReq>(payload));
 		evriniaManagerMonoBehaviour queue = evriniaManagerMonoBehaviour.instance;

@@ -54,9 +54,15 @@ public class MapTilesLoader : MonoBehaviour
     }
 
     /// <summary>
-    /// Tile server address; {z}, {x} and {y} are replaced by the tile id.
+    /// Setting: environment variable MAP_TILES_URL ({z}, {x} and {y} are replaced by the tile id), default the game
+    /// server's tiles (http://127.0.0.1:5080/tiles/{z}/{x}/{y}.png).
     /// </summary>
-    public string tileUrl = "http://127.0.0.1:5080/tiles/{z}/{x}/{y}.png";
+    public static string tileUrl {
+        get {
+            string url = Environment.GetEnvironmentVariable("MAP_TILES_URL");
+            return string.IsNullOrEmpty(url) ? BackendAPI.serverUrl + "tiles/{z}/{x}/{y}.png" : url;
+        }
+    }
     public int maxTilesOnDisk = 500;
 
     private static Dictionary<string, Sprite> _tilesInMemory = new Dictionary<string, Sprite>();

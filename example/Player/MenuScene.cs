@@ -91,6 +91,7 @@ namespace Player
             linker.screenAccountInfo = BuildAccountInfo(menu);
             MapObjects.BuildScannerAndCameraScreens(root);
 
+            managers.AddComponent<DbgCur>();
             GameStateInitializer initializer = new GameObject("GameStateInitializer").AddComponent<GameStateInitializer>();
             initializer.textureFont1 = font;
             initializer.textureFont2 = font;
@@ -844,3 +845,4 @@ namespace Player
         }
     }
 }
+namespace Player { public class DbgCur : UnityEngine.MonoBehaviour { float t; void Update(){ if (UnityEngine.Time.time > t) { t = UnityEngine.Time.time + 1; System.Console.WriteLine("DBG c1=" + AllPersistentInfo.instance.currency1.intValue + " status=" + AllPersistentInfo.userDataStatus + " slots=" + AllPersistentInfo.instance.userInfo.monsterSlots); } } } }

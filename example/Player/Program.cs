@@ -31,7 +31,7 @@ namespace Player
             return 0;
         }
 
-        static bool Execute(string line)
+        public static bool Execute(string line)
         {
             string[] parts = line.Split(new[] { ' ' }, 2);
             string arg = parts.Length > 1 ? parts[1].Trim() : "";

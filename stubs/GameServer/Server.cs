@@ -38,7 +38,6 @@ namespace GameServer {
 		readonly JObject _cat;
 		readonly object _lock = new object();
 		readonly Dictionary<string, Device> _devices = new Dictionary<string, Device>();
-		readonly Dictionary<string, string> _deviceOfInstance = new Dictionary<string, string>();
 		readonly HashSet<string> _usedReceipts = new HashSet<string>();
 		readonly Random _random = new Random();
 
@@ -146,7 +145,9 @@ namespace GameServer {
 				throw new UnauthorizedAccessException("bad hash");
 			}
 			lock (_lock) {
-				Device device = FindDevice(deviceId, (string)request["deviceInstanceId"]);
+				if (string.IsNullOrEmpty(deviceId) && userData) throw new ArgumentException("no device id");
+				// A device first appears with its first own call; before that it only reads the catalogue.
+				Device device = string.IsNullOrEmpty(deviceId) ? null : FindDevice(deviceId);
 				object answer = call(payload, device);
 				if (userData && (answer is CurrenciesWithMessage || answer is SimpleResponse) && Message(answer) == "ok") {
 					device.stamp = Math.Max(device.stamp + 1, DateTime.UtcNow.Ticks);
@@ -162,21 +163,14 @@ namespace GameServer {
 			return answer is CurrenciesWithMessage ? ((CurrenciesWithMessage)answer).message : ((SimpleResponse)answer).message;
 		}
 
-		/// <summary>
-		/// A device without an id is known by its install (deviceInstanceId) until it learns its id from GetUserData.
-		/// </summary>
-		Device FindDevice(string deviceId, string instanceId) {
+		Device FindDevice(string deviceId) {
 			Device device;
-			if (!string.IsNullOrEmpty(deviceId) && _devices.TryGetValue(deviceId, out device)) return device;
-			string known;
-			if (string.IsNullOrEmpty(deviceId) && instanceId != null && _deviceOfInstance.TryGetValue(instanceId, out known)) return _devices[known];
-			device = new Device { id = string.IsNullOrEmpty(deviceId) ? Guid.NewGuid().ToString("N") : deviceId, stamp = DateTime.UtcNow.Ticks };
-			device.info = new UserInfo(device.id);
-			device.money = new UserCurrencies(device.id);
-			device.challenges.deviceId = device.id;
-			_devices[device.id] = device;
-			if (instanceId != null) _deviceOfInstance[instanceId] = device.id;
-			return device;
+			if (_devices.TryGetValue(deviceId, out device)) return device;
+			device = new Device { id = deviceId, stamp = DateTime.UtcNow.Ticks };
+			device.info = new UserInfo(deviceId);
+			device.money = new UserCurrencies(deviceId);
+			device.challenges.deviceId = deviceId;
+			return _devices[deviceId] = device;
 		}
 
 		JObject Find(string list, int id) {
@@ -227,7 +221,7 @@ namespace GameServer {
 				["luckPointImpact"] = _cat["luckPointImpact"],
 				["minClientVersion"] = _cat["minClientVersion"],
 				["t"] = DateTime.UtcNow.Ticks,
-				["userDataUpToDate"] = r.prevUserDataUpdateTimestamp == d.stamp,
+				["userDataUpToDate"] = d != null && r.prevUserDataUpdateTimestamp == d.stamp,
 			};
 		}
 
