@@ -2,6 +2,7 @@
 using System;
 using UnityEngine;
 using ixreLia.UI;
+using static Player.DialogPrefabs;
 
 namespace Player
 {
@@ -51,9 +52,9 @@ namespace Player
             actions.scannerAreaFar.SetActive(false);
             SpriteObject(screen.transform, "PlayerMarker", new Vector3(0f, 0f, -0.5f), "Map/PlayerMarker");
 
-            GameObject scanButton = Button(screen.transform, "ScanButton", new Vector3(0f, -4.2f, -3f), actions.ScanClick);
+            GameObject scanButton = Button(screen.transform, "ScanButton", new Vector3(0f, -4.2f, -3f), "", actions.ScanClick);
             actions.scanButtonCollider = scanButton.GetComponent<Collider>();
-            actions.scanButtonText = Label(scanButton.transform, "Text", Vector3.back * 0.1f, "");
+            actions.scanButtonText = scanButton.GetComponent<GUIButton2D_Text>().topTextLayer;
             actions.animatedScanButtonAnimator = scanButton.AddComponent<Animator>();
 
             screen.SetActive(false);
@@ -82,11 +83,10 @@ namespace Player
             ARGyroCharacterPositioner positioner = arObjects.AddComponent<ARGyroCharacterPositioner>();
             positioner.ARGyroCamera = arCamera;
             positioner.noMonstersInRangeObject = Child(screen.transform, "NoMonstersInRange", new Vector3(0f, 1f, -2f));
-            positioner.noMonstersInRangeText = positioner.noMonstersInRangeObject.AddComponent<Text2D>();
-            positioner.noMonstersInRangeText.text = "No monsters in range. Walk around and look again.";
+            positioner.noMonstersInRangeText = TextOn(positioner.noMonstersInRangeObject, "No monsters in range. Walk around and look again.");
             positioner.noMonstersInRangeObject.SetActive(false);
 
-            Button(screen.transform, "BackButton", new Vector3(-2.5f, 4.2f, -3f), actions.BackClick);
+            Button(screen.transform, "BackButton", new Vector3(-2.5f, 4.2f, -3f), "Back", actions.BackClick);
 
             actions.arObjectsHolder = arObjects.transform;
             actions.characterPositioner = positioner;
@@ -120,9 +120,8 @@ namespace Player
             info.tag = "NotDisappear";
             info.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Map/SpotInfo");
             Label(info.transform, "Text", new Vector3(0f, 0.9f, -0.1f), "");
-            GameObject search = Button(info.transform, "SearchButton", new Vector3(0f, 0.2f, -0.1f), null);
+            GameObject search = Button(info.transform, "SearchButton", new Vector3(0f, 0.2f, -0.1f), "Search", null);
             search.tag = "NotDisappear";
-            Label(search.transform, "Text", Vector3.back * 0.1f, "Search");
             return info;
         }
 
@@ -135,11 +134,10 @@ namespace Player
             holder.stuff3D = Child(root.transform, "Stuff3D", Vector3.zero);
             holder.objectVisualHolder = Child(holder.stuff3D.transform, "ObjectVisualHolder", Vector3.zero).transform;
             holder.actionButtonHolder = Child(holder.stuff3D.transform, "ActionButtonHolder", new Vector3(0f, 2f, 0f));
-            GameObject actionButton = Button(holder.actionButtonHolder.transform, "ActionButton", Vector3.zero, null);
-            Label(actionButton.transform, "Text", Vector3.back * 0.1f, actionText);
+            Button(holder.actionButtonHolder.transform, "ActionButton", Vector3.zero, actionText, null);
             holder.actionButtonHolder.SetActive(false);
             holder.goCloserInfo = Child(holder.stuff3D.transform, "GoCloserInfo", new Vector3(0f, 2f, 0f));
-            holder.goCloserInfo.AddComponent<Text2D>().text = "Go closer";
+            TextOn(holder.goCloserInfo, "Go closer");
             SetLayer(holder.stuff3D.transform, arLayer);
 
             holder.stuff2D = Child(root.transform, "Stuff2D", Vector3.zero);
@@ -151,7 +149,7 @@ namespace Player
             holder.directionArrow = SpriteObject(holder.stuff2D.transform, "DirectionArrow", new Vector3(0f, 0f, -1f), "Camera/DirectionArrow");
             holder.directionArrow.SetActive(false);
             holder.directionArrowDistanceTextObject = Child(holder.stuff2D.transform, "DirectionArrowDistance", new Vector3(0f, 0f, -1.1f));
-            holder.directionArrowDistanceText = holder.directionArrowDistanceTextObject.AddComponent<Text2D>();
+            holder.directionArrowDistanceText = TextOn(holder.directionArrowDistanceTextObject, "");
             holder.directionArrowDistanceTextObject.SetActive(false);
             return root;
         }
@@ -171,35 +169,19 @@ namespace Player
             foreach (Transform child in root) SetLayer(child, layer);
         }
 
-        static GameObject Child(Transform parent, string name, Vector3 localPosition)
+        static GameObject Button(Transform parent, string name, Vector3 localPosition, string caption, Action<ITouchable, TouchAndMouse> onClick)
         {
-            GameObject go = new GameObject(name);
-            go.transform.parent = parent;
-            go.transform.localPosition = localPosition;
+            GameObject go = TextButton(parent, name, localPosition, 2f, caption);
+            if (onClick != null) go.GetComponent<GUIButton2D>().onClick = onClick;
             return go;
         }
 
-        static GameObject SpriteObject(Transform parent, string name, Vector3 localPosition, string spritePath)
+        static Text2D TextOn(GameObject go, string text)
         {
-            GameObject go = Child(parent, name, localPosition);
-            go.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>(spritePath);
-            return go;
-        }
-
-        static Text2D Label(Transform parent, string name, Vector3 localPosition, string text)
-        {
-            Text2D label = Child(parent, name, localPosition).AddComponent<Text2D>();
+            Text2D label = go.AddComponent<Text2D>();
+            label.textureFont = font;
             label.text = text;
             return label;
-        }
-
-        static GameObject Button(Transform parent, string name, Vector3 localPosition, Action<ITouchable, TouchAndMouse> onClick)
-        {
-            GameObject go = SpriteObject(parent, name, localPosition, "Icons/button");
-            go.AddComponent<BoxCollider>().size = new Vector3(2f, 0.8f, 0.2f);
-            GUIButton2D button = go.AddComponent<GUIButton2D>();
-            if (onClick != null) button.onClick = onClick;
-            return go;
         }
     }
 }
