@@ -16,6 +16,8 @@ public class CameraScreenActions : MonoBehaviour
 
     public void CameraOnEnter(GlobalGameStateManager sender) {
         BuildARObjectHolders();
+        // A chest's rewards look for room in the cookie box by slot order.
+        InventoryScreenActions.UpdateOwnedItemListOrder(ItemType.Cookie);
 
         MenuScreenToGameObjectLinker.instance.screenCamera.SetActive(true);
         MenuScreenToGameObjectLinker.instance.screenTopCurrency.SetActive(true);

@@ -34,6 +34,13 @@ public class MapVisualSpot : MonoBehaviour
     [NonSerialized]
     public GameObject placeObjectSpotInfo;
 
+    /// <summary>
+    /// The scanner adds a spot at scale zero; it grows into view.
+    /// </summary>
+    void Start() {
+        Go.to(transform, 0.3f, new GoTweenConfig().scale(1f, false).setEaseType(GoEaseType.BackOut));
+    }
+
     public void ShowPlaceObjectSpotInfo(Action<ITouchable, TouchAndMouse> onSearchClick) {
         if (placeObjectSpotInfo == null) {
             placeObjectSpotInfo = (GameObject)Instantiate(placeObjectSpotInfoPrefab);

@@ -5,6 +5,7 @@ using System.Reflection;
 using UnityEngine;
 using ixreLia.Audio;
 using ixreLia.UI;
+using static Player.DialogPrefabs;
 
 namespace Player
 {
@@ -376,6 +377,7 @@ namespace Player
 
             GameObject luckRoll = Child(go.transform, "LuckRoll", Vector3.zero);
             LuckRollController controller = luckRoll.AddComponent<LuckRollController>();
+            countdown.luckRollController = controller;
             controller.player1Luck = Label(luckRoll.transform, "Player1Luck", new Vector3(-1.5f, 0f, -0.1f), "");
             controller.player2Luck = Label(luckRoll.transform, "Player2Luck", new Vector3(1.5f, 0f, -0.1f), "");
             controller.player2LuckZone = Child(luckRoll.transform, "Player2LuckZone", Vector3.zero);
@@ -422,37 +424,6 @@ namespace Player
                 }
             }
             throw new MissingFieldException(component.GetType().Name, field);
-        }
-
-        static GameObject Child(Transform parent, string name, Vector3 localPosition)
-        {
-            GameObject go = new GameObject(name);
-            if (parent != null)
-            {
-                go.transform.parent = parent;
-            }
-            go.transform.localPosition = localPosition;
-            return go;
-        }
-
-        static GameObject Hidden(GameObject go)
-        {
-            go.SetActive(false);
-            return go;
-        }
-
-        static GameObject SpriteObject(Transform parent, string name, Vector3 localPosition, string spritePath)
-        {
-            GameObject go = Child(parent, name, localPosition);
-            go.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>(spritePath);
-            return go;
-        }
-
-        static Text2D Label(Transform parent, string name, Vector3 localPosition, string text)
-        {
-            Text2D label = Child(parent, name, localPosition).AddComponent<Text2D>();
-            label.text = text;
-            return label;
         }
     }
 }

@@ -91,7 +91,6 @@ namespace Player
             linker.screenAccountInfo = BuildAccountInfo(menu);
             MapObjects.BuildScannerAndCameraScreens(root);
 
-            managers.AddComponent<DbgCur>();
             GameStateInitializer initializer = new GameObject("GameStateInitializer").AddComponent<GameStateInitializer>();
             initializer.textureFont1 = font;
             initializer.textureFont2 = font;
@@ -845,4 +844,3 @@ namespace Player
         }
     }
 }
-namespace Player { public class DbgCur : UnityEngine.MonoBehaviour { float t; void Awake(){ if (System.Environment.GetEnvironmentVariable("DBG_ID")!=null && string.IsNullOrEmpty(AllPersistentInfo.instance.userInfo.deviceId)) AllPersistentInfo.instance.userInfo.deviceId = System.Guid.NewGuid().ToString("N"); } void Update(){ string tut = System.Environment.GetEnvironmentVariable("DBG_TUT"); if (tut != null && AllPersistentInfo.userDataStatus == AllPersistentInfo.UserDataStatus.UpToDate) AllPersistentInfo.instance.userInfo.tutorialProgress |= long.Parse(tut); if (UnityEngine.Time.time > t) { t = UnityEngine.Time.time + 1; System.Console.WriteLine("DBG c1=" + AllPersistentInfo.instance.currency1.intValue + " status=" + AllPersistentInfo.userDataStatus + " slots=" + AllPersistentInfo.instance.userInfo.monsterSlots); } } } }

@@ -38,7 +38,7 @@ namespace UnityEngine {
 		static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		static readonly List<MonoBehaviour> deferred = new List<MonoBehaviour>();
 		static int deferDepth, assetDepth;
-		static bool inFrame, focusSent, quitDone;
+		static bool focusSent, quitDone;
 		static string pendingLevel;
 		static AsyncOperation pendingLevelOp;
 
@@ -54,7 +54,6 @@ namespace UnityEngine {
 		}
 
 		public static void Tick(float deltaTime) {
-			inFrame = true;
 			Time.Advance(deltaTime);
 			Input.BeginFrame();
 			if (pendingLevelOp != null) {
@@ -81,11 +80,6 @@ namespace UnityEngine {
 				if (timedDestroys[i].Key <= Time.time) { pendingDestroys.Add(timedDestroys[i].Value); timedDestroys.RemoveAt(i); }
 			}
 			FlushDestroys();
-			if (pendingLevel != null && pendingLevelOp == null) {
-				var level = pendingLevel; pendingLevel = null;
-				LoadLevelNow(level);
-			}
-			inFrame = false;
 			if (quitRequested && !quitDone) {
 				quitDone = true;
 				foreach (var mb in behaviours.ToArray()) if (!mb.destroyed && mb.gameObject.activeInHierarchy) Messages.Send(mb, "OnApplicationQuit");
@@ -101,7 +95,7 @@ namespace UnityEngine {
 			scenes.Clear(); sceneOrder.Clear(); assets.Clear();
 			Resources.Forget(null);
 			deferDepth = assetDepth = 0;
-			inFrame = focusSent = quitDone = quitRequested = false;
+			focusSent = quitDone = quitRequested = false;
 			pendingLevel = null; pendingLevelOp = null;
 			Application.loadedLevelName = ""; Application.loadedLevel = -1;
 			Time.Reset();
@@ -229,7 +223,7 @@ namespace UnityEngine {
 				pendingLevelOp = new AsyncOperation();
 				return pendingLevelOp;
 			}
-			if (inFrame) pendingLevel = name; else LoadLevelNow(name);
+			LoadLevelNow(name);
 			return null;
 		}
 

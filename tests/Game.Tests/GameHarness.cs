@@ -1,0 +1,177 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using ixreLia.UI;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// One fresh game a test, as a new process starts it: its own data folder, the statics back to their
+    /// initial values, the server stand-in on a free port, MenuScene loaded through the start's builders.
+    /// </summary>
+    public abstract class GameHarness : IDisposable
+    {
+        const float frameTime = 1f / 30f;
+        static List<Action> restoreStatics;
+
+        protected readonly GameServer.Server server;
+        readonly string dataDir;
+
+        protected GameHarness()
+        {
+            dataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+            server = GameServer.Server.Start(0);
+            Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.url);
+            StartGame();
+        }
+
+        /// <summary>A new process on the same device: statics, engine and PlayerPrefs cache start over.</summary>
+        void StartGame()
+        {
+            PlayerLoop.Reset();
+            if (restoreStatics == null) restoreStatics = RecordStatics(typeof(AllPersistentInfo).Assembly, typeof(Go).Assembly);
+            restoreStatics.ForEach(restore => restore());
+            typeof(PlayerPrefs).GetField("loadedFrom", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            Player.Scenes.RegisterAll();
+            Application.LoadLevel("MenuScene");
+            WaitFor(() => AllPersistentInfo.userDataStatus == AllPersistentInfo.UserDataStatus.UpToDate && State == MenuStates.i.title);
+        }
+
+        /// <summary>Quits the game the way the player does and starts it again.</summary>
+        protected void Restart()
+        {
+            Application.Quit();
+            PlayerLoop.Tick(frameTime);
+            StartGame();
+        }
+
+        /// <summary>
+        /// Runs every class initializer once and records what it left, so each game can put the static
+        /// fields (and the contents of static lists, dictionaries and arrays) back to it.
+        /// </summary>
+        static List<Action> RecordStatics(params Assembly[] assemblies)
+        {
+            List<Action> restore = new List<Action>();
+            foreach (Type type in assemblies.SelectMany(a => a.GetTypes()).Where(t => !t.IsGenericTypeDefinition && !t.Name.Contains('<')))
+            {
+                RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Where(f => !f.IsLiteral))
+                {
+                    object value = field.GetValue(null);
+                    if (value is Array array)
+                    {
+                        Array copy = (Array)array.Clone();
+                        restore.Add(() => Array.Copy(copy, array, array.Length));
+                    }
+                    else if (value is IList list)
+                    {
+                        object[] items = list.Cast<object>().ToArray();
+                        restore.Add(() => { list.Clear(); foreach (object item in items) list.Add(item); });
+                    }
+                    else if (value is IDictionary dictionary)
+                    {
+                        List<DictionaryEntry> entries = new List<DictionaryEntry>();
+                        for (IDictionaryEnumerator e = dictionary.GetEnumerator(); e.MoveNext();) entries.Add(e.Entry);
+                        restore.Add(() => { dictionary.Clear(); foreach (DictionaryEntry entry in entries) dictionary[entry.Key] = entry.Value; });
+                    }
+                    if (!field.IsInitOnly) restore.Add(() => field.SetValue(null, value));
+                }
+            }
+            return restore;
+        }
+
+        public void Dispose()
+        {
+            PlayerLoop.Reset();
+            server.Dispose();
+            try { Directory.Delete(dataDir, true); } catch (IOException) { }
+        }
+
+        protected static StateMachine.State<GlobalGameStateManager> State { get { return GlobalGameStateManager.instance.stateMachine.State; } }
+
+        protected static MenuStates S { get { return MenuStates.i; } }
+
+        protected static AllPersistentInfo Info { get { return AllPersistentInfo.instance; } }
+
+        /// <summary>Start commands (tap/drag/type/gps/wait/back) exactly as the start runs them.</summary>
+        protected static void Do(params string[] commands)
+        {
+            foreach (string command in commands)
+            {
+                Assert.True(Player.Program.Execute(command), "the game quit at: " + command);
+            }
+        }
+
+        protected static void Wait(float seconds)
+        {
+            Player.Program.Run(seconds);
+        }
+
+        /// <summary>Runs frames until the condition holds; fails after maxSeconds.</summary>
+        protected static void WaitFor(Func<bool> condition, float maxSeconds = 15f)
+        {
+            for (float t = 0f; !condition(); t += 0.1f)
+            {
+                Assert.True(t < maxSeconds, "timed out; state " + GlobalGameStateManager.instance.stateMachine?.State + ", data " + AllPersistentInfo.userDataStatus + ", screen: " + string.Join(" | ", Texts()));
+                Player.Program.Run(0.1f);
+            }
+        }
+
+        /// <summary>Texts of the active Text2D and TextMesh objects.</summary>
+        protected static List<string> Texts()
+        {
+            return UnityEngine.Object.FindObjectsOfType<Text2D>().Select(t => t.text)
+                .Concat(UnityEngine.Object.FindObjectsOfType<TextMesh>().Select(t => t.text))
+                .Where(t => !string.IsNullOrEmpty(t)).ToList();
+        }
+
+        protected static bool Shows(string text)
+        {
+            return Texts().Any(t => t.Contains(text));
+        }
+
+        /// <summary>A tap on this object, as the start's tap does for a path (for rows that share a name).</summary>
+        protected static void Tap(GameObject target)
+        {
+            Assert.True(target != null && target.activeInHierarchy, "nothing to tap");
+            Vector2 p = Player.Program.ScreenPointOf(target);
+            foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Ended })
+            {
+                Input.SetTouches(new Touch { position = p, phase = phase, tapCount = 1, deltaTime = frameTime });
+                PlayerLoop.Tick(frameTime);
+            }
+            Input.SetTouches();
+            Wait(0.5f);
+        }
+
+        /// <summary>Taps the touchable that holds the active text.</summary>
+        protected static void TapText(string text)
+        {
+            Text2D label = UnityEngine.Object.FindObjectsOfType<Text2D>().LastOrDefault(t => t.text == text);
+            Assert.True(label != null, "no text \"" + text + "\" on screen: " + string.Join(" | ", Texts()));
+            Tap(label.GetComponentInParent<TouchableGameObject>().gameObject);
+        }
+
+        /// <summary>The first monster hired as the tutorial does, the tutorials done, then Start: the main screen.</summary>
+        protected static void ToMain()
+        {
+            string result = null;
+            Info.BuyMonster(Info.defaultMonster1Id, r => result = r);
+            WaitFor(() => result != null);
+            Assert.Equal("", result);
+            foreach (TutorialManager.TutorialStates tutorial in Enum.GetValues(typeof(TutorialManager.TutorialStates)))
+                Info.userInfo.tutorialProgress.Set(tutorial);
+            Do("tap /Menu/Title/Start");
+            WaitFor(() => State == S.main);
+        }
+    }
+}

@@ -1,0 +1,239 @@
+using System.Collections.Generic;
+using System.Linq;
+using ixreLia;
+using ixreLia.Audio;
+using ixreLia.UI;
+using PersistentDataStructures;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>One test a job of jobs.md, reached by taps through MenuScene as the start builds it.</summary>
+    public class JobTests : GameHarness
+    {
+        const string dialog = "/DialogsManager/DialogWithFancyHeader(Clone)";
+
+        [Fact]
+        public void J1_BootShowsTheTitleWithTheServersCatalogueAndANewPlayersData()
+        {
+            Assert.Equal(new[] { "About", "Settings", "Start" }, Texts().OrderBy(t => t));
+            Assert.True(Info.allMonsters.Count >= 40);
+            Assert.Equal(450, Info.currency1.intValue);
+            Assert.Equal(1, Info.userInfo.monsterSlots);
+            Assert.Empty(Info.userOwnedMonsters_list);
+        }
+
+        [Fact]
+        public void J4_BackGoesFromAScreenToMainThenToTitleThenQuits()
+        {
+            ToMain();
+            Do("tap /Menu/TopRow/Challenges", "back");
+            Assert.Same(S.main, State);
+            Do("back");
+            Assert.Same(S.title, State);
+            Assert.False(Player.Program.Execute("back"));
+            Assert.True(PlayerLoop.quitRequested);
+        }
+
+        [Fact]
+        public void J6_StartWithAMonsterAndTheFirstFightDoneContinuesToMainWithChallenges()
+        {
+            ToMain();
+            Assert.True(MenuScreenToGameObjectLinker.instance.screenMain.activeInHierarchy);
+            Assert.Equal(ChallengesManager.instance.allChallenges.Count(c => c is IActivateChallengeRandomly r && r.chanceToGenerate > 0), ChallengesManager.instance.activeChallenges.Count);
+        }
+
+        [Fact]
+        public void J7_ChoosingTheFirstMonsterOwnsItAndStartsTheTutorialFight()
+        {
+            Do("tap /Menu/Title/Start");
+            Assert.Same(S.tutorialSelectMonster, State);
+            Do("tap /Menu/TutorialSelectMonster/Monster1", "tap " + dialog + "/ContentVisuals/ActionButton");
+            WaitFor(() => State == S.fight);
+            Assert.Equal(new[] { Info.defaultMonster1Id }, Info.userOwnedMonsters_list.Select(m => m.monsterId));
+            Assert.Equal(Info.defaultMonster1Id == 1 ? 13 : 1, Info.chosenEnemyMonster.monsterId);
+            WaitFor(() => Application.loadedLevelName == "FightScene");
+        }
+
+        [Fact]
+        public void J8_AboutShowsTheContactsAndOpensTheSite()
+        {
+            List<string> log = new List<string>();
+            Application.logMessageReceived += (text, stack, type) => log.Add(text);
+            Do("tap /Menu/Title/About");
+            Assert.True(Shows("support@"), string.Join(" | ", Texts()));
+            Do("tap " + dialog + "/ContentHolder/DialogContentAbout(Clone)/Www");
+            Assert.Contains(log, line => line.StartsWith("OpenURL: http://www.game-site.example"));
+            Do("tap " + dialog + "/ContentHolder/DialogContentAbout(Clone)/Email");
+            Assert.Contains(log, line => line.StartsWith("OpenURL: mailto:support@") && line.Contains("v: 1.21."));
+        }
+
+        [Fact]
+        public void J9_SettingsMusicSliderSetsAndKeepsTheVolume()
+        {
+            Do("tap /Menu/Title/Settings", "drag " + dialog + "/ContentHolder/DialogContentSettings(Clone)/MusicSlider/Knob -200 0");
+            Assert.True(AudioManager.instance.musicVolume < 1f, "volume " + AudioManager.instance.musicVolume);
+            Assert.Equal(AudioManager.instance.musicVolume, Info.musicVolume);
+            Do("tap " + dialog + "/ContentVisuals/CancelButton");
+            Assert.Null(GameObject.Find(dialog));
+        }
+
+        [Fact]
+        public void J10_ChoosingAnotherLanguageReloadsTheGameInIt()
+        {
+            Do("tap /Menu/Title/Settings", "tap " + dialog + "/ContentHolder/DialogContentSettings(Clone)/LanguageSelect/Button");
+            TapText("Deutsch");
+            Wait(1f);
+            WaitFor(() => AllPersistentInfo.userDataStatus == AllPersistentInfo.UserDataStatus.UpToDate && State == S.title);
+            Assert.Equal("de", Info.language);
+            Assert.Equal("Abbrechen", TranslationManager.instance.GetTranslationString("CANCEL"));
+        }
+
+        [Fact]
+        public void J11_MainShowsTheCurrentMonsterAndFightLeadsToFightTypeSelect()
+        {
+            ToMain();
+            OwnedMonster monster = Info.userOwnedMonsters_list[Info.currentUserMonster];
+            Assert.Contains(monster.displayName, Texts());
+            Assert.Contains(Mathf.FloorToInt((float)monster.currentHealth) + "/" + monster.maxHealth, Texts());
+            Do("tap /Menu/Main/Fight");
+            Assert.Same(S.fightTypeSelect, State);
+        }
+
+        [Fact]
+        public void J12_TopRowOpensEachScreen()
+        {
+            ToMain();
+            Do("tap /Menu/TopRow/Challenges");
+            Assert.Same(S.challenges, State);
+            Do("tap /Menu/TopRow/Monstropedia");
+            Assert.Same(S.monstropedia, State);
+            Do("tap /Menu/TopRow/Crafting");
+            Assert.Same(S.crafting, State);
+            Do("tap /Menu/TopRow/Inventory");
+            Assert.Same(S.inventory, State);
+            Assert.True(MenuScreenToGameObjectLinker.instance.screenInventory.activeInHierarchy);
+            Assert.False(MenuScreenToGameObjectLinker.instance.screenCrafting.activeInHierarchy);
+        }
+
+        [Fact]
+        public void J14_MonstropediaOpensTheOwnedMonsterAndHidesUndiscoveredOnes()
+        {
+            ToMain();
+            Do("tap /Menu/TopRow/Monstropedia");
+            CreatureSlotItem[] slots = MenuScreenToGameObjectLinker.instance.screenMonstropedia.GetComponentsInChildren<CreatureSlotItem>();
+            Assert.Equal(Info.allMonsters.Count, slots.Length);
+            Tap(slots.First(s => !Info.userDiscoveredMonsters.ContainsKey(s.creatureId)).gameObject);
+            Assert.True(Shows(TranslationManager.instance.GetTranslationString("DIALOG_UNKNOWN_MONSTER_HEADER")));
+            Do("back");
+            Tap(slots.First(s => s.creatureId == Info.defaultMonster1Id).gameObject);
+            Assert.Same(S.manageMonster, State);
+        }
+
+        [Fact]
+        public void J16_ManageMonsterShowsLevelStatsAndAbilitiesOfTheOwnedMonster()
+        {
+            ToMain();
+            Do("tap /Menu/Main/ManageMonster");
+            Assert.Same(S.manageMonster, State);
+            OwnedMonster monster = Info.userOwnedMonsters_list[0];
+            ManageMonsterScreenActions screen = MenuScreenToGameObjectLinker.instance.screenManageMonster.GetComponent<ManageMonsterScreenActions>();
+            Assert.Equal("1", screen.levelText.text);
+            Assert.Equal((monster.baseMonster.baseAttack + monster.attack).ToString(), screen.attackText.text);
+            Assert.Equal(3, screen.GetComponentsInChildren<AbilityBox>().Length);
+            Assert.False(screen.releaseButton.activeInHierarchy);
+            Do("back");
+            Assert.Same(S.main, State);
+        }
+
+        [Fact]
+        public void J21_CraftingACookieBuysTheMissingIngredientsAndAddsTheCookie()
+        {
+            ToMain();
+            Do("tap /Menu/TopRow/Crafting", "tap /Menu/Crafting/Tabs/Cookies");
+            CraftingSlotItem slot = MenuScreenToGameObjectLinker.instance.screenCrafting.GetComponentsInChildren<CraftingSlotItem>().First(s => s.recipe.to_id == 1);
+            int cost = Mathf.CeilToInt((float)slot.recipe.CostOfMissingItems());
+            Assert.True(cost > 0);
+            Tap(slot.craftButton.gameObject);
+            WaitFor(() => Item.GetOwnedItemCount(1, ItemType.Cookie) == 1);
+            Assert.Equal(450 - cost, Info.currency1.intValue);
+        }
+
+        [Fact]
+        public void J22_InventoryShowsAnOwnedDrinkAndUsingItSpendsIt()
+        {
+            ToMain();
+            Recipe recipe = Info.allRecipes.Values.First(r => r.to_type == (int)ItemType.Drink && r.to_id == 11);
+            bool crafted = false;
+            BackendCalls.instance.CraftItemFromRecipe(recipe, () => crafted = true);
+            WaitFor(() => crafted);
+            Do("tap /Menu/TopRow/Inventory", "tap /Menu/Inventory/Tabs/Drinks");
+            InventoryItemController drink = MenuScreenToGameObjectLinker.instance.screenInventory.GetComponentsInChildren<InventoryItemController>().Single(c => c.quantity > 0);
+            Assert.Equal(11, drink.id);
+            Tap(drink.gameObject);
+            Assert.Contains(Info.allItemDrinks[11].name, Texts());
+            TapText(TranslationManager.instance.GetTranslationString("USE_NOW"));
+            WaitFor(() => Item.GetOwnedItemCount(11, ItemType.Drink) == 0);
+        }
+
+        [Fact]
+        public void J26_ChallengesListHasOneRowEachAndARowShowsItsProgress()
+        {
+            ToMain();
+            ChallengesManager.instance.UserPedometerCheck(30);
+            Do("tap /Menu/TopRow/Challenges");
+            ChallengesScreenActions screen = MenuScreenToGameObjectLinker.instance.screenChallenges.GetComponent<ChallengesScreenActions>();
+            Assert.Equal(ChallengesManager.instance.activeChallenges.Count, screen.challengesList.listItems.Count);
+            int steps = ChallengesManager.instance.activeChallenges.FindIndex(c => c is ChallengeStepsWalked);
+            Tap(screen.challengesList.listItems[steps].GetComponent<ChallengesListItemInfo>().GetComponentInChildren<Collider>().gameObject);
+            ChallengeSingle challenge = ChallengesManager.instance.activeChallenges[steps].GetChallengeSingle();
+            Assert.Equal(challenge.caption, screen.infoBox.infoBoxCaption.text);
+            Assert.Contains("30/" + challenge.targetCount, screen.infoBox.infoBoxNotCompletedStatus.text);
+        }
+
+        [Fact]
+        public void J41_AccountNameRefusesEmptyAndTooLongNamesAndSavesAGoodOne()
+        {
+            ToMain();
+            Do("tap /Menu/TopCurrency/Portrait");
+            Assert.Same(S.accountInfo, State);
+            string name = "/Menu/AccountInfo/Name";
+            Do("tap " + name, "type " + new string('\b', 40), "tap " + name);
+            Assert.Contains(TranslationManager.instance.GetTranslationString("ACCOUNT_NAME_EMPTY"), Texts());
+            Do("type " + new string('x', AllPersistentInfo.MONSTER_NAME_MAX_LENGHT + 1), "tap " + name);
+            Assert.True(Shows(TranslationManager.instance.GetTranslationStringFormated("ACCOUNT_NAME_TOO_LONG", AllPersistentInfo.MONSTER_NAME_MAX_LENGHT)));
+            Do("type " + new string('\b', 40) + "Bob", "tap " + name);
+            WaitFor(() => Info.userInfo.displayName == "Bob");
+            Assert.Contains("Bob", Texts());
+        }
+
+        [Fact]
+        public void J42_SignInThatFailsLeavesThePlayerSignedOutAndSaysSo()
+        {
+            ToMain();
+            Do("tap /Menu/TopCurrency/Portrait", "tap /Menu/AccountInfo/SignIn");
+            Assert.Contains("Google Play", Texts());
+            Assert.Contains("Facebook", Texts());
+            Do("back", "tap /Menu/AccountInfo/ExperienceBoard/LogIn");
+            Assert.False(SocialPlatformManager.IsLoggedIn());
+            Assert.False(FacebookManager.instance.IsLoggedIn());
+            Assert.Contains(TranslationManager.instance.GetTranslationStringFormated("LEADERBOARDS_LOGIN_FAILED", "Google Play"), Texts());
+            Assert.True(GameObject.Find("/Menu/AccountInfo/SignIn") != null);
+            Assert.Null(GameObject.Find("/Menu/AccountInfo/SignOut"));
+        }
+
+        [Fact]
+        public void J43_LeaderboardSignedOutShowsThePlayersOwnRow()
+        {
+            ToMain();
+            Do("tap /Menu/TopCurrency/Portrait");
+            LeaderboardEntry row = GameObject.Find("/Menu/AccountInfo/ExperienceBoard/Entries").GetComponentInChildren<LeaderboardEntry>();
+            Assert.Equal(Info.userInfo.totalUserXp.ToString(), row.userScore.text);
+            Assert.Equal(Info.userInfo.displayName ?? "", row.userName.text ?? "");
+            Do("tap /Menu/AccountInfo/Tabs/Victories");
+            row = GameObject.Find("/Menu/AccountInfo/VictoriesBoard/Entries").GetComponentInChildren<LeaderboardEntry>();
+            Assert.Equal(Info.userInfo.totalWonFights.ToString(), row.userScore.text);
+        }
+    }
+}
