@@ -65,9 +65,18 @@ namespace Player
             }
         }
 
-        static GameObject FindTarget(string path)
+        /// <summary>"/Root/Child#2/..." : each part names an active child; "#n" picks the n-th of same-named siblings.</summary>
+        public static GameObject FindTarget(string path)
         {
-            GameObject go = GameObject.Find(path);
+            string[] parts = path.Trim('/').Split('/');
+            GameObject go = GameObject.Find("/" + parts[0]);
+            for (int i = 1; i < parts.Length && go != null; i++)
+            {
+                string[] nameAndIndex = parts[i].Split('#');
+                int index = nameAndIndex.Length > 1 ? int.Parse(nameAndIndex[1]) : 1;
+                go = go.transform.Cast<Transform>().Select(t => t.gameObject)
+                    .Where(g => g.activeSelf && g.name == nameAndIndex[0]).Skip(index - 1).FirstOrDefault();
+            }
             if (go == null) Console.WriteLine("no active object at " + path);
             return go;
         }
@@ -122,15 +131,24 @@ namespace Player
             Run(0.5f);
         }
 
+        /// <summary>The object's path as FindTarget reads it, with "#n" where active siblings share its name.</summary>
+        static string PathOf(GameObject go)
+        {
+            Transform parent = go.transform.parent;
+            if (parent == null) return "/" + go.name;
+            GameObject[] twins = parent.Cast<Transform>().Select(t => t.gameObject).Where(g => g.activeSelf && g.name == go.name).ToArray();
+            return PathOf(parent.gameObject) + "/" + go.name + (twins.Length > 1 ? "#" + (Array.IndexOf(twins, go) + 1) : "");
+        }
+
         static void PrintScreen()
         {
             Console.WriteLine("-- screen --");
             foreach (Text2D t in UnityEngine.Object.FindObjectsOfType<Text2D>())
-                if (!string.IsNullOrEmpty(t.text)) Console.WriteLine("text  " + t.gameObject.GetPath() + ": " + t.text);
+                if (!string.IsNullOrEmpty(t.text)) Console.WriteLine("text  " + PathOf(t.gameObject) + ": " + t.text);
             foreach (TextMesh t in UnityEngine.Object.FindObjectsOfType<TextMesh>())
-                if (!string.IsNullOrEmpty(t.text)) Console.WriteLine("text  " + t.gameObject.GetPath() + ": " + t.text);
+                if (!string.IsNullOrEmpty(t.text)) Console.WriteLine("text  " + PathOf(t.gameObject) + ": " + t.text);
             foreach (TouchableGameObject t in UnityEngine.Object.FindObjectsOfType<TouchableGameObject>().Where(t => t.visible))
-                Console.WriteLine("touch " + t.gameObject.GetPath());
+                Console.WriteLine("touch " + PathOf(t.gameObject));
             Console.WriteLine("-- end --");
         }
     }

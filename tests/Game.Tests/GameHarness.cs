@@ -35,7 +35,7 @@ namespace Game.Tests
         }
 
         /// <summary>A new process on the same device: statics, engine and PlayerPrefs cache start over.</summary>
-        void StartGame()
+        void StartGame(bool waitForData = true)
         {
             PlayerLoop.Reset();
             if (restoreStatics == null) restoreStatics = RecordStatics(typeof(AllPersistentInfo).Assembly, typeof(Go).Assembly);
@@ -43,15 +43,15 @@ namespace Game.Tests
             typeof(PlayerPrefs).GetField("loadedFrom", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             Player.Scenes.RegisterAll();
             Application.LoadLevel("MenuScene");
-            WaitFor(() => AllPersistentInfo.userDataStatus == AllPersistentInfo.UserDataStatus.UpToDate && State == MenuStates.i.title);
+            if (waitForData) WaitFor(() => AllPersistentInfo.userDataStatus == AllPersistentInfo.UserDataStatus.UpToDate && State == MenuStates.i.title);
         }
 
         /// <summary>Quits the game the way the player does and starts it again.</summary>
-        protected void Restart()
+        protected void Restart(bool waitForData = true)
         {
             Application.Quit();
             PlayerLoop.Tick(frameTime);
-            StartGame();
+            StartGame(waitForData);
         }
 
         /// <summary>
