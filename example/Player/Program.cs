@@ -92,7 +92,7 @@ namespace Player
             Renderer renderer = go.GetComponent<Renderer>();
             if (collider != null) center = collider.bounds.center;
             else if (renderer != null) center = renderer.bounds.center;
-            Camera camera = InputManager.instance != null && InputManager.instance.cameraForInputDepth != null ? InputManager.instance.cameraForInputDepth : Camera.main;
+            Camera camera = InputManager.CameraFor(go);
             return camera != null ? (Vector2)camera.WorldToScreenPoint(center) : (Vector2)center;
         }
 

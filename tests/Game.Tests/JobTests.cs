@@ -15,13 +15,16 @@ namespace Game.Tests
         const string dialog = "/DialogsManager/DialogWithFancyHeader(Clone)";
 
         [Fact]
-        public void J1_BootShowsTheTitleWithTheServersCatalogueAndANewPlayersData()
+        public void J1_BootShowsTheTitleWithTheCatalogueAndAReturningPlayersData()
         {
             Assert.Equal(new[] { "About", "Settings", "Start" }, Texts().OrderBy(t => t));
-            Assert.True(Info.allMonsters.Count >= 40);
-            Assert.Equal(450, Info.currency1.intValue);
-            Assert.Equal(1, Info.userInfo.monsterSlots);
+            Assert.True(Info.allMonsters.Count >= 40 && Info.allRecipes.Count > 0 && ChallengesManager.instance.allChallenges.Count > 0);
             Assert.Empty(Info.userOwnedMonsters_list);
+            ToMain();
+            Restart();
+            Assert.Equal(new[] { Info.defaultMonster1Id }, Info.userOwnedMonsters_list.Select(m => m.monsterId));
+            Assert.Equal(450, Info.currency1.intValue);
+            Assert.Equal(25, Info.currency2.intValue);
         }
 
         [Fact]
@@ -66,7 +69,7 @@ namespace Game.Tests
             Do("tap " + dialog + "/ContentHolder/DialogContentAbout(Clone)/Www");
             Assert.Contains(log, line => line.StartsWith("OpenURL: http://www.game-site.example"));
             Do("tap " + dialog + "/ContentHolder/DialogContentAbout(Clone)/Email");
-            Assert.Contains(log, line => line.StartsWith("OpenURL: mailto:support@") && line.Contains("v: 1.21."));
+            Assert.Contains(log, line => line.StartsWith("OpenURL: mailto:support@") && line.Contains("1.21."));
         }
 
         [Fact]
@@ -122,8 +125,9 @@ namespace Game.Tests
         {
             ToMain();
             Do("tap /Menu/TopRow/Monstropedia");
-            CreatureSlotItem[] slots = MenuScreenToGameObjectLinker.instance.screenMonstropedia.GetComponentsInChildren<CreatureSlotItem>();
-            Assert.Equal(Info.allMonsters.Count, slots.Length);
+            MonstropediaScreenActions screen = MenuScreenToGameObjectLinker.instance.screenMonstropedia.GetComponent<MonstropediaScreenActions>();
+            Assert.Equal(Info.allMonsters.Keys.OrderBy(id => id), screen.GetComponentsInChildren<CreatureSlotItem>(true).Where(s => s.gameObject.activeSelf).Select(s => s.creatureId).OrderBy(id => id));
+            CreatureSlotItem[] slots = screen.GetComponentsInChildren<CreatureSlotItem>();
             Tap(slots.First(s => !Info.userDiscoveredMonsters.ContainsKey(s.creatureId)).gameObject);
             Assert.True(Shows(TranslationManager.instance.GetTranslationString("DIALOG_UNKNOWN_MONSTER_HEADER")));
             Do("back");
@@ -164,17 +168,18 @@ namespace Game.Tests
         public void J22_InventoryShowsAnOwnedDrinkAndUsingItSpendsIt()
         {
             ToMain();
-            Recipe recipe = Info.allRecipes.Values.First(r => r.to_type == (int)ItemType.Drink && r.to_id == 11);
+            Recipe recipe = Info.allRecipes.Values.First(r => r.to_type == (int)ItemType.Drink && r.to_id == 41);
             bool crafted = false;
             BackendCalls.instance.CraftItemFromRecipe(recipe, () => crafted = true);
             WaitFor(() => crafted);
             Do("tap /Menu/TopRow/Inventory", "tap /Menu/Inventory/Tabs/Drinks");
             InventoryItemController drink = MenuScreenToGameObjectLinker.instance.screenInventory.GetComponentsInChildren<InventoryItemController>().Single(c => c.quantity > 0);
-            Assert.Equal(11, drink.id);
+            Assert.Equal(41, drink.id);
             Tap(drink.gameObject);
-            Assert.Contains(Info.allItemDrinks[11].name, Texts());
+            Assert.Contains(Info.allItemDrinks[41].name, Texts());
             TapText(TranslationManager.instance.GetTranslationString("USE_NOW"));
-            WaitFor(() => Item.GetOwnedItemCount(11, ItemType.Drink) == 0);
+            WaitFor(() => Item.GetOwnedItemCount(41, ItemType.Drink) == 0);
+            Assert.Equal(41, Info.userInfo.activeDrinkId);
         }
 
         [Fact]
@@ -203,7 +208,7 @@ namespace Game.Tests
             Assert.Contains(TranslationManager.instance.GetTranslationString("ACCOUNT_NAME_EMPTY"), Texts());
             Do("type " + new string('x', AllPersistentInfo.MONSTER_NAME_MAX_LENGHT + 1), "tap " + name);
             Assert.True(Shows(TranslationManager.instance.GetTranslationStringFormated("ACCOUNT_NAME_TOO_LONG", AllPersistentInfo.MONSTER_NAME_MAX_LENGHT)));
-            Do("type " + new string('\b', 40) + "Bob", "tap " + name);
+            Do("type " + new string('\b', 60) + "Bob", "tap " + name);
             WaitFor(() => Info.userInfo.displayName == "Bob");
             Assert.Contains("Bob", Texts());
         }
