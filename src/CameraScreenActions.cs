@@ -67,7 +67,8 @@ public class CameraScreenActions : MonoBehaviour
     }
 
     /// <summary>
-    /// Starts the fight with the monster of the chosen place (ScannerScreenActions.chosenIndexInAllVisiblePlacesList).
+    /// Talks and/or fights, as its interactionType says, with the monster of the chosen place
+    /// (ScannerScreenActions.chosenIndexInAllVisiblePlacesList).
     /// </summary>
     public void InitGPSFight() {
         int index = ScannerScreenActions.chosenIndexInAllVisiblePlacesList;
@@ -81,6 +82,22 @@ public class CameraScreenActions : MonoBehaviour
         }
 
         int monsterId = Place.GetPlaceObjectIdWithinTypeRangeForId(content.placeObjectId);
+        if (content.interactionType != InteractionType.Fight) {
+            DialogsManager.instance.ShowDialogConversation(monsterId, content.conversationIdBeforeFight, () => {
+                bool completed = ChallengesManager.instance.UserEndedConversation(place);
+                if (content.interactionType == InteractionType.DialogFight) {
+                    StartGPSFight(place, content, monsterId);
+                } else if (completed) {
+                    ChallengesManager.instance.ShowChallengeCompletedDialog();
+                }
+                return true;
+            });
+            return;
+        }
+        StartGPSFight(place, content, monsterId);
+    }
+
+    private void StartGPSFight(Place place, IPlaceContent content, int monsterId) {
         AllPersistentInfo.instance.fightType = place is GeneratedPlace ? FightType.GPSRandomSpot : FightType.GPSPOISpot;
         AllPersistentInfo.instance.chosenEnemyMonster = OwnedMonster.GetRandomStatsOwnedMonster(monsterId, content.placeObjectLevel, AllPersistentInfo.instance.allMonsters[monsterId].name);
         GlobalGameStateManager.instance.stateMessage = TStateMessage.ShowFightScreen;

@@ -20,6 +20,7 @@ public class DialogsManager : MonoBehaviour
 
 	const string DialogWithFancyHeaderPrefab = "Dialogs/DialogWithFancyHeader";
 	const string DialogStorePrefab = "Dialogs/DialogStore";
+	const string DialogConversationPrefab = "Dialogs/DialogConversation";
 	const string ContentIconMessagePrefab = "Dialogs/DialogContentIconMessage";
 	const string ContentAbilitySwapPrefab = "Dialogs/DialogContentAbilitySwap";
 	const string ContentChestRewardsPrefab = "Dialogs/DialogContentChestRewards";
@@ -172,6 +173,19 @@ public class DialogsManager : MonoBehaviour
 			ContentSignInPrefab, new { availableSignInOptions, onSignIn },
 			TranslationManager.instance.GetTranslationString("SIGN_IN"), DialogWithFancyHeaderActions.TopBoxType.Blue, DialogWithFancyHeaderActions.DecorationType.None, NoWings, NoRays,
 			BackButtonAndBackgroundAction.onCancel, true, false);
+	}
+
+	/// <summary>
+	/// The monster says the lines of the conversation one per tap; onEnded runs after the last one.
+	/// Back closes it early without onEnded.
+	/// </summary>
+	public IDialog ShowDialogConversation(int monsterId, int conversationIndex, Func<bool> onEnded)
+	{
+		var dialog = Open<DialogConversationActions>(DialogConversationPrefab, new { monsterId, isImportant = false, conversationIndex });
+		dialog.onAction2 = onEnded;
+		dialog.onCancel = () => true;
+		Push(dialog, false);
+		return dialog;
 	}
 
 	/// <summary>

@@ -266,10 +266,7 @@ namespace GameServer {
 					if (d.monsters.Any(m => m.monsterId == b.id)) return Money(d, "already owned");
 					if (d.monsters.Count >= d.info.monsterSlots) return Money(d, "no slots");
 					string paid = Pay(d, (int)monster["priceCurrency1"], (int)monster["priceCurrency2"]);
-					if (paid == "ok") {
-						d.monsters.Add(new OwnedMonster(d.id) { monsterId = b.id, displayName = b.paramStr ?? (string)monster["name"] });
-						Discover(d, b.id);
-					}
+					if (paid == "ok") d.monsters.Add(new OwnedMonster(d.id) { monsterId = b.id, displayName = b.paramStr ?? (string)monster["name"] });
 					return Money(d, paid);
 				}
 				case "other": {

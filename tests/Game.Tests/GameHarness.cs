@@ -161,13 +161,15 @@ namespace Game.Tests
             Tap(label.GetComponentInParent<TouchableGameObject>().gameObject);
         }
 
-        /// <summary>The first monster hired as the tutorial does, the tutorials done, then Start: the main screen.</summary>
+        /// <summary>The first monster hired and discovered as the tutorial does, the tutorials done, then Start: the main screen.</summary>
         protected static void ToMain()
         {
-            string result = null;
-            Info.BuyMonster(Info.defaultMonster1Id, r => result = r);
-            WaitFor(() => result != null);
-            Assert.Equal("", result);
+            string bought = null, discovered = null;
+            Info.BuyMonster(Info.defaultMonster1Id, r => bought = r);
+            WaitFor(() => bought != null);
+            Assert.Equal("", bought);
+            Info.AddUserDiscoveredMonster(Info.defaultMonster1Id, r => discovered = r);
+            WaitFor(() => discovered != null);
             foreach (TutorialManager.TutorialStates tutorial in Enum.GetValues(typeof(TutorialManager.TutorialStates)))
                 Info.userInfo.tutorialProgress.Set(tutorial);
             Do("tap /Menu/Title/Start");

@@ -165,21 +165,23 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J22_InventoryShowsAnOwnedDrinkAndUsingItSpendsIt()
+        public void J22_InventoryShowsAnOwnedDrinkAndUsingItHealsTheMonster()
         {
             ToMain();
-            Recipe recipe = Info.allRecipes.Values.First(r => r.to_type == (int)ItemType.Drink && r.to_id == 41);
+            OwnedMonster monster = Info.userOwnedMonsters_list[0];
+            monster.currentHealth = monster.maxHealth / 3;
+            Recipe recipe = Info.allRecipes.Values.First(r => r.to_type == (int)ItemType.Drink && r.to_id == 1);
             bool crafted = false;
             BackendCalls.instance.CraftItemFromRecipe(recipe, () => crafted = true);
             WaitFor(() => crafted);
             Do("tap /Menu/TopRow/Inventory", "tap /Menu/Inventory/Tabs/Drinks");
             InventoryItemController drink = MenuScreenToGameObjectLinker.instance.screenInventory.GetComponentsInChildren<InventoryItemController>().Single(c => c.quantity > 0);
-            Assert.Equal(41, drink.id);
+            Assert.Equal(1, drink.id);
             Tap(drink.gameObject);
-            Assert.Contains(Info.allItemDrinks[41].name, Texts());
+            Assert.Contains(Info.allItemDrinks[1].name, Texts());
             TapText(TranslationManager.instance.GetTranslationString("USE_NOW"));
-            WaitFor(() => Item.GetOwnedItemCount(41, ItemType.Drink) == 0);
-            Assert.Equal(41, Info.userInfo.activeDrinkId);
+            WaitFor(() => Item.GetOwnedItemCount(1, ItemType.Drink) == 0);
+            Assert.Equal(monster.maxHealth, monster.currentHealth);
         }
 
         [Fact]
@@ -218,13 +220,17 @@ namespace Game.Tests
         {
             ToMain();
             Do("tap /Menu/TopCurrency/Portrait", "tap /Menu/AccountInfo/SignIn");
-            Assert.Contains("Google Play", Texts());
-            Assert.Contains("Facebook", Texts());
+            SignInOptionController[] rows = UnityEngine.Object.FindObjectsOfType<SignInOptionController>();
+            Assert.Equal(new[] { "Facebook", "Google Play" }, rows.Select(r => r.signInOptionText.text).OrderBy(t => t));
+            foreach (SignInOptionController row in rows)
+            {
+                Tap(row.signInButton.gameObject);
+                Assert.True(row.signInButton.gameObject.activeSelf && !row.alreadySignedInText.gameObject.activeSelf);
+            }
             Do("back", "tap /Menu/AccountInfo/ExperienceBoard/LogIn");
-            Assert.False(SocialPlatformManager.IsLoggedIn());
-            Assert.False(FacebookManager.instance.IsLoggedIn());
+            Assert.False(SocialPlatformManager.IsLoggedIn() || FacebookManager.instance.IsLoggedIn());
             Assert.Contains(TranslationManager.instance.GetTranslationStringFormated("LEADERBOARDS_LOGIN_FAILED", "Google Play"), Texts());
-            Assert.True(GameObject.Find("/Menu/AccountInfo/SignIn") != null);
+            Assert.NotNull(GameObject.Find("/Menu/AccountInfo/SignIn"));
             Assert.Null(GameObject.Find("/Menu/AccountInfo/SignOut"));
         }
 

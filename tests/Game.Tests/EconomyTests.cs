@@ -1,0 +1,277 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ixreLia.UI;
+using PersistentDataStructures;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Jobs E (and the drinks of D): what the player spends, crafts, uses and buys, on both sides.</summary>
+    public class EconomyTests : GameHarness
+    {
+        static string T(string key) { return TranslationManager.instance.GetTranslationString(key); }
+
+        static UserDataResponse ServerCopy()
+        {
+            UserDataResponse data = null;
+            BackendAPI.instance.GetUserData(null, null, null, null, null, null, null, d => data = d);
+            WaitFor(() => data != null);
+            return data;
+        }
+
+        /// <summary>Items given the way a treasure chest gives them: (id, ItemType, count).</summary>
+        static void Give(params int[] idTypeCount)
+        {
+            List<Tuple<int, int, int>> items = new List<Tuple<int, int, int>>();
+            for (int i = 0; i < idTypeCount.Length; i += 3) items.Add(Tuple.Create(idTypeCount[i], idTypeCount[i + 1], idTypeCount[i + 2]));
+            BackendCalls.instance.AddConsumableItems(items);
+            Wait(0.5f);
+        }
+
+        static string Use(int drinkId, int currency)
+        {
+            string result = null;
+            BackendCalls.instance.UseConsumableItem(drinkId, ItemType.Drink, currency, r => result = r);
+            WaitFor(() => result != null);
+            return result;
+        }
+
+        static void Craft(int recipeId)
+        {
+            bool done = false;
+            BackendCalls.instance.CraftItemFromRecipe(Info.allRecipes[recipeId], () => done = true);
+            WaitFor(() => done);
+        }
+
+        static InventorySlotItem PopupSlot(int drinkId)
+        {
+            return UnityEngine.Object.FindObjectsOfType<InventorySlotItem>().First(s => s.itemSlotInfo.item != null && s.itemSlotInfo.item.id == drinkId);
+        }
+
+        [Fact]
+        public void J18_AnXPDrinkBoughtFromTheXPBarBecomesTheActiveDrinkOnBothSides()
+        {
+            ToMain();
+            Do("tap /Menu/Main/ManageMonster", "tap /Menu/ManageMonster/XP/XpBar");
+            ItemDrink tea = Info.allItemDrinks[31];
+            Tap(PopupSlot(31).gameObject);
+            int price = Mathf.CeilToInt((float)tea.priceCurrency2);
+            TapText(T("BUY_AND_USE").Replace("{0}", TranslationManager.instance.adjustTranslationString("$h$")).Replace("{1}", price.ToString()));
+            WaitFor(() => Info.userInfo.activeDrinkId == 31);
+            Assert.Equal(25 - price, Info.currency2.intValue);
+            long expectedEnd = DateTime.UtcNow.Ticks + TimeDelta.timeDelta + tea.paramInt * TimeSpan.TicksPerSecond;
+            Assert.InRange(Info.userInfo.activeDrinkTimestamp, expectedEnd - 10 * TimeSpan.TicksPerSecond, expectedEnd);
+            UserDataResponse copy = ServerCopy();
+            Assert.Equal(31, copy.userInfo.activeDrinkId);
+            Assert.Equal(25 - price, copy.userCurrencies.currency2);
+            Assert.False(PopupSlot(31).gameObject.activeInHierarchy);
+        }
+
+        [Fact]
+        public void J19_AHealingDrinkIsRefusedAtFullHealthAndHealsAHurtMonsterOnBothSides()
+        {
+            ToMain();
+            OwnedMonster monster = Info.userOwnedMonsters_list[0];
+            Assert.Equal("already full health", Use(1, 1));
+            Assert.True(Shows(T("DIALOG_FULL_HEALTH_TITLE")));
+            Assert.Equal(450, Info.currency1.intValue);
+            TapText(T("OK"));
+
+            string hurt = null;
+            Info.UpdateUserOwnedMonster(monster.monsterId, currenthealth: 10f, currenthealthsettime: DateTime.UtcNow, onResult: r => hurt = r);
+            WaitFor(() => hurt != null);
+            Do("tap /Menu/MonsterNameAndHP/HP/HpBar");
+            Tap(PopupSlot(1).gameObject);
+            TapText(T("BUY_AND_USE").Replace("{0}", TranslationManager.instance.adjustTranslationString("$s$")).Replace("{1}", Mathf.CeilToInt((float)Info.allItemDrinks[1].priceCurrency1).ToString()));
+            WaitFor(() => monster.currentHealth >= monster.maxHealth);
+            Assert.Equal(450 - Mathf.CeilToInt((float)Info.allItemDrinks[1].priceCurrency1), Info.currency1.intValue);
+            Wait(0.5f);
+            Assert.True(ServerCopy().userOwnedMonsters.Single().currentHealth >= monster.maxHealth - 1);
+        }
+
+        [Fact]
+        public void J19_AnotherOverTimeDrinkIsRefusedWhileOneWorksButTheSameOneAddsItsTime()
+        {
+            ToMain();
+            Assert.Equal("", Use(11, 1));
+            long end = Info.userInfo.activeDrinkTimestamp;
+            Assert.Equal("already other drink active", Use(41, 1));
+            Assert.True(Shows(T("DIALOG_DRINK_ACTIVE_TITLE")));
+            Assert.Equal(450 - 120, Info.currency1.intValue);
+            Assert.Equal(11, ServerCopy().userInfo.activeDrinkId);
+
+            Assert.Equal("", Use(11, 1));
+            Assert.Equal(end + Info.allItemDrinks[11].paramInt * TimeSpan.TicksPerSecond, Info.userInfo.activeDrinkTimestamp);
+            Assert.Equal(450 - 240, Info.currency1.intValue);
+        }
+
+        [Fact]
+        public void J20_SwappingAnAbilityThroughTheAbilityScreenChangesItOnBothSides()
+        {
+            ToMain();
+            Do("tap /Menu/Main/ManageMonster");
+            OwnedMonster monster = Info.userOwnedMonsters_list[0];
+            Tap(MenuScreenToGameObjectLinker.instance.screenManageMonster.GetComponentsInChildren<AbilityBox>().First(b => b.abilitySlot == 1).gameObject);
+            Assert.Same(S.manageMonsterAbilities, State);
+            Ability chosen = null;
+            AbilitiesListItemInfo row = null;
+            foreach (GUIButton2D tab in MenuScreenToGameObjectLinker.instance.screenManageMonsterAbilities.GetComponent<ManageMonsterAbilitiesScreenActions>().tabManager.tabs)
+            {
+                Tap(tab.gameObject);
+                foreach (AbilitiesListItemInfo each in UnityEngine.Object.FindObjectsOfType<AbilitiesListItemInfo>())
+                {
+                    string caption = each.transform.Find("Caption").GetComponent<Text2D>().text;
+                    Ability ability = Info.allAbilities.Values.FirstOrDefault(a => a.name == caption);
+                    if (ability != null && !ManageMonsterAbilitiesScreenActions.IsAbilityAlreadyInUse(ability) && !ManageMonsterAbilitiesScreenActions.IsAbilityLocked(ability))
+                    {
+                        chosen = ability;
+                        row = each;
+                    }
+                }
+                if (row != null) break;
+            }
+            Assert.NotNull(row);
+            Tap(row.GetComponentsInChildren<GUIButton2D>().First(b => b.gameObject.activeInHierarchy).gameObject);
+            Do("tap /DialogsManager/DialogWithFancyHeader(Clone)/ContentVisuals/ActionButton");
+            WaitFor(() => State == S.manageMonster);
+            Assert.Equal(chosen.id, monster.ability1);
+            Assert.Equal(chosen.id, ServerCopy().userOwnedMonsters.Single().ability1);
+        }
+
+        [Fact]
+        public void J21_CraftingTakesOwnedIngredientsOnBothSidesAndIsRefusedWithoutTheMeans()
+        {
+            ToMain();
+            Give(1, (int)ItemType.Ingredient, 3, 2, (int)ItemType.Ingredient, 1);
+            Assert.Equal(0.0, Info.allRecipes[1].CostOfMissingItems());
+            Craft(1);
+            Assert.Equal(1, Item.GetOwnedItemCount(1, ItemType.Ingredient));
+            Assert.Equal(0, Item.GetOwnedItemCount(2, ItemType.Ingredient));
+            Assert.Equal(1, Item.GetOwnedItemCount(1, ItemType.Cookie));
+            Assert.Equal(450, Info.currency1.intValue);
+            UserDataResponse copy = ServerCopy();
+            Assert.Equal(1, copy.userOwnedItemIngredients.Single(i => i.itemId == 1).count);
+            Assert.Equal(1, copy.userOwnedItemCookies.Single(i => i.itemId == 1).count);
+
+            string spent = null;
+            Info.AddCurrencies(-445, 0, r => spent = r);
+            WaitFor(() => spent != null);
+            BackendCalls.instance.CraftItemFromRecipe(Info.allRecipes[1], () => throw new Exception("crafted without the means"));
+            Wait(1f);
+            Assert.True(Shows(T("DIALOG_NOT_ENOUGH_CURRENCY1_SUBTITLE")));
+            Assert.Equal(1, Item.GetOwnedItemCount(1, ItemType.Cookie));
+            Assert.Equal(1, ServerCopy().userOwnedItemCookies.Single(i => i.itemId == 1).count);
+        }
+
+        [Fact]
+        public void J21_ANewKindOfDrinkWithTheBoxFullOffersTwoSlotsAndIsCraftedOnceBought()
+        {
+            ToMain();
+            Craft(4);
+            Craft(5);
+            int coins = Info.currency1.intValue;
+            BackendCalls.instance.CraftItemFromRecipe(Info.allRecipes[7], null);
+            Wait(0.5f);
+            Assert.True(Shows(T("DIALOG_BUY_SLOTS_TITLE")), string.Join(" | ", Texts()));
+            int slotPrice = Info.drinkSlotPrices[1].currency1;
+            TapText(TranslationManager.instance.GetTranslationStringFormated("BUY_SLOTS", TranslationManager.instance.adjustTranslationString("$s$"), slotPrice));
+            WaitFor(() => Item.GetOwnedItemCount(21, ItemType.Drink) == 1);
+            Assert.Equal(4, Info.userInfo.drinkSlots);
+            Assert.Equal(coins - slotPrice - Mathf.CeilToInt((float)(Info.allItemIngredients[2].priceCurrency1 + Info.allItemIngredients[1].priceCurrency1)), Info.currency1.intValue);
+            Assert.Equal(4, ServerCopy().userInfo.drinkSlots);
+        }
+
+        [Fact]
+        public void RecipeCostCountsOnlyTheMissingPiecesInTheRecipesCurrencyAndRoundsUpOnlyWhenPaid()
+        {
+            Recipe hard = Info.allRecipes[3];
+            Assert.Equal(2, hard.buyForCurrency);
+            hard.from1.AddToOwnedCount(1);
+            double expected = (hard.from1_count - 1) * hard.from1.priceCurrency2 + hard.from2_count * hard.from2.priceCurrency2;
+            Assert.Equal(expected, hard.CostOfMissingItems(), 6);
+            Assert.NotEqual(Math.Floor(expected), expected);
+
+            Recipe soft = Info.allRecipes[1];
+            soft.from1.AddToOwnedCount(10);
+            Assert.Equal(soft.from2_count * soft.from2.priceCurrency1, soft.CostOfMissingItems(), 6);
+        }
+
+        [Fact]
+        public void J23_TheFirstLockedColumnSellsTwoSlotsAtItsPriceAndTheNextIsRefusedWhenShort()
+        {
+            ToMain();
+            Do("tap /Menu/TopRow/Inventory", "tap /Menu/Inventory/Tabs/Cookies");
+            int price = Info.cookieSlotPrices[1].currency1;
+            Tap(UnityEngine.Object.FindObjectsOfType<Text2D>().Single(t => t.text.EndsWith("</img>" + price)).GetComponentInParent<TouchableGameObject>().gameObject);
+            WaitFor(() => Info.userInfo.cookieSlots == 4);
+            Assert.Equal(450 - price, Info.currency1.intValue);
+            Assert.Equal(4, ServerCopy().userInfo.cookieSlots);
+            Assert.Equal(4, MenuScreenToGameObjectLinker.instance.screenInventory.GetComponentsInChildren<InventoryItemController>().Length);
+
+            int next = Info.cookieSlotPrices[2].currency1;
+            Tap(UnityEngine.Object.FindObjectsOfType<Text2D>().Single(t => t.text.EndsWith("</img>" + next)).GetComponentInParent<TouchableGameObject>().gameObject);
+            Wait(0.5f);
+            Assert.True(Shows(T("DIALOG_NOT_ENOUGH_CURRENCY1_SUBTITLE")));
+            Assert.Equal(4, Info.userInfo.cookieSlots);
+            Assert.Equal(4, ServerCopy().userInfo.cookieSlots);
+        }
+
+        [Fact]
+        public void J24_TheStoreSellsACoinOfferForCrystalsAndNoPaidOfferOnThisMachine()
+        {
+            ToMain();
+            Do("tap /Menu/TopCurrency/Coins/Add");
+            Assert.True(DialogsManager.instance.IsDialogStoreVisible());
+            StoreOffer coins = Info.allStoreOffers[StoreOffersListType.SoftCurency].items[0];
+            StoreOfferSlotItem slot = UnityEngine.Object.FindObjectsOfType<StoreOfferSlotItem>().Single(s => s.storeOffer.id == coins.id);
+            Tap(slot.buyButton.gameObject);
+            WaitFor(() => Info.currency1.intValue == 450 + coins.getStoreGoods.amount);
+            Assert.Equal(25 - coins.forStoreGoods.amount, Info.currency2.intValue);
+            Assert.True(Shows(T("DIALOG_BUY_SUCCESS_SUBTITLE")));
+            UserDataResponse copy = ServerCopy();
+            Assert.Equal(450 + coins.getStoreGoods.amount, copy.userCurrencies.currency1);
+            Assert.Equal(25 - coins.forStoreGoods.amount, copy.userCurrencies.currency2);
+            TapText(T("NICE"));
+
+            StoreOffersList paid = Info.allStoreOffers[StoreOffersListType.HardCurrency];
+            TapText(paid.captions.Values.First());
+            Assert.True(Shows(T("NO_ACTIVE_OFFERS")));
+            string result = null;
+            BackendCalls.instance.BuyStoreOffer(paid.items[0], r => result = r);
+            WaitFor(() => result != null);
+            Assert.Equal("not bought", result);
+            Assert.Equal(25 - coins.forStoreGoods.amount, ServerCopy().userCurrencies.currency2);
+        }
+
+        static void LeaveAQuickFight()
+        {
+            Do("tap /Menu/FightTypeSelect/QuickFight");
+            WaitFor(() => State == S.fight && Application.loadedLevelName == "FightScene");
+            Wait(1f);
+            Do("back");
+            TapText(T("LEAVE"));
+            WaitFor(() => State == S.fightTypeSelect);
+            Wait(0.5f);
+        }
+
+        [Fact]
+        public void J25_TheRateDialogComesAfterAFightOnlyOnceAWinCountsAndRatingIsKeptOnBothSides()
+        {
+            ToMain();
+            Info.launchCount = 2;
+            Do("tap /Menu/Main/Fight");
+            LeaveAQuickFight();
+            Assert.False(Shows(T("DIALOG_RATE_TITLE")));
+
+            Info.rateWins = 1;
+            LeaveAQuickFight();
+            Assert.True(Shows(T("DIALOG_RATE_TITLE")), string.Join(" | ", Texts()));
+            TapText(T("DIALOG_RATE_BUTTON_RATE_SIMPLE"));
+            WaitFor(() => Info.userInfo.ratedCurrentPlatform);
+            Assert.Equal(0, Info.rateWins);
+            Assert.True(ServerCopy().userInfo.ratedCurrentPlatform);
+        }
+    }
+}
