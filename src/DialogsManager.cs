@@ -289,6 +289,8 @@ public class DialogsManager : MonoBehaviour
 	/// </summary>
 	public void ShowDrinksInventoryPopup(InventoryPopup popup, Func<ItemDrink, bool> filter, Action<int, ItemType> onSuccessfulAction, List<ItemDrink> excludeItems)
 	{
+		// The owned-drink order must be refreshed before ShowItems reads it, as CookieBoxController does for cookies.
+		InventoryScreenActions.UpdateOwnedItemListOrder(ItemType.Drink);
 		var purchasable = new List<ItemDrink>(AllPersistentInfo.instance.allItemDrinks_list);
 		if (excludeItems != null) {
 			purchasable.RemoveAll(excludeItems.Contains);

@@ -256,13 +256,13 @@ public class ScannerScreenActions : MonoBehaviour
     /// </summary>
     public int FixTilePos(int pos)
     {
-        if (pos >= maxTileId)
+        if (pos > maxTileId)
         {
-            return (pos - maxTileId);
+            return (pos - maxTileId - 1);
         }
         else if (pos < 0)
         {
-            return (pos + maxTileId);
+            return (pos + maxTileId + 1);
         }
         return pos;
     }

@@ -87,6 +87,15 @@ namespace UnityEngine {
 			}
 		}
 
+		/// <summary>The app goes to the background (true) or comes back (false): OnApplicationFocus and OnApplicationPause to every behaviour.</summary>
+		public static void SetPaused(bool paused) {
+			foreach (var mb in behaviours.ToArray()) {
+				if (!mb.live) continue;
+				Messages.Send(mb, "OnApplicationFocus", !paused, true);
+				Messages.Send(mb, "OnApplicationPause", paused, true);
+			}
+		}
+
 		public static void Reset() {
 			foreach (var go in GameObject.sceneObjects.ToArray()) if (go.transform.parentValue == null) DestroyNow(go);
 			GameObject.sceneObjects.Clear();

@@ -45,28 +45,38 @@ namespace Game.Tests
             WaitFor(() => done);
         }
 
+        /// <summary>Experience added as a won fight adds it, up to the given level.</summary>
+        static void LevelUp(int level)
+        {
+            OwnedMonster monster = Info.userOwnedMonsters_list[Info.currentUserMonster];
+            string result = null;
+            Info.UpdateUserOwnedMonster(monster.monsterId, addExperience: OwnedMonster.GetNeededXPAtLevel(level) + 10 - monster.experience, onResult: r => result = r);
+            WaitFor(() => result != null);
+            Assert.Equal(level, Info.userInfo.maxMonsterLevel);
+        }
+
         static InventorySlotItem PopupSlot(int drinkId)
         {
             return UnityEngine.Object.FindObjectsOfType<InventorySlotItem>().First(s => s.itemSlotInfo.item != null && s.itemSlotInfo.item.id == drinkId);
         }
 
         [Fact]
-        public void J18_AnXPDrinkBoughtFromTheXPBarBecomesTheActiveDrinkOnBothSides()
+        public void J18_AnXPDrinkFedFromTheXPBarBecomesTheActiveDrinkOnBothSides()
         {
             ToMain();
+            LevelUp(2);
+            Craft(8);
+            Assert.Equal(1, Item.GetOwnedItemCount(31, ItemType.Drink));
             Do("tap /Menu/Main/ManageMonster", "tap /Menu/ManageMonster/XP/XpBar");
-            ItemDrink tea = Info.allItemDrinks[31];
             Tap(PopupSlot(31).gameObject);
-            int price = Mathf.CeilToInt((float)tea.priceCurrency2);
-            TapText(T("BUY_AND_USE").Replace("{0}", TranslationManager.instance.adjustTranslationString("$h$")).Replace("{1}", price.ToString()));
             WaitFor(() => Info.userInfo.activeDrinkId == 31);
-            Assert.Equal(25 - price, Info.currency2.intValue);
-            long expectedEnd = DateTime.UtcNow.Ticks + TimeDelta.timeDelta + tea.paramInt * TimeSpan.TicksPerSecond;
+            Assert.Equal(0, Item.GetOwnedItemCount(31, ItemType.Drink));
+            long expectedEnd = DateTime.UtcNow.Ticks + TimeDelta.timeDelta + Info.allItemDrinks[31].paramInt * TimeSpan.TicksPerSecond;
             Assert.InRange(Info.userInfo.activeDrinkTimestamp, expectedEnd - 10 * TimeSpan.TicksPerSecond, expectedEnd);
             UserDataResponse copy = ServerCopy();
             Assert.Equal(31, copy.userInfo.activeDrinkId);
-            Assert.Equal(25 - price, copy.userCurrencies.currency2);
-            Assert.False(PopupSlot(31).gameObject.activeInHierarchy);
+            Assert.Equal(0, copy.userOwnedItemDrinks.Single(d => d.itemId == 31).count);
+            Assert.False(InventoryPopup.isAnyVisible);
         }
 
         [Fact]
@@ -79,8 +89,11 @@ namespace Game.Tests
             Assert.Equal(450, Info.currency1.intValue);
             TapText(T("OK"));
 
+            // As a lost fight leaves it.
+            monster.currentHealth = 10;
+            monster.currentHealthSetTime = DateTime.UtcNow;
             string hurt = null;
-            Info.UpdateUserOwnedMonster(monster.monsterId, currenthealth: 10f, currenthealthsettime: DateTime.UtcNow, onResult: r => hurt = r);
+            Info.UpdateUserOwnedMonster(monster.monsterId, currenthealth: 10f, currenthealthsettime: monster.currentHealthSetTime, onResult: r => hurt = r);
             WaitFor(() => hurt != null);
             Do("tap /Menu/MonsterNameAndHP/HP/HpBar");
             Tap(PopupSlot(1).gameObject);
@@ -95,22 +108,23 @@ namespace Game.Tests
         public void J19_AnotherOverTimeDrinkIsRefusedWhileOneWorksButTheSameOneAddsItsTime()
         {
             ToMain();
-            Assert.Equal("", Use(11, 1));
+            Assert.Equal("", Use(31, 1));
             long end = Info.userInfo.activeDrinkTimestamp;
             Assert.Equal("already other drink active", Use(41, 1));
             Assert.True(Shows(T("DIALOG_DRINK_ACTIVE_TITLE")));
-            Assert.Equal(450 - 120, Info.currency1.intValue);
-            Assert.Equal(11, ServerCopy().userInfo.activeDrinkId);
+            Assert.Equal(450 - 150, Info.currency1.intValue);
+            Assert.Equal(31, ServerCopy().userInfo.activeDrinkId);
 
-            Assert.Equal("", Use(11, 1));
-            Assert.Equal(end + Info.allItemDrinks[11].paramInt * TimeSpan.TicksPerSecond, Info.userInfo.activeDrinkTimestamp);
-            Assert.Equal(450 - 240, Info.currency1.intValue);
+            Assert.Equal("", Use(31, 1));
+            Assert.Equal(end + Info.allItemDrinks[31].paramInt * TimeSpan.TicksPerSecond, Info.userInfo.activeDrinkTimestamp);
+            Assert.Equal(450 - 300, Info.currency1.intValue);
         }
 
         [Fact]
         public void J20_SwappingAnAbilityThroughTheAbilityScreenChangesItOnBothSides()
         {
             ToMain();
+            LevelUp(10);
             Do("tap /Menu/Main/ManageMonster");
             OwnedMonster monster = Info.userOwnedMonsters_list[0];
             Tap(MenuScreenToGameObjectLinker.instance.screenManageMonster.GetComponentsInChildren<AbilityBox>().First(b => b.abilitySlot == 1).gameObject);
@@ -193,7 +207,7 @@ namespace Game.Tests
             Assert.Equal(expected, hard.CostOfMissingItems(), 6);
             Assert.NotEqual(Math.Floor(expected), expected);
 
-            Recipe soft = Info.allRecipes[1];
+            Recipe soft = Info.allRecipes[4];
             soft.from1.AddToOwnedCount(10);
             Assert.Equal(soft.from2_count * soft.from2.priceCurrency1, soft.CostOfMissingItems(), 6);
         }
@@ -219,30 +233,30 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J24_TheStoreSellsACoinOfferForCrystalsAndNoPaidOfferOnThisMachine()
+        public void J24_TheStoreSellsAMonsterSlotForCrystalsOnBothSidesAndNoPaidOfferOnThisMachine()
         {
             ToMain();
-            Do("tap /Menu/TopCurrency/Coins/Add");
+            Do("tap /Menu/TopCurrency/Store");
             Assert.True(DialogsManager.instance.IsDialogStoreVisible());
-            StoreOffer coins = Info.allStoreOffers[StoreOffersListType.SoftCurency].items[0];
-            StoreOfferSlotItem slot = UnityEngine.Object.FindObjectsOfType<StoreOfferSlotItem>().Single(s => s.storeOffer.id == coins.id);
-            Tap(slot.buyButton.gameObject);
-            WaitFor(() => Info.currency1.intValue == 450 + coins.getStoreGoods.amount);
-            Assert.Equal(25 - coins.forStoreGoods.amount, Info.currency2.intValue);
-            Assert.True(Shows(T("DIALOG_BUY_SUCCESS_SUBTITLE")));
-            UserDataResponse copy = ServerCopy();
-            Assert.Equal(450 + coins.getStoreGoods.amount, copy.userCurrencies.currency1);
-            Assert.Equal(25 - coins.forStoreGoods.amount, copy.userCurrencies.currency2);
-            TapText(T("NICE"));
-
             StoreOffersList paid = Info.allStoreOffers[StoreOffersListType.HardCurrency];
             TapText(paid.captions.Values.First());
             Assert.True(Shows(T("NO_ACTIVE_OFFERS")));
+            Assert.Empty(UnityEngine.Object.FindObjectsOfType<StoreOfferSlotItem>());
             string result = null;
             BackendCalls.instance.BuyStoreOffer(paid.items[0], r => result = r);
             WaitFor(() => result != null);
             Assert.Equal("not bought", result);
-            Assert.Equal(25 - coins.forStoreGoods.amount, ServerCopy().userCurrencies.currency2);
+
+            StoreOffersList slots = Info.allStoreOffers[StoreOffersListType.MonsterSlots];
+            TapText(slots.captions.Values.First());
+            StoreOffer one = slots.items.First(o => o.getStoreGoods.amount == 1);
+            Tap(UnityEngine.Object.FindObjectsOfType<StoreOfferSlotItem>().Single(s => s.storeOffer.id == one.id).buyButton.gameObject);
+            WaitFor(() => Info.userInfo.monsterSlots == 2);
+            Assert.Equal(25 - one.forStoreGoods.amount, Info.currency2.intValue);
+            Assert.True(Shows(T("DIALOG_BUY_SUCCESS_SUBTITLE")));
+            UserDataResponse copy = ServerCopy();
+            Assert.Equal(2, copy.userInfo.monsterSlots);
+            Assert.Equal(25 - one.forStoreGoods.amount, copy.userCurrencies.currency2);
         }
 
         static void LeaveAQuickFight()

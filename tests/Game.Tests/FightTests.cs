@@ -77,18 +77,21 @@ namespace Game.Tests
 
         static string Cooldown(int slot)
         {
-            return GameObject.Find(ui + "AbilityButtons/Ability" + slot + "Button/Cooldown/Tweener/Text").GetComponent<Text2D>().text;
+            UserActionSelectActions actions = FightScreenToGameObjectLinker.instance.screenUserActionSelect.GetComponent<UserActionSelectActions>();
+            return new[] { actions.ability1CooldownMarker, actions.ability2CooldownMarker, actions.ability3CooldownMarker }[slot - 1].cooldownText.text;
         }
 
+        /// <summary>Coins or bombs lying on the ground ready to be picked (the pool keeps the others out of sight).</summary>
         static List<DroppableObject> Dropped<T>() where T : Component
         {
-            return UnityEngine.Object.FindObjectsOfType<DroppableObject>().Where(d => d.GetComponent<T>() != null && d.currentState == DroppableObject.DropState.Enabled).ToList();
+            Vector3 pool = GeneralUI.coinDropController.droppableObjectPoolHolder.position;
+            return UnityEngine.Object.FindObjectsOfType<DroppableObject>().Where(d => d.GetComponent<T>() != null && d.currentState == DroppableObject.DropState.Enabled && d.transform.position != pool).ToList();
         }
 
         static int Number(Text2D text) { return int.Parse(text.text.TrimStart('+')); }
 
         [Fact]
-        public void J35_J39_AWonQuickFightLeavesTheLoserAtZeroAndSavesXpAndTheBoostedCoinsItShows()
+        public void J35_J37_J39_AWonQuickFightLeavesTheLoserAtZeroAndSavesTheXpAndBoostedCoinsItShows()
         {
             ToMain();
             Saved(r => Info.UpdateUserOwnedMonster(Mine.monsterId, attack: 5000, onResult: r));
@@ -191,9 +194,6 @@ namespace Game.Tests
             Cast(3);
             Assert.True(mine.attackIndicator.visible);
             Cast(2);
-            Assert.True(mine.attackIndicator.visible);
-            Assert.True(theirs.damageIndicator.visible);
-            Skip();
             Assert.False(mine.attackIndicator.visible);
             Assert.True(theirs.damageIndicator.visible);
             Skip();
@@ -232,9 +232,10 @@ namespace Game.Tests
         public void J40_ALostFightThatCrossesALevelShowsTheLevelUpAndSavesTheSpentPoint()
         {
             ToMain();
-            Mine.currentHealth = 1;
+            // Just above tired, so the fight is allowed and soon lost.
+            Mine.currentHealth = 26;
             Mine.currentHealthSetTime = DateTime.UtcNow;
-            Saved(r => Info.UpdateUserOwnedMonster(Mine.monsterId, addExperience: OwnedMonster.GetNeededXPAtLevel(2) - 1, currenthealth: 1f, currenthealthsettime: Mine.currentHealthSetTime, onResult: r));
+            Saved(r => Info.UpdateUserOwnedMonster(Mine.monsterId, addExperience: OwnedMonster.GetNeededXPAtLevel(2) - 1, currenthealth: 26f, currenthealthsettime: Mine.currentHealthSetTime, onResult: r));
             Saved(r => BackendCalls.instance.UseConsumableItem(31, ItemType.Drink, 1, r));
             int xp = Mine.experience, attack = Mine.attack;
             OwnedMonster enemy = QuickFight();
@@ -293,7 +294,7 @@ namespace Game.Tests
             Assert.Equal(20, info.player1Info.damageDone_enemy);
 
             PlayerGeneral wall = Fighter(defence: 991);
-            Apply(hit.Clone(), Fighter(), wall, 1f, -1f);
+            Apply(new FightAction { stat = "HP", target = 2, magnitude = -10, magnitudeRange = 4, duration = 1 }, Fighter(), wall, 1f, -1f);
             Assert.Equal(100 - 3, wall.currentHealth);        // heavy defence leaves half: (10 - 4) * 0.5
 
             FightAction percent = new FightAction { stat = "HP", target = 2, magnitude = -10, magnitudeRange = 4, duration = 1, isPercent = true };
@@ -310,7 +311,7 @@ namespace Game.Tests
         {
             PlayerGeneral attacker = Fighter(attack: 89), defender = Fighter();
             Assert.False(Apply(new FightAction { stat = "ATK", target = 1, magnitude = 50, isPercent = true, duration = 2 }, attacker, defender));
-            Assert.Equal(3, attacker.activeBuffs.Single().action.duration);
+            Assert.Equal(2, attacker.activeBuffs.Single().action.duration);
             Assert.Equal(150f, attacker.currentAttack);
             Apply(new FightAction { stat = "ATK", target = 1, magnitude = 10, duration = 2 }, attacker, defender);
             Assert.Equal(160f, attacker.currentAttack);

@@ -46,11 +46,14 @@ namespace Game.Tests
             if (waitForData) WaitFor(() => AllPersistentInfo.userDataStatus == AllPersistentInfo.UserDataStatus.UpToDate && State == MenuStates.i.title);
         }
 
-        /// <summary>Quits the game the way the player does and starts it again.</summary>
-        protected void Restart(bool waitForData = true)
+        /// <summary>Quits the game the way the player does (or, killed, without a word) and starts it again.</summary>
+        protected void Restart(bool waitForData = true, bool killed = false)
         {
-            Application.Quit();
-            PlayerLoop.Tick(frameTime);
+            if (!killed)
+            {
+                Application.Quit();
+                PlayerLoop.Tick(frameTime);
+            }
             StartGame(waitForData);
         }
 
@@ -174,6 +177,17 @@ namespace Game.Tests
                 Info.userInfo.tutorialProgress.Set(tutorial);
             Do("tap /Menu/Title/Start");
             WaitFor(() => State == S.main);
+        }
+
+        /// <summary>One more monster slot, then this monster hired (it becomes the current one).</summary>
+        protected static void HireAnother(int monsterId)
+        {
+            string slot = null, bought = null;
+            Info.AddSlots(1, r => slot = r);
+            WaitFor(() => slot != null);
+            Info.BuyMonster(monsterId, r => bought = r);
+            WaitFor(() => bought != null);
+            Assert.Equal("", bought);
         }
     }
 }

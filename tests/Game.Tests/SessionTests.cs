@@ -1,32 +1,172 @@
 using System;
 using System.Linq;
+using ixreLia.Internal;
 using ixreLia.UI;
 using PersistentDataStructures;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Game.Tests
 {
+    /// <summary>Session, hub, collection and account jobs of jobs.md (A, C, D, F, I) reached through MenuScene.</summary>
     public class SessionTests : GameHarness
     {
-        readonly ITestOutputHelper output;
-        public SessionTests(ITestOutputHelper output) { this.output = output; }
+        const string dialog = "/DialogsManager/DialogWithFancyHeader(Clone)";
 
-        void Screen(string what) { output.WriteLine(what + ": " + State + " | " + string.Join(" | ", Texts())); }
+        static string Tr(string id) { return TranslationManager.instance.GetTranslationString(id); }
+
+        static void Awaited(Action<Action<string>> call)
+        {
+            string result = null;
+            call(r => result = r);
+            WaitFor(() => result != null);
+            Assert.Equal("", result);
+        }
 
         [Fact]
-        public void Probe()
+        public void J2_PauseSavesTheDataAndComingBackAfterALongTimeReloadsItFromTheServer()
         {
             ToMain();
-            Do("tap /Menu/TopCurrency/Portrait", "tap /Menu/AccountInfo/Tabs/Friends");
-            Screen("friends");
-            Do("tap /Menu/AccountInfo/Friends/LogIn");
-            Screen("login");
-            Do("back", "back");
+            Info.musicVolume = 0.25f;
+            PlayerLoop.SetPaused(true);
+            Wait(0.2f);
+            Restart(killed: true);
+            Assert.Equal(0.25f, Info.musicVolume);
+
+            // Another device of the player gets coins while this one is in the background.
+            long seen = Info.prevUserDataUpdateTimestamp;
+            bool added = false;
+            BackendAPI.instance.AddUserCurrencies(100, 0, r => added = true);
+            WaitFor(() => added);
+            Info.prevUserDataUpdateTimestamp = seen;
+            PlayerLoop.SetPaused(true);
+            Wait(0.2f);
+            PlayerLoop.SetPaused(false);
+            Wait(2f);
+            Assert.Equal(450, Info.currency1.intValue);
+
+            PlayerLoop.SetPaused(true);
+            Wait(0.2f);
+            Info.timestampWhenWasPlayerPrefsWritten -= TimeSpan.FromMinutes(21).Ticks;
+            while (Time.realtimeSinceStartup <= 30f) Wait(1f);
+            PlayerLoop.SetPaused(false);
+            WaitFor(() => Info.currency1.intValue == 550);
+        }
+
+        [Fact]
+        public void J5_AScreenTooWideIsBlockedAndBackIsIgnoredUntilItFitsAgain()
+        {
+            Screen.SetResolution(2000, 300, false);
+            Wait(0.2f);
+            Assert.True(ScreenBlockerOverlayController.isScreenBlocked);
+            Assert.Contains(Tr("SCREENBLOCKER_EXPLANATION_WIDE_HIGH"), Texts());
+            Do("back");
+            Assert.Same(S.title, State);
+            Screen.SetResolution(1280, 720, false);
+            Wait(0.2f);
+            Assert.False(ScreenBlockerOverlayController.isScreenBlocked);
+            Assert.Null(GameObject.Find("/ScreenBlocker/Overlay"));
+            Assert.False(Player.Program.Execute("back"));
+        }
+
+        [Fact]
+        public void J13_TheCurrencyBarShowsBothCurrenciesAndFollowsAPurchaseInTheStoreItOpens()
+        {
+            ToMain();
+            TopCurrencyActions bar = MenuScreenToGameObjectLinker.instance.screenTopCurrency.GetComponent<TopCurrencyActions>();
+            Assert.Equal(("450", "25"), (bar.currency1Text.text, bar.currency2Text.text));
             Do("tap /Menu/TopCurrency/Coins/Add");
-            Screen("store");
-            foreach (var t in UnityEngine.Object.FindObjectsOfType<TouchableGameObject>().Where(t => t.visible)) output.WriteLine(t.gameObject.name + " " + t.transform.parent?.name);
+            DialogStoreActions store = UnityEngine.Object.FindObjectOfType<DialogStoreActions>();
+            StoreOfferSlotItem offer = store.GetComponentsInChildren<StoreOfferSlotItem>().First();
+            Assert.IsType<StoreGoodsCurrency1>(offer.storeOffer.getStoreGoods);
+            Tap(offer.buyButton.gameObject);
+            int coins = 450 + offer.storeOffer.getStoreGoods.amount, crystals = 25 - offer.storeOffer.forStoreGoods.amount;
+            WaitFor(() => bar.currency1Text.text == coins.ToString());
+            Assert.Equal(crystals.ToString(), bar.currency2Text.text);
+        }
+
+        static GameObject Slot(int monsterId)
+        {
+            return MenuScreenToGameObjectLinker.instance.screenMonstropedia.GetComponentsInChildren<CreatureSlotItem>().Single(s => s.creatureId == monsterId).gameObject;
+        }
+
+        [Fact]
+        public void J15_HiringADiscoveredMonsterMakesItOwnedAndWithoutEnoughCoinsSaysSo()
+        {
+            ToMain();
+            Awaited(cb => Info.AddSlots(1, cb));
+            Awaited(cb => Info.AddSlots(1, cb));
+            Awaited(cb => Info.AddUserDiscoveredMonster(4, cb));
+            Awaited(cb => Info.AddUserDiscoveredMonster(5, cb));
+            Do("tap /Menu/TopRow/Monstropedia");
+            Tap(Slot(4));
+            Assert.Same(S.monsterInfo, State);
+            Do("tap /Menu/ManageMonster/Hire");
+            WaitFor(() => State == S.main);
+            Assert.Equal(4, Info.userOwnedMonsters_list[Info.currentUserMonster].monsterId);
+            int coins = 450 - Info.allMonsters[4].priceCurrency1;
+            Assert.Equal(coins, Info.currency1.intValue);
+            Assert.True(coins < Info.allMonsters[5].priceCurrency1);
+            Do("tap /Menu/TopRow/Monstropedia");
+            Tap(Slot(5));
+            Do("tap /Menu/ManageMonster/Hire");
+            Assert.Contains(Tr("DIALOG_NOT_ENOUGH_CURRENCY1_TEXT"), Texts());
+            Assert.Same(S.monsterInfo, State);
+            Restart();
+            Assert.Equal(new[] { Info.defaultMonster1Id, 4 }, Info.userOwnedMonsters_list.Select(m => m.monsterId).OrderBy(id => id));
+            Assert.Equal(coins, Info.currency1.intValue);
+        }
+
+        [Fact]
+        public void J17_ReleasingAMonsterAfterConfirmingRemovesItHereAndOnTheServer()
+        {
+            ToMain();
+            HireAnother(4);
+            Do("tap /Menu/Main/ManageMonster", "tap /Menu/ManageMonster/Release");
+            Assert.True(Info.userOwnedMonsters.ContainsKey(4));
+            Do("tap " + dialog + "/ContentVisuals/ActionButton");
+            WaitFor(() => !Info.userOwnedMonsters.ContainsKey(4));
+            Assert.Same(S.main, State);
+            Assert.Equal(Info.defaultMonster1Id, Info.userOwnedMonsters_list[Info.currentUserMonster].monsterId);
+            Restart();
+            Assert.Equal(new[] { Info.defaultMonster1Id }, Info.userOwnedMonsters_list.Select(m => m.monsterId));
+        }
+
+        [Fact]
+        public void J27_AWonFightCountsForTheActiveWinChallengesItMatchesAndTheCountIsKept()
+        {
+            ToMain();
+            OwnedMonster mine = Info.userOwnedMonsters_list[Info.currentUserMonster];
+            Awaited(cb => Info.UpdateUserOwnedMonster(mine.monsterId, attack: 5000, onResult: cb));
+            ChallengeDefeatMonster anyWin = ChallengesManager.instance.activeChallenges.OfType<ChallengeDefeatMonster>().Single(c => c.enemyMonsterId == null);
+            ChallengeDefeatMonster zorbleWin = ChallengesManager.instance.activeChallenges.OfType<ChallengeDefeatMonster>().Single(c => c.enemyMonsterId != null);
+            Do("tap /Menu/Main/Fight", "tap /Menu/FightTypeSelect/QuickFight");
+            Func<FightManager> fight = () => UnityEngine.Object.FindObjectOfType<FightManager>();
+            WaitFor(() => fight() != null && fight().fightSubState == FightManager.FightStateEnum.PlayerTurn && GameObject.Find("/Fight/UserActionSelect/SkipTurnButton") != null, 30f);
+            int enemy = Info.chosenEnemyMonster.monsterId;
+            Do("tap /Fight/UserActionSelect/AbilityButtons/Ability1Button", "tap /Fight/UserActionSelect/SecondClickCatcher");
+            WaitFor(() => fight().fightSubState == FightManager.FightStateEnum.Ended);
+            Assert.Equal(1, anyWin.progressCount);
+            Assert.Equal(enemy == zorbleWin.enemyMonsterId ? 1 : 0, zorbleWin.progressCount);
+            WaitFor(() => GameObject.Find(dialog) != null);
+            TapText(Tr("OK"));
+            WaitFor(() => State == S.fightTypeSelect);
+            Restart();
+            Assert.Equal(1, ChallengesManager.instance.activeChallenges.Single(c => c.id == anyWin.id).GetChallengeSingle().progressCount);
+        }
+
+        [Fact]
+        public void J44_ACancelledFacebookLogInLeavesTheFriendsTabSignedOut()
+        {
+            ToMain();
+            Do("tap /Menu/TopCurrency/Portrait", "tap /Menu/AccountInfo/Tabs/Friends", "tap /Menu/AccountInfo/Friends/LogIn");
+            FacebookFriendsDataHolder friends = GameObject.Find("/Menu/AccountInfo/Friends").GetComponent<FacebookFriendsDataHolder>();
+            Assert.False(FacebookManager.instance.IsLoggedIn());
+            Assert.True(friends.loginButton.gameObject.activeInHierarchy && friends.loginButtonCollider.enabled);
+            Assert.Equal(0, friends.friendEntryParent.childCount);
+            Assert.False(friends.nextPage.gameObject.activeInHierarchy || friends.previousPage.gameObject.activeInHierarchy);
+            Do("back");
+            Assert.Same(S.main, State);
         }
     }
 }
