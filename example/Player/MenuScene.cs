@@ -423,6 +423,8 @@ namespace Player
             friendsHolder.nextPage = Button(friends.transform, "NextPage", new Vector3(14f, -3f, 0f), 1f, 0.8f, "v", null);
             friendsHolder.previousPage.onClick = friendsHolder.PreviousPage_ButtonClick;
             friendsHolder.nextPage.onClick = friendsHolder.NextPage_ButtonClick;
+            friendsHolder.previousPage.gameObject.SetActive(false);
+            friendsHolder.nextPage.gameObject.SetActive(false);
             actions.facebookFriends = friendsHolder;
             actions.tabContents = new[] { experience, victories, friends };
             foreach (GameObject content in actions.tabContents)

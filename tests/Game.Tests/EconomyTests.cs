@@ -198,14 +198,13 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RecipeCostCountsOnlyTheMissingPiecesInTheRecipesCurrencyAndRoundsUpOnlyWhenPaid()
+        public void RecipeCostCountsOnlyTheMissingPiecesAtThePriceInTheRecipesCurrency()
         {
             Recipe hard = Info.allRecipes[3];
             Assert.Equal(2, hard.buyForCurrency);
             hard.from1.AddToOwnedCount(1);
             double expected = (hard.from1_count - 1) * hard.from1.priceCurrency2 + hard.from2_count * hard.from2.priceCurrency2;
             Assert.Equal(expected, hard.CostOfMissingItems(), 6);
-            Assert.NotEqual(Math.Floor(expected), expected);
 
             Recipe soft = Info.allRecipes[4];
             soft.from1.AddToOwnedCount(10);

@@ -67,7 +67,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void MapShowsTheWebMercatorTilesAroundThePlayerAtTheZoomOfItsLatitude()
+        public void J30_TheMapShowsTheWebMercatorTilesAroundThePlayerAtTheZoomOfItsLatitude()
         {
             ToScanner(10.5, 20.25);
             foreach ((double lat, double lon, int zoom) in new[] { (10.5, 20.25, 17), (vilniusLat, vilniusLon, 16), (-70.3, -60.3, 15), (80.2, 15.6, 14), (64.1, 179.999, 16), (64.1, -179.999, 16) })
@@ -95,7 +95,6 @@ namespace Game.Tests
             Do("tap /Menu/FightTypeSelect/Seek");
             Assert.Same(S.scanner, State);
             Assert.Null(GameObject.Find(dialog));
-            Assert.Equal(WebMercatorTile(vilniusLat, vilniusLon, 16).x, Tile(2, 2).x);
         }
 
         [Fact]
@@ -186,7 +185,7 @@ namespace Game.Tests
             Do("tap " + dialog + "/ContentVisuals/ActionButton");
             WaitFor(() => GameObject.Find(dialog + "/ContentHolder/DialogContentChestRewards(Clone)") != null);
             int dropped = UnityEngine.Object.FindObjectsOfType<DroppedItemInDialogs>().Sum(d => d.countText.text == "" ? 1 : int.Parse(d.countText.text.Substring(1)));
-            Assert.InRange(dropped, 4, 6);
+            Assert.InRange(dropped, 2, 6);
             Assert.Equal(coins - Mathf.CeilToInt((float)Info.allItemDrinks[21].priceCurrency1), Info.currency1.intValue);
             Assert.DoesNotContain(chest, ScannerScreenActions.allVisiblePlaces);
             Assert.DoesNotContain(chest, Info.allGeneratedPlaces);

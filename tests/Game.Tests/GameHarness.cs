@@ -54,6 +54,7 @@ namespace Game.Tests
                 Application.Quit();
                 PlayerLoop.Tick(frameTime);
             }
+            EndGame();
             StartGame(waitForData);
         }
 
@@ -92,9 +93,19 @@ namespace Game.Tests
             return restore;
         }
 
-        public void Dispose()
+        /// <summary>
+        /// Stops the game and lets the requests still on their way come back, so their answers reach this
+        /// game's queue (which the next start clears) and not the next game.
+        /// </summary>
+        static void EndGame()
         {
             PlayerLoop.Reset();
+            System.Threading.Thread.Sleep(200);
+        }
+
+        public void Dispose()
+        {
+            EndGame();
             server.Dispose();
             try { Directory.Delete(dataDir, true); } catch (IOException) { }
         }

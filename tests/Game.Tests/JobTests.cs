@@ -44,7 +44,8 @@ namespace Game.Tests
         {
             ToMain();
             Assert.True(MenuScreenToGameObjectLinker.instance.screenMain.activeInHierarchy);
-            Assert.Equal(ChallengesManager.instance.allChallenges.Count(c => c is IActivateChallengeRandomly r && r.chanceToGenerate > 0), ChallengesManager.instance.activeChallenges.Count);
+            int random = ChallengesManager.instance.allChallenges.Count(c => c is IActivateChallengeRandomly r && r.chanceToGenerate > 0);
+            Assert.Equal(System.Math.Min(5, random), ChallengesManager.instance.activeChallenges.Count);
         }
 
         [Fact]

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using ixreLia.Internal;
 using ixreLia.UI;
 using PersistentDataStructures;
 using UnityEngine;
@@ -28,6 +27,7 @@ namespace Game.Tests
         {
             ToMain();
             Info.musicVolume = 0.25f;
+            // Paused, then killed in the background.
             PlayerLoop.SetPaused(true);
             Wait(0.2f);
             Restart(killed: true);
@@ -45,6 +45,7 @@ namespace Game.Tests
             Wait(2f);
             Assert.Equal(450, Info.currency1.intValue);
 
+            // Away for 21 minutes: the save on pause is dated then.
             PlayerLoop.SetPaused(true);
             Wait(0.2f);
             Info.timestampWhenWasPlayerPrefsWritten -= TimeSpan.FromMinutes(21).Ticks;
@@ -133,25 +134,33 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J27_AWonFightCountsForTheActiveWinChallengesItMatchesAndTheCountIsKept()
+        public void J27_AWonFightCountsForTheActiveChallengesItMatchesAndTheCountsAreKept()
         {
             ToMain();
             OwnedMonster mine = Info.userOwnedMonsters_list[Info.currentUserMonster];
             Awaited(cb => Info.UpdateUserOwnedMonster(mine.monsterId, attack: 5000, onResult: cb));
+            ChallengeCoinsCollectedManyFights coins = ChallengesManager.instance.activeChallenges.OfType<ChallengeCoinsCollectedManyFights>().Single();
             ChallengeDefeatMonster anyWin = ChallengesManager.instance.activeChallenges.OfType<ChallengeDefeatMonster>().Single(c => c.enemyMonsterId == null);
-            ChallengeDefeatMonster zorbleWin = ChallengesManager.instance.activeChallenges.OfType<ChallengeDefeatMonster>().Single(c => c.enemyMonsterId != null);
+            ChallengeDefeatMonster oneKind = ChallengesManager.instance.activeChallenges.OfType<ChallengeDefeatMonster>().Single(c => c.enemyMonsterId != null);
             Do("tap /Menu/Main/Fight", "tap /Menu/FightTypeSelect/QuickFight");
             Func<FightManager> fight = () => UnityEngine.Object.FindObjectOfType<FightManager>();
             WaitFor(() => fight() != null && fight().fightSubState == FightManager.FightStateEnum.PlayerTurn && GameObject.Find("/Fight/UserActionSelect/SkipTurnButton") != null, 30f);
             int enemy = Info.chosenEnemyMonster.monsterId;
             Do("tap /Fight/UserActionSelect/AbilityButtons/Ability1Button", "tap /Fight/UserActionSelect/SecondClickCatcher");
-            WaitFor(() => fight().fightSubState == FightManager.FightStateEnum.Ended);
-            Assert.Equal(1, anyWin.progressCount);
-            Assert.Equal(enemy == zorbleWin.enemyMonsterId ? 1 : 0, zorbleWin.progressCount);
+            CoinDropController drop = FightScreenToGameObjectLinker.instance.screenGeneralUI.GetComponent<GeneralUIActions>().coinDropController;
+            Vector3 pool = drop.droppableObjectPoolHolder.position;
+            Func<Coin> coin = () => UnityEngine.Object.FindObjectsOfType<Coin>().FirstOrDefault(c => c.GetComponent<DroppableObject>().currentState == DroppableObject.DropState.Enabled && c.transform.position != pool);
+            WaitFor(() => coin() != null);
+            Tap(coin().gameObject);
+            Assert.Equal(1, drop.coinsCollected);
             WaitFor(() => GameObject.Find(dialog) != null);
+            Assert.Equal(1, coins.progressCount);
+            Assert.Equal(enemy == oneKind.enemyMonsterId ? 1 : 0, oneKind.progressCount);
+            Assert.Equal(1, anyWin.progressCount);
             TapText(Tr("OK"));
             WaitFor(() => State == S.fightTypeSelect);
             Restart();
+            Assert.Equal(1, ChallengesManager.instance.activeChallenges.Single(c => c.id == coins.id).GetChallengeSingle().progressCount);
             Assert.Equal(1, ChallengesManager.instance.activeChallenges.Single(c => c.id == anyWin.id).GetChallengeSingle().progressCount);
         }
 
