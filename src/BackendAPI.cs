@@ -38,6 +38,8 @@ public class BackendAPI
 
 	static RestClient _client;
 	static string _clientUrl;
+	// Calls go one after another, so their answers (each carrying the currencies) arrive in the order sent.
+	static Task lastCall = Task.CompletedTask;
 
 	static RestClient client {
 		get {
@@ -164,7 +166,8 @@ public class BackendAPI
 		evriniaManagerMonoBehaviour queue = evriniaManagerMonoBehaviour.instance;
 		RestRequest request = new RestRequest(call, Method.Post);
 		request.AddStringBody(body, DataFormat.Json);
-		client.ExecuteAsync(request).ContinueWith(task => {
+		RestClient restClient = client;
+		lastCall = lastCall.ContinueWith(previous => restClient.ExecuteAsync(request)).Unwrap().ContinueWith(task => {
 			Response<TResp> response = null;
 			string error = null;
 			try {

@@ -43,7 +43,13 @@ namespace Game.Tests
             typeof(PlayerPrefs).GetField("loadedFrom", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             Player.Scenes.RegisterAll();
             Application.LoadLevel("MenuScene");
+            List<string> dbgLog = new List<string>();
+            Application.LogCallback dbg = (c, st, t) => { lock (dbgLog) dbgLog.Add(t + ": " + c); };
+            Application.logMessageReceived += dbg;
+            try {
             if (waitForData) WaitFor(() => AllPersistentInfo.userDataStatus == AllPersistentInfo.UserDataStatus.UpToDate && State == MenuStates.i.title);
+            } catch (Exception e) { throw new Exception("DBGBOOT conn=" + InternetConnectivityManager.instance.currentState + " log: " + string.Join(" || ", dbgLog.Where(l => !l.Contains("AndroidJava") && !l.Contains("GameAnalytics"))), e); }
+            finally { Application.logMessageReceived -= dbg; }
         }
 
         /// <summary>Quits the game the way the player does (or, killed, without a word) and starts it again.</summary>
