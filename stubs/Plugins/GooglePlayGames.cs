@@ -273,9 +273,5 @@ namespace GooglePlayGames.BasicApi
 namespace GooglePlayGames.BasicApi.SavedGame
 {
     /// <summary>Saved games are not used; the namespace is only imported.</summary>
-    public enum SavedGameRequestStatus
-    {
-        Success = 1,
-        AuthenticationError = -3
-    }
+    internal static class SavedGameNamespace { }
 }

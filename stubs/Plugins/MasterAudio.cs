@@ -1,13 +1,2 @@
-// Stand-in for Master Audio (Dark Tonic): only imported by src; a played sound is written to the log.
-using UnityEngine;
-
-namespace DarkTonic.MasterAudio
-{
-    public class MasterAudio : MonoBehaviour
-    {
-        public static void PlaySoundAndForget(string soundGroupName)
-        {
-            Debug.Log("MasterAudio: " + soundGroupName);
-        }
-    }
-}
+// Stand-in for Master Audio (Dark Tonic): only its namespace is imported by src.
+namespace DarkTonic.MasterAudio { internal static class MasterAudioNamespace { } }

@@ -15,7 +15,6 @@ namespace UnityEngine {
 		public void CallStatic(string methodName, params object[] args) { Trace("static call", methodName, args); }
 		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { Trace("static call", methodName, args); return default(ReturnType); }
 		public FieldType Get<FieldType>(string fieldName) { Trace("get", fieldName, null); return default(FieldType); }
-		public void Set<FieldType>(string fieldName, FieldType val) { Trace("set", fieldName, new object[] { val }); }
 		public FieldType GetStatic<FieldType>(string fieldName) { Trace("static get", fieldName, null); return default(FieldType); }
 		public void SetStatic<FieldType>(string fieldName, FieldType val) { Trace("static set", fieldName, new object[] { val }); }
 		public void Dispose() { }
@@ -23,10 +22,5 @@ namespace UnityEngine {
 
 	public class AndroidJavaClass : AndroidJavaObject {
 		public AndroidJavaClass(string className) : base(className, true) { Debug.Log("AndroidJavaClass: " + className); }
-	}
-
-	public class AndroidJavaProxy {
-		public readonly string javaInterface;
-		public AndroidJavaProxy(string javaInterface) { this.javaInterface = javaInterface; }
 	}
 }

@@ -3,21 +3,15 @@ using System;
 using System.Linq;
 
 namespace UnityEngine {
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-
 	public class Camera : Behaviour {
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
 		public float fieldOfView { get; set; } = 60f;
 		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
 		public float depth { get; set; }
 		public int cullingMask { get; set; } = -1;
-		public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
-		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
 		public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
 		public RenderTexture targetTexture { get; set; }
-		float? aspectValue;
 
 		public static Camera main {
 			get {
@@ -29,21 +23,17 @@ namespace UnityEngine {
 				return null;
 			}
 		}
-		public static Camera current { get { return main; } }
 		public static Camera[] allCameras {
 			get { return GameObject.sceneObjects.Where(go => go.activeInHierarchy).SelectMany(go => go.GetComponents<Camera>()).Where(c => c.enabled).ToArray(); }
 		}
-		public static int allCamerasCount { get { return allCameras.Length; } }
 
 		public int pixelWidth { get { return targetTexture != null ? targetTexture.width : (int)(Screen.width * rect.width); } }
 		public int pixelHeight { get { return targetTexture != null ? targetTexture.height : (int)(Screen.height * rect.height); } }
 		public Rect pixelRect { get { return new Rect(targetTexture != null ? 0 : Screen.width * rect.x, targetTexture != null ? 0 : Screen.height * rect.y, pixelWidth, pixelHeight); } }
-		public float aspect { get { return aspectValue ?? (pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight); } set { aspectValue = value; } }
-		public void ResetAspect() { aspectValue = null; }
+		public float aspect { get { return pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight; } }
 
 		public void Render() { }
 		public void SetReplacementShader(Shader shader, string replacementTag) { }
-		public void ResetReplacementShader() { }
 
 		// Half width and height of the view at distance z, in world units.
 		Vector2 HalfExtents(float z) {
@@ -72,12 +62,6 @@ namespace UnityEngine {
 		public Vector3 ViewportToScreenPoint(Vector3 position) {
 			var r = pixelRect;
 			return new Vector3(r.x + position.x * r.width, r.y + position.y * r.height, position.z);
-		}
-		public Ray ScreenPointToRay(Vector3 position) { return ViewportPointToRay(ScreenToViewportPoint(position)); }
-		public Ray ViewportPointToRay(Vector3 position) {
-			var near = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
-			if (orthographic) return new Ray(near, transform.forward);
-			return new Ray(near, near - transform.position);
 		}
 	}
 }

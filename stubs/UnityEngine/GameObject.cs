@@ -2,12 +2,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine {
-	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
-	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
-
 	public sealed class GameObject : Object {
 		// Every GameObject of the running scene(s), in creation order; asset templates are not in it.
 		internal static readonly List<GameObject> sceneObjects = new List<GameObject>();
@@ -17,26 +13,19 @@ namespace UnityEngine {
 		internal bool keptOnLoad;
 		string tagValue = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) {
 			this.name = name;
 			inScene = !PlayerLoop.buildingAsset;
 			if (inScene) sceneObjects.Add(this);
 			AttachComponent(new Transform());
 		}
-		public GameObject(string name, params Type[] components) : this(name) {
-			foreach (var t in components) AddComponent(t);
-		}
 
 		public GameObject gameObject { get { return this; } }
 		public Transform transform { get { return (Transform)components[0]; } }
 		public string tag { get { return tagValue; } set { tagValue = string.IsNullOrEmpty(value) ? "Untagged" : value; } }
 		public int layer { get; set; }
-		public bool isStatic { get; set; }
-		public bool CompareTag(string tag) { return tagValue == tag; }
 
 		public bool activeSelf { get { return activeSelfValue; } }
-		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 		public bool activeInHierarchy {
 			get {
 				if (destroyed || !inScene) return false;
@@ -48,14 +37,6 @@ namespace UnityEngine {
 			if (activeSelfValue == value || destroyed) return;
 			activeSelfValue = value;
 			PlayerLoop.RefreshTree(this);
-		}
-
-		public static GameObject CreatePrimitive(PrimitiveType type) {
-			var go = new GameObject(type.ToString());
-			go.AddComponent<MeshFilter>();
-			go.AddComponent<MeshRenderer>();
-			go.AddComponent<BoxCollider>();
-			return go;
 		}
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
@@ -82,22 +63,12 @@ namespace UnityEngine {
 			foreach (var c in components) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
 			return null;
 		}
-		public Component GetComponent(string type) {
-			foreach (var c in components) if (!c.destroyed && c.GetType().Name == type) return c;
-			return null;
-		}
 		public T[] GetComponents<T>() { return Collect<T>(false, false, true); }
-		public Component[] GetComponents(Type type) { return components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray(); }
-		public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
 
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return Collect<T>(true, includeInactive, false).FirstOrDefault(); }
-		public Component GetComponentInChildren(Type type) { return GetComponentsInChildren(type, false).FirstOrDefault(); }
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return Collect<T>(true, includeInactive, true); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) {
-			return Collect<Component>(true, includeInactive, true).Where(c => type.IsInstanceOfType(c)).ToArray();
-		}
 
 		public T GetComponentInParent<T>() { return GetComponentsInParent<T>(false).FirstOrDefault(); }
 		public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
@@ -140,30 +111,19 @@ namespace UnityEngine {
 			}
 			return null;
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 		public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
 		public static GameObject[] FindGameObjectsWithTag(string tag) {
 			return sceneObjects.Where(go => !go.destroyed && go.tagValue == tag && go.activeInHierarchy).ToArray();
 		}
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) {
+		public void SendMessage(string methodName, object value) {
 			bool received = false;
 			if (activeInHierarchy) {
 				foreach (var c in components.ToArray()) {
 					if (c is MonoBehaviour mb && !mb.destroyed && Messages.Send(mb, methodName, value, true)) received = true;
 				}
 			}
-			if (!received && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-			for (var t = transform; t != null; t = t.parentValue) t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-		}
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-			SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-			foreach (var child in transform.children.ToArray()) child.gameObject.BroadcastMessage(methodName, value, options);
+			if (!received) Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 	}
 }

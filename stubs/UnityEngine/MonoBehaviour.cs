@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: MonoBehaviour, coroutines, Invoke and the yield instructions
+// Stand-in for the Unity engine: MonoBehaviour, coroutines and the yield instructions
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -8,13 +8,8 @@ using System.Reflection;
 namespace UnityEngine {
 	public class MonoBehaviour : Behaviour {
 		internal bool awoken, started, live;
-		public bool useGUILayout { get; set; } = true;
-
-		public static void print(object message) { Debug.Log(message); }
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return StartCoroutine(routine, null); }
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine, null); }
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
 		public Coroutine StartCoroutine(string methodName, object value) {
 			var method = Messages.Find(GetType(), methodName);
 			if (method == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
@@ -42,15 +37,6 @@ namespace UnityEngine {
 		public void StopAllCoroutines() {
 			foreach (var co in PlayerLoop.coroutines) if (co.owner == this) co.Stop();
 		}
-
-		public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, 0f); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) {
-			PlayerLoop.invokes.Add(new PlayerLoop.InvokeTimer { owner = this, methodName = methodName, at = Time.time + time, repeatRate = repeatRate });
-		}
-		public void CancelInvoke() { PlayerLoop.invokes.RemoveAll(i => i.owner == this); }
-		public void CancelInvoke(string methodName) { PlayerLoop.invokes.RemoveAll(i => i.owner == this && i.methodName == methodName); }
-		public bool IsInvoking() { return PlayerLoop.invokes.Any(i => i.owner == this); }
-		public bool IsInvoking(string methodName) { return PlayerLoop.invokes.Any(i => i.owner == this && i.methodName == methodName); }
 	}
 
 	public class YieldInstruction { }
@@ -63,7 +49,6 @@ namespace UnityEngine {
 		internal bool done, atEndOfFrame;
 		object waitingOn;
 		float resumeAt = float.NegativeInfinity;
-		bool realtime;
 		int steppedFrame = -1;
 
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName) {
@@ -77,12 +62,12 @@ namespace UnityEngine {
 			if (waitingOn is Coroutine c) return c.done;
 			if (waitingOn is AsyncOperation op) return op.isDone;
 			if (!endOfFrame && steppedFrame == Time.frameCount) return false;
-			return (realtime ? Time.realtimeSinceStartup : Time.time) >= resumeAt;
+			return Time.time >= resumeAt;
 		}
 
 		// Runs the routine up to its next yield; nested routines run on a stack as Unity does.
 		internal void Step() {
-			waitingOn = null; atEndOfFrame = false; resumeAt = float.NegativeInfinity; realtime = false;
+			waitingOn = null; atEndOfFrame = false; resumeAt = float.NegativeInfinity;
 			steppedFrame = Time.frameCount;
 			while (!done) {
 				if (owner == null) { done = true; break; }
@@ -100,7 +85,6 @@ namespace UnityEngine {
 				switch (yielded) {
 					case null: return;
 					case WaitForSeconds w: resumeAt = Time.time + w.seconds; return;
-					case WaitForSecondsRealtime r: resumeAt = Time.realtimeSinceStartup + r.waitTime; realtime = true; return;
 					case WaitForEndOfFrame _: atEndOfFrame = true; return;
 					case Coroutine c: if (c.done) continue; waitingOn = c; return;
 					case AsyncOperation op: if (op.isDone) continue; waitingOn = op; return;
@@ -116,7 +100,6 @@ namespace UnityEngine {
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	public abstract class CustomYieldInstruction : IEnumerator {
 		public abstract bool keepWaiting { get; }
@@ -124,44 +107,16 @@ namespace UnityEngine {
 		public bool MoveNext() { return keepWaiting; }
 		public virtual void Reset() { }
 	}
-	public class WaitForSecondsRealtime : CustomYieldInstruction {
-		public float waitTime { get; set; }
-		float until = -1f;
-		public WaitForSecondsRealtime(float time) { waitTime = time; }
-		public override bool keepWaiting {
-			get {
-				if (until < 0f) until = Time.realtimeSinceStartup + waitTime;
-				if (Time.realtimeSinceStartup < until) return true;
-				until = -1f;
-				return false;
-			}
-		}
-	}
-	public sealed class WaitUntil : CustomYieldInstruction {
-		readonly Func<bool> predicate;
-		public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return !predicate(); } }
-	}
-	public sealed class WaitWhile : CustomYieldInstruction {
-		readonly Func<bool> predicate;
-		public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return predicate(); } }
-	}
 
 	public class AsyncOperation : YieldInstruction {
 		internal bool done;
 		internal Action onDone;
 		internal Func<bool> poll;
 		public bool isDone { get { if (!done && poll != null && poll()) Complete(); return done; } }
-		public float progress { get { return done ? 1f : 0f; } }
-		public int priority { get; set; }
-		public bool allowSceneActivation { get; set; } = true;
-		public event Action<AsyncOperation> completed;
 		internal void Complete() {
 			if (done) return;
 			done = true;
 			onDone?.Invoke();
-			completed?.Invoke(this);
 		}
 	}
 
@@ -180,7 +135,6 @@ namespace UnityEngine {
 			return cache[key] = found;
 		}
 
-		internal static bool Has(MonoBehaviour mb, string name) { return Find(mb.GetType(), name) != null; }
 
 		// Calls the method if the script has it; an IEnumerator result is run as a coroutine.
 		internal static bool Send(MonoBehaviour mb, string name, object value = null, bool passValue = false) {

@@ -2,7 +2,7 @@
 /*
  * Driving API (the only addition beyond Unity's own API; used by the start and the tests):
  *   PlayerLoop.Tick(float deltaTime)                      runs one frame: time, queued input, pending level load,
- *                                                         Start, Update, coroutines, Invoke, onFrame, animators,
+ *                                                         Start, Update, coroutines, onFrame, animators,
  *                                                         LateUpdate, WaitForEndOfFrame, end-of-frame destroys,
  *                                                         then OnApplicationQuit and PlayerPrefs.Save if quit was asked.
  *   PlayerLoop.RegisterScene(string name, Action build)   what Application.LoadLevel(name) builds (build index = order)
@@ -24,12 +24,10 @@ namespace UnityEngine {
 		public static bool quitRequested;
 		public static event Action onFrame;
 
-		internal class InvokeTimer { public MonoBehaviour owner; public string methodName; public float at, repeatRate; }
 		internal interface ITicking { void Advance(float deltaTime); }
 
 		internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-		internal static readonly List<InvokeTimer> invokes = new List<InvokeTimer>();
 		internal static readonly List<Object> pendingDestroys = new List<Object>();
 		internal static readonly List<KeyValuePair<float, Object>> timedDestroys = new List<KeyValuePair<float, Object>>();
 		internal static readonly List<Component> ticking = new List<Component>();
@@ -69,7 +67,6 @@ namespace UnityEngine {
 			}
 			foreach (var mb in behaviours.ToArray()) if (mb.live && mb.started && !mb.destroyed) Messages.Send(mb, "Update");
 			ResumeCoroutines(false);
-			RunInvokes();
 			onFrame?.Invoke();
 			foreach (var c in ticking.ToArray()) {
 				if (!c.destroyed && c.gameObject.activeInHierarchy && (!(c is Behaviour b) || b.enabled)) ((ITicking)c).Advance(Time.deltaTime);
@@ -99,7 +96,7 @@ namespace UnityEngine {
 		public static void Reset() {
 			foreach (var go in GameObject.sceneObjects.ToArray()) if (go.transform.parentValue == null) DestroyNow(go);
 			GameObject.sceneObjects.Clear();
-			behaviours.Clear(); coroutines.Clear(); invokes.Clear(); ticking.Clear();
+			behaviours.Clear(); coroutines.Clear(); ticking.Clear();
 			pendingDestroys.Clear(); timedDestroys.Clear(); deferred.Clear();
 			scenes.Clear(); sceneOrder.Clear(); assets.Clear();
 			Resources.Forget(null);
@@ -131,15 +128,6 @@ namespace UnityEngine {
 				if (co.Ready(endOfFrame)) co.Step();
 			}
 			coroutines.RemoveAll(co => co.done);
-		}
-
-		static void RunInvokes() {
-			foreach (var timer in invokes.ToArray()) {
-				if (timer.at > Time.time || !invokes.Contains(timer)) continue;
-				if (timer.owner == null) { invokes.Remove(timer); continue; }
-				if (timer.repeatRate > 0f) timer.at += timer.repeatRate; else invokes.Remove(timer);
-				if (!Messages.Send(timer.owner, timer.methodName)) Debug.LogError("Trying to Invoke method: " + timer.owner.GetType().Name + "." + timer.methodName + " couldn't be called.");
-			}
 		}
 
 		static void FlushDestroys() {
@@ -217,7 +205,6 @@ namespace UnityEngine {
 			if (c is MonoBehaviour mb) {
 				behaviours.Remove(mb);
 				StopCoroutines(mb);
-				invokes.RemoveAll(i => i.owner == mb);
 			}
 			if (c is ITicking) ticking.Remove(c);
 		}
@@ -242,7 +229,6 @@ namespace UnityEngine {
 			}
 			Application.loadedLevelName = name;
 			Application.loadedLevel = sceneOrder.IndexOf(name);
-			Time.LevelLoaded();
 			BeginDeferredLifecycle();
 			try { scenes[name](); }
 			finally { EndDeferredLifecycle(); }

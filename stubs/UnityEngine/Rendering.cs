@@ -6,15 +6,9 @@ using System.IO.Compression;
 using System.Linq;
 
 namespace UnityEngine {
-	public enum FogMode { Linear = 1, Exponential = 2, ExponentialSquared = 3 }
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, BGRA32 = 14 }
-	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
-	public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, Default = 7 }
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-	public enum TextAlignment { Left, Center, Right }
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-	public enum SpriteMeshType { FullRect = 0, Tight = 1 }
+	public enum FogMode { ExponentialSquared = 3 }
+	public enum TextureFormat { RGBA32 = 4 }
+	public enum FontStyle { Normal }
 
 	public static class RenderSettings {
 		public static bool fog { get; set; }
@@ -23,7 +17,6 @@ namespace UnityEngine {
 		public static float fogDensity { get; set; } = 0.01f;
 		public static float fogStartDistance { get; set; }
 		public static float fogEndDistance { get; set; } = 300f;
-		public static Color ambientLight { get; set; } = new Color(0.2f, 0.2f, 0.2f, 1f);
 	}
 
 	public class Renderer : Component {
@@ -33,15 +26,7 @@ namespace UnityEngine {
 		public bool enabled { get; set; } = true;
 		public int sortingOrder { get; set; }
 		public string sortingLayerName { get; set; } = "Default";
-		public int sortingLayerID { get; set; }
-		public bool receiveShadows { get; set; } = true;
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 
-		public Material sharedMaterial {
-			get { return sharedMaterialsValue.Length > 0 ? sharedMaterialsValue[0] : null; }
-			set { sharedMaterialsValue = value == null ? new Material[0] : new[] { value }; ownMaterials = false; }
-		}
-		public Material[] sharedMaterials { get { return (Material[])sharedMaterialsValue.Clone(); } set { sharedMaterialsValue = value ?? new Material[0]; ownMaterials = false; } }
 		// Like Unity, the first access gives this renderer its own copies of the materials.
 		public Material material {
 			get { return materials.FirstOrDefault(); }
@@ -86,9 +71,6 @@ namespace UnityEngine {
 	public class SpriteRenderer : Renderer {
 		public Sprite sprite { get; set; }
 		public Color color { get; set; } = Color.white;
-		public bool flipX { get; set; }
-		public bool flipY { get; set; }
-		public Vector2 size { get; set; } = Vector2.one;
 		protected override Bounds LocalBounds() { return sprite != null ? sprite.bounds : new Bounds(Vector3.zero, Vector3.zero); }
 	}
 	public class MeshRenderer : Renderer { }
@@ -103,25 +85,18 @@ namespace UnityEngine {
 		public Vector3[] vertices { get { return (Vector3[])verticesValue.Clone(); } set { verticesValue = value ?? new Vector3[0]; RecalculateBounds(); } }
 		public int[] triangles { get; set; } = new int[0];
 		public Vector2[] uv { get; set; } = new Vector2[0];
-		public Vector3[] normals { get; set; } = new Vector3[0];
 		public Color[] colors { get; set; } = new Color[0];
 		public Bounds bounds { get; set; }
-		public int vertexCount { get { return verticesValue.Length; } }
-		public void Clear() { verticesValue = new Vector3[0]; triangles = new int[0]; uv = new Vector2[0]; normals = new Vector3[0]; colors = new Color[0]; bounds = new Bounds(); }
 		public void RecalculateBounds() {
 			if (verticesValue.Length == 0) { bounds = new Bounds(); return; }
 			var b = new Bounds(verticesValue[0], Vector3.zero);
 			foreach (var v in verticesValue) b.Encapsulate(v);
 			bounds = b;
 		}
-		public void RecalculateNormals() { normals = verticesValue.Select(v => Vector3.back).ToArray(); }
 	}
 
 	public class Shader : Object {
-		static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
 		public static Shader Find(string name) { return new Shader { name = name }; }
-		public static int PropertyToID(string name) { lock (ids) { if (!ids.TryGetValue(name, out var id)) ids[name] = id = ids.Count + 1; return id; } }
-		public bool isSupported { get { return true; } }
 	}
 
 	public class Material : Object {
@@ -132,22 +107,13 @@ namespace UnityEngine {
 			shader = source.shader; name = source.name;
 			foreach (var p in source.props) props[p.Key] = p.Value;
 			keywords.UnionWith(source.keywords);
-			renderQueue = source.renderQueue;
 		}
 		public Shader shader { get; set; }
-		public int renderQueue { get; set; } = 3000;
-		public string[] shaderKeywords { get { return keywords.ToArray(); } set { keywords.Clear(); keywords.UnionWith(value ?? new string[0]); } }
 
 		T Get<T>(string key, T fallback) { return props.TryGetValue(key, out var v) && v is T t ? t : fallback; }
-		public bool HasProperty(string name) { return props.ContainsKey(name); }
 		public void SetFloat(string name, float value) { props[name] = value; }
-		public float GetFloat(string name) { return Get(name, 0f); }
-		public void SetInt(string name, int value) { props[name] = (float)value; }
-		public int GetInt(string name) { return (int)Get(name, 0f); }
 		public void SetColor(string name, Color value) { props[name] = value; }
 		public Color GetColor(string name) { return Get(name, Color.white); }
-		public void SetVector(string name, Vector4 value) { props[name] = value; }
-		public Vector4 GetVector(string name) { return Get(name, Vector4.zero); }
 		public void SetTexture(string name, Texture value) { props[name] = value; }
 		public Texture GetTexture(string name) { return Get<Texture>(name, null); }
 		public void SetTextureOffset(string name, Vector2 value) { props[name + "_ST_offset"] = value; }
@@ -159,54 +125,30 @@ namespace UnityEngine {
 		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
 		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
 		public void EnableKeyword(string keyword) { keywords.Add(keyword); }
-		public void DisableKeyword(string keyword) { keywords.Remove(keyword); }
-		public bool IsKeywordEnabled(string keyword) { return keywords.Contains(keyword); }
-		public void CopyPropertiesFromMaterial(Material mat) { foreach (var p in mat.props) props[p.Key] = p.Value; }
 	}
 
 	public sealed class MaterialPropertyBlock {
 		readonly Dictionary<string, object> props = new Dictionary<string, object>();
-		public bool isEmpty { get { return props.Count == 0; } }
-		public void Clear() { props.Clear(); }
 		internal void CopyFrom(MaterialPropertyBlock other) { props.Clear(); if (other != null) foreach (var p in other.props) props[p.Key] = p.Value; }
 		public void SetFloat(string name, float value) { props[name] = value; }
-		public float GetFloat(string name) { return props.TryGetValue(name, out var v) && v is float f ? f : 0f; }
-		public void SetColor(string name, Color value) { props[name] = value; }
-		public Color GetColor(string name) { return props.TryGetValue(name, out var v) && v is Color c ? c : Color.clear; }
-		public void SetVector(string name, Vector4 value) { props[name] = value; }
-		public Vector4 GetVector(string name) { return props.TryGetValue(name, out var v) && v is Vector4 c ? c : Vector4.zero; }
-		public void SetTexture(string name, Texture value) { props[name] = value; }
 	}
 
 	public class Texture : Object {
 		int widthValue, heightValue;
 		public virtual int width { get { return widthValue; } set { widthValue = value; } }
 		public virtual int height { get { return heightValue; } set { heightValue = value; } }
-		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-		public TextureWrapMode wrapMode { get; set; }
-		public int anisoLevel { get; set; } = 1;
 	}
 
 	public class Texture2D : Texture {
 		Color32[] pixels;
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap) {
-			this.width = width; this.height = height; this.format = format;
+			this.width = width; this.height = height;
 			pixels = new Color32[Math.Max(0, width * height)];
 		}
-		public TextureFormat format { get; private set; }
-		public static Texture2D whiteTexture { get { var t = new Texture2D(4, 4); t.SetPixels(Enumerable.Repeat(Color.white, 16).ToArray()); return t; } }
-		public static Texture2D blackTexture { get { var t = new Texture2D(4, 4); t.SetPixels(Enumerable.Repeat(Color.black, 16).ToArray()); return t; } }
 
 		public Color GetPixel(int x, int y) { return InRange(x, y) ? pixels[y * width + x] : Color.clear; }
-		public void SetPixel(int x, int y, Color color) { if (InRange(x, y)) pixels[y * width + x] = color; }
 		bool InRange(int x, int y) { return x >= 0 && y >= 0 && x < width && y < height; }
-		public Color[] GetPixels() { return pixels.Select(p => (Color)p).ToArray(); }
-		public void SetPixels(Color[] colors) { for (int i = 0; i < pixels.Length && i < colors.Length; i++) pixels[i] = colors[i]; }
-		public Color32[] GetPixels32() { return (Color32[])pixels.Clone(); }
-		public void SetPixels32(Color32[] colors) { for (int i = 0; i < pixels.Length && i < colors.Length; i++) pixels[i] = colors[i]; }
-		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
 		public bool Resize(int width, int height) { this.width = width; this.height = height; pixels = new Color32[width * height]; return true; }
 
 		// Reads the size of a PNG or JPEG; the pixels stay blank.
@@ -265,15 +207,9 @@ namespace UnityEngine {
 	}
 
 	public class RenderTexture : Texture {
-		public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
-		public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { }
-		public int depth { get; set; }
-		public static RenderTexture active { get; set; }
+		public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
 		public static RenderTexture GetTemporary(int width, int height, int depthBuffer) { return new RenderTexture(width, height, depthBuffer); }
-		public static RenderTexture GetTemporary(int width, int height) { return new RenderTexture(width, height, 0); }
 		public static void ReleaseTemporary(RenderTexture temp) { }
-		public bool Create() { return true; }
-		public void Release() { }
 	}
 
 	public class Sprite : Object {
@@ -283,8 +219,6 @@ namespace UnityEngine {
 		public Vector2 textureRectOffset { get { return Vector2.zero; } }
 		public Vector2 pivot { get; private set; }
 		public float pixelsPerUnit { get; private set; } = 100f;
-		public Vector4 border { get; private set; }
-		public bool packed { get { return false; } }
 		public Bounds bounds {
 			get {
 				var size = new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f);
@@ -292,49 +226,31 @@ namespace UnityEngine {
 				return new Bounds(center, size);
 			}
 		}
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) {
 			return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
-		}
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude) { return Create(texture, rect, pivot, pixelsPerUnit); }
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType, Vector4 border) {
-			var s = Create(texture, rect, pivot, pixelsPerUnit); s.border = border; return s;
 		}
 	}
 
 	public class Font : Object {
 		public static event Action<Font> textureRebuilt;
-		internal static void RaiseTextureRebuilt(Font font) { textureRebuilt?.Invoke(font); }
-		public Font() { }
-		public Font(string name) { this.name = name; }
 		public Material material { get; set; }
-		public bool dynamic { get { return true; } }
 		public int fontSize { get; set; } = 16;
-		public int lineHeight { get { return (int)(fontSize * 1.15f); } }
-		public string[] fontNames { get; set; } = new string[0];
-		public bool HasCharacter(char c) { return true; }
 		public void RequestCharactersInTexture(string characters, int size = 0, FontStyle style = FontStyle.Normal) { }
 		// No glyph art: a blank glyph 0.55 of the size wide (as TextMesh bounds assume), from 0.2 below to 0.8 above the baseline.
 		public bool GetCharacterInfo(char ch, out CharacterInfo info, int size = 0, FontStyle style = FontStyle.Normal) {
 			int s = size > 0 ? size : fontSize;
 			int advance = Mathf.RoundToInt(s * 0.55f);
-			info = new CharacterInfo { index = ch, size = s, style = style, advance = advance, minX = 0, maxX = advance, minY = -Mathf.RoundToInt(s * 0.2f), maxY = Mathf.RoundToInt(s * 0.8f) };
+			info = new CharacterInfo { advance = advance, minX = 0, maxX = advance, minY = -Mathf.RoundToInt(s * 0.2f), maxY = Mathf.RoundToInt(s * 0.8f) };
 			return true;
 		}
-		public static Font CreateDynamicFontFromOSFont(string fontname, int size) { return new Font(fontname) { fontSize = size }; }
 	}
 
 	public struct CharacterInfo {
-		public int index;
-		public int size;
-		public FontStyle style;
 		public int advance { get; set; }
 		public int minX { get; set; }
 		public int maxX { get; set; }
 		public int minY { get; set; }
 		public int maxY { get; set; }
-		public int glyphWidth { get { return maxX - minX; } }
-		public int glyphHeight { get { return maxY - minY; } }
 		public Vector2 uvBottomLeft { get; set; }
 		public Vector2 uvBottomRight { get; set; }
 		public Vector2 uvTopLeft { get; set; }
@@ -347,12 +263,6 @@ namespace UnityEngine {
 		public int fontSize { get; set; }
 		public FontStyle fontStyle { get; set; }
 		public float characterSize { get; set; } = 1f;
-		public float lineSpacing { get; set; } = 1f;
-		public float offsetZ { get; set; }
-		public float tabSize { get; set; } = 4f;
-		public bool richText { get; set; } = true;
-		public TextAnchor anchor { get; set; } = TextAnchor.UpperLeft;
-		public TextAlignment alignment { get; set; } = TextAlignment.Left;
 		public Color color { get; set; } = Color.white;
 
 		// Text extent estimated from the glyph size: 10 font pixels are one unit at characterSize 1.
@@ -360,127 +270,71 @@ namespace UnityEngine {
 			var lines = (text ?? "").Split('\n');
 			float px = (fontSize > 0 ? fontSize : font != null ? font.fontSize : 16) * characterSize / 10f;
 			float w = lines.Max(l => System.Text.RegularExpressions.Regex.Replace(l, "<[^>]*>", "").Length) * px * 0.55f;
-			float h = lines.Length * px * 1.15f * lineSpacing;
-			int a = (int)anchor;
-			float left = a % 3 == 0 ? 0f : a % 3 == 1 ? -w / 2f : -w;
-			float top = a / 3 == 0 ? 0f : a / 3 == 1 ? h / 2f : h;
-			return new Bounds(new Vector3(left + w / 2f, top - h / 2f, 0f), new Vector3(w, h, 0f));
+			float h = lines.Length * px * 1.15f;
+			return new Bounds(new Vector3(w / 2f, -h / 2f, 0f), new Vector3(w, h, 0f));
 		}
 	}
 }
 
-// Animator, audio and particles: data holders that keep time.
+// Animator, audio and particles: data holders (animator and audio keep time).
 namespace UnityEngine {
 	public class AnimationClip : Object {
 		public float length { get; set; } = 1f;
-		public float frameRate { get; set; } = 60f;
-		public bool legacy { get; set; }
-		public WrapMode wrapMode { get; set; }
 	}
-	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
 
-	public class RuntimeAnimatorController : Object {
-		internal readonly List<AnimationClip> clips = new List<AnimationClip>();
-		public virtual AnimationClip[] animationClips { get { return clips.ToArray(); } }
-	}
+	public class RuntimeAnimatorController : Object { }
 
 	public class AnimatorOverrideController : RuntimeAnimatorController {
 		readonly Dictionary<string, AnimationClip> overrides = new Dictionary<string, AnimationClip>();
-		public AnimatorOverrideController() { }
-		public AnimatorOverrideController(RuntimeAnimatorController controller) { runtimeAnimatorController = controller; }
-		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 		public AnimationClip this[string name] {
-			get { return overrides.TryGetValue(name, out var clip) ? clip : runtimeAnimatorController?.animationClips.FirstOrDefault(c => c.name == name); }
+			get { return overrides.TryGetValue(name, out var clip) ? clip : null; }
 			set { overrides[name] = value; }
 		}
-		public AnimationClip this[AnimationClip clip] { get { return this[clip.name]; } set { this[clip.name] = value; } }
-		public int overridesCount { get { return overrides.Count; } }
-		public override AnimationClip[] animationClips { get { return overrides.Values.Where(c => c != null).Concat(runtimeAnimatorController?.animationClips ?? new AnimationClip[0]).ToArray(); } }
 	}
 
 	public struct AnimatorStateInfo {
 		internal string stateName;
-		internal float lengthValue, time, speedValue;
+		internal float lengthValue, time;
 		public bool IsName(string name) { return stateName != null && (stateName == name || name.EndsWith("." + stateName)); }
-		public bool IsTag(string tag) { return false; }
-		public int shortNameHash { get { return Animator.StringToHash(stateName ?? ""); } }
-		public int fullPathHash { get { return Animator.StringToHash("Base Layer." + stateName); } }
-		public int nameHash { get { return fullPathHash; } }
 		public float length { get { return lengthValue; } }
 		public float normalizedTime { get { return lengthValue > 0f ? time / lengthValue : 0f; } }
-		public float speed { get { return speedValue; } }
-		public bool loop { get { return true; } }
 	}
 
 	// Plays named states: Play records the state, and its normalized time runs with the frames.
 	public class Animator : Behaviour, PlayerLoop.ITicking {
 		string state;
 		float stateTime;
-		readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 		public float speed { get; set; } = 1f;
-		public bool applyRootMotion { get; set; }
-		public bool isInitialized { get { return true; } }
-		public bool hasBoundPlayables { get { return false; } }
-
-		public static int StringToHash(string name) {
-			unchecked { int h = 23; foreach (var c in name) h = h * 31 + c; return h; }
-		}
 
 		float StateLength(string name) {
-			var clip = runtimeAnimatorController is AnimatorOverrideController oc ? oc[name] : runtimeAnimatorController?.animationClips.FirstOrDefault(c => c.name == name);
+			var clip = runtimeAnimatorController is AnimatorOverrideController oc ? oc[name] : null;
 			return clip != null && clip.length > 0f ? clip.length : 1f;
 		}
 
 		public void Play(string stateName) { Play(stateName, -1, float.NegativeInfinity); }
-		public void Play(string stateName, int layer) { Play(stateName, layer, float.NegativeInfinity); }
 		public void Play(string stateName, int layer, float normalizedTime) {
 			if (float.IsNegativeInfinity(normalizedTime)) { if (state != stateName) stateTime = 0f; }
 			else stateTime = normalizedTime * StateLength(stateName);
 			state = stateName;
 		}
 		public void CrossFade(string stateName, float normalizedTransitionDuration) { Play(stateName, -1, 0f); }
-		public void CrossFade(string stateName, float normalizedTransitionDuration, int layer) { Play(stateName, layer, 0f); }
-		public void CrossFade(string stateName, float normalizedTransitionDuration, int layer, float normalizedTime) { Play(stateName, layer, float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime); }
-		public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration) { Play(stateName, -1, 0f); }
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) {
-			return new AnimatorStateInfo { stateName = state, lengthValue = state == null ? 0f : StateLength(state), time = stateTime, speedValue = speed };
+			return new AnimatorStateInfo { stateName = state, lengthValue = state == null ? 0f : StateLength(state), time = stateTime };
 		}
 		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
-		public bool IsInTransition(int layerIndex) { return false; }
 		public void Update(float deltaTime) { stateTime += deltaTime * speed; }
 		void PlayerLoop.ITicking.Advance(float deltaTime) { if (state != null) Update(deltaTime); }
-		public void Rebind() { state = null; stateTime = 0f; }
-
-		public void SetTrigger(string name) { parameters[name] = true; }
-		public void ResetTrigger(string name) { parameters.Remove(name); }
-		public void SetBool(string name, bool value) { parameters[name] = value; }
-		public bool GetBool(string name) { return parameters.TryGetValue(name, out var v) && v is bool b && b; }
-		public void SetFloat(string name, float value) { parameters[name] = value; }
-		public float GetFloat(string name) { return parameters.TryGetValue(name, out var v) && v is float f ? f : 0f; }
-		public void SetInteger(string name, int value) { parameters[name] = value; }
-		public int GetInteger(string name) { return parameters.TryGetValue(name, out var v) && v is int i ? i : 0; }
 	}
 
 	public class AudioClip : Object {
 		public float length { get; internal set; }
-		public int samples { get; private set; }
-		public int channels { get; private set; } = 1;
-		public int frequency { get; private set; } = 44100;
-		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) {
-			return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
-		}
-	}
-
-	public class AudioListener : Behaviour {
-		public static float volume { get; set; } = 1f;
-		public static bool pause { get; set; }
 	}
 
 	// Plays silently: isPlaying stays true for the clip's length (or until stopped when looping).
 	public class AudioSource : Behaviour, PlayerLoop.ITicking {
-		float delay;
+		float delay, time;
 		public AudioClip clip { get; set; }
 		public bool isPlaying { get; private set; }
 		public bool loop { get; set; }
@@ -488,20 +342,10 @@ namespace UnityEngine {
 		public bool playOnAwake { get; set; } = true;
 		public float volume { get; set; } = 1f;
 		public float pitch { get; set; } = 1f;
-		public float time { get; set; }
-		public float spatialBlend { get; set; }
-		public int priority { get; set; } = 128;
-		public bool ignoreListenerPause { get; set; }
 
 		public void Play() { PlayDelayed(0f); }
-		public void Play(ulong delay) { PlayDelayed(delay / 44100f); }
 		public void PlayDelayed(float delay) { this.delay = delay; time = 0f; isPlaying = clip != null; }
-		public void PlayOneShot(AudioClip clip) { }
-		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 		public void Stop() { isPlaying = false; time = 0f; }
-		public void Pause() { isPlaying = false; }
-		public void UnPause() { isPlaying = clip != null; }
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
 		void PlayerLoop.ITicking.Advance(float deltaTime) {
 			if (!isPlaying) return;
 			var dt = Time.unscaledDeltaTime;
@@ -514,36 +358,7 @@ namespace UnityEngine {
 		}
 	}
 
-	public class ParticleSystem : Component, PlayerLoop.ITicking {
-		float elapsed;
+	public class ParticleSystem : Component {
 		public float duration { get; set; } = 5f;
-		public bool loop { get; set; } = true;
-		public bool playOnAwake { get; set; } = true;
-		public bool isPlaying { get; private set; }
-		public bool isPaused { get; private set; }
-		public bool isStopped { get { return !isPlaying && !isPaused; } }
-		public bool isEmitting { get { return isPlaying; } }
-		public float time { get { return elapsed; } set { elapsed = value; } }
-		public int particleCount { get { return 0; } }
-		public float startDelay { get; set; }
-		public float startLifetime { get; set; } = 5f;
-		public float startSpeed { get; set; } = 5f;
-		public float startSize { get; set; } = 1f;
-		public Color startColor { get; set; } = Color.white;
-		public float emissionRate { get; set; } = 10f;
-		public void Play() { Play(true); }
-		public void Play(bool withChildren) { isPlaying = true; isPaused = false; if (withChildren) foreach (var ps in GetComponentsInChildren<ParticleSystem>(true)) if (ps != this) ps.Play(false); }
-		public void Stop() { Stop(true); }
-		public void Stop(bool withChildren) { isPlaying = false; isPaused = false; elapsed = 0f; if (withChildren) foreach (var ps in GetComponentsInChildren<ParticleSystem>(true)) if (ps != this) ps.Stop(false); }
-		public void Pause() { isPlaying = false; isPaused = true; }
-		public void Clear() { }
-		public void Clear(bool withChildren) { }
-		public void Emit(int count) { }
-		public void Simulate(float t) { elapsed += t; }
-		void PlayerLoop.ITicking.Advance(float deltaTime) {
-			if (!isPlaying) return;
-			elapsed += deltaTime;
-			if (!loop && elapsed >= duration + startLifetime) { isPlaying = false; elapsed = 0f; }
-		}
 	}
 }

@@ -9,11 +9,8 @@ using System.Text.Json;
 
 namespace UnityEngine {
 	public class TextAsset : Object {
-		public TextAsset() : this("") { }
-		public TextAsset(string text) { this.text = text; bytes = Encoding.UTF8.GetBytes(text ?? ""); }
-		internal TextAsset(byte[] data) { bytes = data; text = Encoding.UTF8.GetString(data).TrimStart('\uFEFF'); }
+		internal TextAsset(byte[] data) { text = Encoding.UTF8.GetString(data).TrimStart('\uFEFF'); }
 		public string text { get; private set; }
-		public byte[] bytes { get; private set; }
 		public override string ToString() { return text; }
 	}
 
@@ -140,7 +137,6 @@ namespace UnityEngine {
 		}
 
 		public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
-		public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
 		public static Object[] LoadAll(string path, Type systemTypeInstance) {
 			var folder = Normalize(path);
 			var found = new List<Object>();
@@ -161,8 +157,5 @@ namespace UnityEngine {
 			}
 			return found.Distinct().ToArray();
 		}
-
-		public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
-		public static void UnloadAsset(Object assetToUnload) { }
 	}
 }

@@ -4,7 +4,6 @@ using System.Diagnostics;
 namespace UnityEngine {
 	public static class Time {
 		static readonly Stopwatch clock = Stopwatch.StartNew();
-		static float levelLoadTime;
 
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
@@ -13,11 +12,6 @@ namespace UnityEngine {
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; private set; }
 		public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
-		public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
-		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float fixedTime { get { return time; } }
-		public static float maximumDeltaTime { get; set; } = 0.3333333f;
-		public static float smoothDeltaTime { get { return deltaTime; } }
 
 		internal static void Advance(float dt) {
 			if (dt < 0f) dt = 0f;
@@ -27,9 +21,8 @@ namespace UnityEngine {
 			time += deltaTime;
 			frameCount++;
 		}
-		internal static void LevelLoaded() { levelLoadTime = time; }
 		internal static void Reset() {
-			time = deltaTime = unscaledTime = unscaledDeltaTime = levelLoadTime = 0f;
+			time = deltaTime = unscaledTime = unscaledDeltaTime = 0f;
 			timeScale = 1f;
 			frameCount = 0;
 		}

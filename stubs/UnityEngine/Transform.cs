@@ -1,10 +1,9 @@
 // Stand-in for the Unity engine: Transform hierarchy (parent, children, local and world position, rotation, scale)
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine {
-	public enum Space { World = 0, Self = 1 }
+	public enum Space { Self = 1 }
 
 	public class Transform : Component, IEnumerable {
 		internal Transform parentValue;
@@ -40,7 +39,6 @@ namespace UnityEngine {
 			var p = localPositionValue + localRotationValue * Vector3.Scale(localScaleValue, position);
 			return parentValue == null ? p : parentValue.TransformPoint(p);
 		}
-		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
 		public Vector3 InverseTransformPoint(Vector3 position) {
 			var p = parentValue == null ? position : parentValue.InverseTransformPoint(position);
 			p = Quaternion.Inverse(localRotationValue) * (p - localPositionValue);
@@ -49,39 +47,21 @@ namespace UnityEngine {
 		static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
 		public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
 		public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
-		public Vector3 TransformVector(Vector3 vector) { return TransformPoint(vector) - TransformPoint(Vector3.zero); }
-		public Vector3 InverseTransformVector(Vector3 vector) { return InverseTransformPoint(vector) - InverseTransformPoint(Vector3.zero); }
 
-		public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-		public void Translate(Vector3 translation, Space relativeTo) {
-			position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
-		}
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
 		public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
 		public void Rotate(Vector3 eulers, Space relativeTo) {
 			var q = Quaternion.Euler(eulers);
 			if (relativeTo == Space.Self) localRotation = localRotationValue * q;
 			else rotation = q * rotation;
 		}
-		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
-		public void Rotate(float x, float y, float z, Space relativeTo) { Rotate(new Vector3(x, y, z), relativeTo); }
-		public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
-		public void Rotate(Vector3 axis, float angle, Space relativeTo) {
-			var q = Quaternion.AngleAxis(angle, axis);
-			if (relativeTo == Space.Self) localRotation = localRotationValue * q;
-			else rotation = q * rotation;
-		}
 		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
 		public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
-		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp) {
 			var dir = worldPosition - position;
 			if (dir != Vector3.zero) rotation = Quaternion.LookRotation(dir, worldUp);
 		}
 
 		public Transform parent { get { return parentValue; } set { SetParent(value, true); } }
-		public Transform root { get { var t = this; while (t.parentValue != null) t = t.parentValue; return t; } }
-		public void SetParent(Transform parent) { SetParent(parent, true); }
 		public void SetParent(Transform newParent, bool worldPositionStays) {
 			if (newParent == parentValue) return;
 			for (var p = newParent; p != null; p = p.parentValue) {
@@ -100,20 +80,10 @@ namespace UnityEngine {
 			hasChanged = true;
 			PlayerLoop.RefreshTree(gameObject);
 		}
-		public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null, true); }
 
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
-		public bool IsChildOf(Transform parent) { for (var t = this; t != null; t = t.parentValue) if (t == parent) return true; return false; }
-		public int GetSiblingIndex() { return parentValue == null ? GameObject.sceneObjects.IndexOf(gameObject) : parentValue.children.IndexOf(this); }
-		public void SetSiblingIndex(int index) {
-			if (parentValue == null) return;
-			parentValue.children.Remove(this);
-			parentValue.children.Insert(Math.Max(0, Math.Min(index, parentValue.children.Count)), this);
-		}
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
 		// Path relative to this transform, e.g. "Body/Head"; inactive children are found too.
 		public Transform Find(string n) {
