@@ -1,7 +1,6 @@
 // The start's stand-in for FightScene and the fight prefabs src loads through Resources (blank art).
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using ixreLia.Audio;
 using ixreLia.UI;
@@ -64,7 +63,7 @@ namespace Player
             {
                 sounds.Add(new AudioEffect { name = sound, volume = 1f, loadFromResources = true });
             }
-            Serialized(audioPlayer, "_audioEffects", sounds);
+            Set(audioPlayer, "_audioEffects", sounds);
 
             GameObject root = new GameObject("Fight");
             FightScreenToGameObjectLinker linker = root.AddComponent<FightScreenToGameObjectLinker>();
@@ -174,8 +173,8 @@ namespace Player
             ActiveEffects_IconWithTextController controller = icon.AddComponent<ActiveEffects_IconWithTextController>();
             GameObject tweener = Child(icon.transform, "Tweener", Vector3.zero);
             SpriteObject(tweener.transform, "Icon", new Vector3(0.27f, 0f, 0f), spritePath);
-            Serialized(controller, "tweener", tweener);
-            Serialized(controller, "text2D", Label(tweener.transform, "Text", new Vector3(0.6f, 0f, 0f), ""));
+            Set(controller, "tweener", tweener);
+            Set(controller, "text2D", Label(tweener.transform, "Text", new Vector3(0.6f, 0f, 0f), ""));
             icon.SetActive(false);
             return controller;
         }
@@ -234,7 +233,7 @@ namespace Player
             GameObject tweener = Child(marker.transform, "Tweener", Vector3.zero);
             SpriteObject(tweener.transform, "Background", Vector3.zero, "Fight/CooldownMarker");
             cooldownMarker.cooldownText = Label(tweener.transform, "Text", new Vector3(-0.1f, 0.1f, -0.1f), "");
-            Serialized(cooldownMarker, "tweener", tweener);
+            Set(cooldownMarker, "tweener", tweener);
             return button;
         }
 
@@ -409,21 +408,6 @@ namespace Player
             model.AddComponent<MeshRenderer>();
             Child(model.transform, "hlp_effect", new Vector3(0.8f, 1f, 0f)).transform.localScale = Vector3.zero;
             return go;
-        }
-
-        /// <summary>What the editor stored in a script's private [SerializeField] field.</summary>
-        static void Serialized(object component, string field, object value)
-        {
-            for (Type type = component.GetType(); type != null; type = type.BaseType)
-            {
-                FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (info != null)
-                {
-                    info.SetValue(component, value);
-                    return;
-                }
-            }
-            throw new MissingFieldException(component.GetType().Name, field);
         }
     }
 }

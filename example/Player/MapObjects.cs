@@ -163,11 +163,6 @@ namespace Player
             return chest;
         }
 
-        static void SetLayer(Transform root, int layer)
-        {
-            root.gameObject.layer = layer;
-            foreach (Transform child in root) SetLayer(child, layer);
-        }
 
         static GameObject Button(Transform parent, string name, Vector3 localPosition, string caption, Action<ITouchable, TouchAndMouse> onClick)
         {

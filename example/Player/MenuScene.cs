@@ -1,7 +1,6 @@
 // The start's stand-in for MenuScene and the menu prefabs its screens instantiate (blank art).
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using ixreLia.Audio;
 using ixreLia.UI;
@@ -822,27 +821,6 @@ namespace Player
             }
             tabs.onTabChange = onTabChange;
             return tabs;
-        }
-
-        static void SetLayer(Transform root, int layer)
-        {
-            root.gameObject.layer = layer;
-            foreach (Transform child in root) SetLayer(child, layer);
-        }
-
-        /// <summary>Sets a serialized (possibly non-public) field as the inspector did.</summary>
-        static void Set(object component, string field, object value)
-        {
-            for (Type type = component.GetType(); type != null; type = type.BaseType)
-            {
-                FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (info != null)
-                {
-                    info.SetValue(component, value);
-                    return;
-                }
-            }
-            throw new MissingFieldException(component.GetType().Name, field);
         }
     }
 }
