@@ -137,8 +137,9 @@ public class FightManager : MonoBehaviour
         countdownController.audioPlayer = _fight3D.audioPlayer;
         countdownController.ActivateEffectsBeforeFight(Mathf.RoundToInt(playerLuck), Mathf.RoundToInt(enemyLuck), whoStarts, playerChance, stopValue);
 
-        // The countdown removes itself once its effects and the luck roll have played.
-        while (countdown != null)
+        // The countdown removes itself once its effects and the luck roll have played; the turns
+        // wait for the luck-roll hint to be read.
+        while (countdown != null || TutorialManager.instance.active)
         {
             yield return null;
         }

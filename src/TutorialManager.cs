@@ -8,7 +8,9 @@ using UnityEngine;
 /// Runs the scripted tutorials. Whole tutorials done are flags in userInfo.tutorialProgress; the
 /// steps of the running one are flags in tutorialStep. Each tutorial and step comes after all
 /// lower flags of its enum are done. The hint stays until one of its targets is pressed; then the
-/// caller's onClick runs with the pressed object.
+/// caller's onClick runs with the pressed object, then the target's own handler. A hint goes away
+/// unanswered when its screen is left, when none of its targets can be pressed any more, and, while
+/// it still waits to appear, when the player touches the screen first.
 /// </summary>
 public class TutorialManager : MonoBehaviour
 {
@@ -76,15 +78,6 @@ public class TutorialManager : MonoBehaviour
 	/// </summary>
 	public long tutorialStep;
 
-	/// <summary>
-	/// The fight tutorials have no screen of their own that could mark them done, so they end
-	/// here once all their steps are done.
-	/// </summary>
-	static readonly Dictionary<Type, TutorialStates> _finishedByManager = new Dictionary<Type, TutorialStates> {
-		{ typeof(TutorialStates_Fight1), TutorialStates.Fight1 },
-		{ typeof(TutorialStates_Fight2), TutorialStates.Fight2 }
-	};
-
 	class Target
 	{
 		public TouchableGameObject button;
@@ -100,8 +93,13 @@ public class TutorialManager : MonoBehaviour
 	bool _areaMode;
 	bool _shown;
 	Coroutine _pending;
+	List<TouchableGameObject> _pendingButtons;
+	int _requestFrame;
+	object _requestState;
 	Action<GameObject> _onClick;
-	Type _currentStepsType;
+	Type _stepsType;
+	// The fight tutorial (Fight1 or Fight2) that runs in the current fight; it is done when the fight is left.
+	TutorialStates _fightTutorial;
 
 	static TutorialManager _instance = null;
 	public static TutorialManager instance {
@@ -134,6 +132,11 @@ public class TutorialManager : MonoBehaviour
 	public bool NextState<T>(ref long progress, T state) where T : struct, Enum
 	{
 		long flag = Convert.ToInt64(state);
+		if (typeof(T) != typeof(TutorialStates) && _stepsType != typeof(T)) {
+			// tutorialStep holds the steps of one tutorial; those of one left unfinished are dropped.
+			progress = 0;
+			_stepsType = typeof(T);
+		}
 		if ((progress & flag) != 0) {
 			return false;
 		}
@@ -143,15 +146,17 @@ public class TutorialManager : MonoBehaviour
 				return false;
 			}
 		}
-		if (typeof(T) != typeof(TutorialStates)) {
-			_currentStepsType = typeof(T);
+		if (typeof(T) == typeof(TutorialStates)) {
+			if (flag == (long)TutorialStates.Fight1 || flag == (long)TutorialStates.Fight2) {
+				_fightTutorial = (TutorialStates)flag;
+			}
 		}
 		return true;
 	}
 
 	public void ShowTutorialForButtons(List<TouchableGameObject> buttons, Vector3 highlightScale, TutorialPopup.PointerAxis pointerAxis, float pointerOffset, string text, float textWidth, bool textBelow, Action<GameObject> onClick, bool blockOtherInput = true, float delay = 0)
 	{
-		HideTutorial();
+		Request(buttons);
 		_pending = StartCoroutine(ShowAfterDelay(delay, () => {
 			Rect bounds = MinMax(float.MaxValue, float.MaxValue, float.MinValue, float.MinValue);
 			foreach (var button in buttons) {
@@ -165,7 +170,7 @@ public class TutorialManager : MonoBehaviour
 
 	public void ShowTutorialForArea(Vector3 center, Vector3 size, TutorialPopup.PointerAxis pointerAxis, float pointerOffset, string text, float textWidth, bool textBelow, Action<GameObject> onClick, bool blockOtherInput = true, float delay = 0)
 	{
-		HideTutorial();
+		Request(null);
 		_pending = StartCoroutine(ShowAfterDelay(delay, () => {
 			var area = new Rect(center.x - size.x * 0.5f, center.y - size.y * 0.5f, size.x, size.y);
 			ShowHint(area, pointerAxis, pointerOffset, text, textWidth, textBelow, onClick, blockOtherInput, null, false);
@@ -178,8 +183,25 @@ public class TutorialManager : MonoBehaviour
 	/// </summary>
 	public void ShowTutorialForPowerBar(PowerBarController powerBar, TouchableGameObject secondClickCatcher, string text, Action<GameObject> onClick)
 	{
-		HideTutorial();
+		Request(new List<TouchableGameObject> { secondClickCatcher });
 		_pending = StartCoroutine(ShowForPowerBarWhenPerfect(powerBar, secondClickCatcher, text, onClick));
+	}
+
+	/// <summary>
+	/// Replaces the hint shown or waiting with a new one; it belongs to the current screen.
+	/// </summary>
+	void Request(List<TouchableGameObject> buttons)
+	{
+		HideTutorial();
+		_pendingButtons = buttons;
+		_requestFrame = Time.frameCount;
+		_requestState = CurrentState();
+	}
+
+	static object CurrentState()
+	{
+		var stateMachine = GlobalGameStateManager.instance.stateMachine;
+		return stateMachine != null ? stateMachine.State : null;
 	}
 
 	IEnumerator ShowForPowerBarWhenPerfect(PowerBarController powerBar, TouchableGameObject secondClickCatcher, string text, Action<GameObject> onClick)
@@ -189,7 +211,7 @@ public class TutorialManager : MonoBehaviour
 		yield return powerBar.WaitForPerfectValue(success => perfect = success);
 		_pending = null;
 		// The bar was closed before reaching the perfect value; the step stays to do.
-		if (perfect) {
+		if (perfect && AnyPressable(new List<TouchableGameObject> { secondClickCatcher })) {
 			Rect area = WorldRect(powerBar.powerBar.transform, Vector3.one);
 			ShowHint(area, TutorialPopup.PointerAxis.Up, 0.3f, text, 4.0f, false, onClick, false, new List<TouchableGameObject> { secondClickCatcher }, true);
 		}
@@ -202,7 +224,9 @@ public class TutorialManager : MonoBehaviour
 			yield return null;
 		} while (Time.unscaledTime < showAt);
 		_pending = null;
-		show();
+		if (_pendingButtons == null || AnyPressable(_pendingButtons)) {
+			show();
+		}
 	}
 
 	void ShowHint(Rect area, TutorialPopup.PointerAxis pointerAxis, float pointerOffset, string text, float textWidth, bool textBelow, Action<GameObject> onClick, bool blockOtherInput, List<TouchableGameObject> buttons, bool onTouchDown)
@@ -243,7 +267,8 @@ public class TutorialManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The hint goes first, so the button's own handler and the callback may show the next hint.
+	/// The hint goes first, then the callback marks the step, then the button's own handler runs
+	/// (it may open what the next step points at, e.g. the power bar or the cookie box).
 	/// </summary>
 	void TargetPressed(Target target, ITouchable sender, TouchAndMouse touch)
 	{
@@ -251,10 +276,12 @@ public class TutorialManager : MonoBehaviour
 		var handler = current == target.wrapper ? target.original : current;
 		var onClick = _onClick;
 		HideTutorial();
+		if (onClick != null) {
+			onClick(target.button.gameObject);
+		}
 		if (handler != null) {
 			handler(sender, touch);
 		}
-		Clicked(onClick, target.button.gameObject);
 	}
 
 	/// <summary>
@@ -268,43 +295,35 @@ public class TutorialManager : MonoBehaviour
 			var onClick = _onClick;
 			GameObject clicked = _area.Contains(point) ? _popup.highlight.gameObject : _popup.blocker.gameObject;
 			HideTutorial();
-			Clicked(onClick, clicked);
+			if (onClick != null) {
+				onClick(clicked);
+			}
 			return;
 		}
+		// Each target is hit-tested through the camera that draws it.
 		foreach (var target in _targets) {
-			if (target.button != null && target.button.gameObject.activeInHierarchy && WorldRect(target.button.transform, Vector3.one).Contains(point)) {
+			if (target.button != null && target.button.visible && target.button.hitTest(touch.position)) {
 				TargetPressed(target, target.button, touch);
 				return;
 			}
 		}
 	}
 
-	void Clicked(Action<GameObject> onClick, GameObject clicked)
-	{
-		if (onClick != null) {
-			onClick(clicked);
-		}
-		FinishFightTutorial();
-	}
-
+	/// <summary>
+	/// A fight tutorial is done when its fight is left, so the next one starts in the next fight
+	/// and a step whose moment did not come in the fight (e.g. no over-time effect) does not hold it.
+	/// </summary>
 	void FinishFightTutorial()
 	{
-		TutorialStates tutorial;
-		if (_currentStepsType == null || !_finishedByManager.TryGetValue(_currentStepsType, out tutorial)) {
+		TutorialStates tutorial = _fightTutorial;
+		_fightTutorial = 0;
+		if (tutorial == 0 || FlagsHelper.IsSet(ref AllPersistentInfo.instance.userInfo.tutorialProgress, tutorial)) {
 			return;
 		}
-		foreach (var value in Enum.GetValues(_currentStepsType)) {
-			if ((tutorialStep & Convert.ToInt64(value)) == 0) {
-				return;
-			}
-		}
-		_currentStepsType = null;
 		tutorialStep = 0;
-		if (!FlagsHelper.IsSet(ref AllPersistentInfo.instance.userInfo.tutorialProgress, tutorial)) {
-			GameAnalyticsSDK.GameAnalytics.NewDesignEvent("Tutorial:" + tutorial + ":_Done");
-			FlagsHelper.Set(ref AllPersistentInfo.instance.userInfo.tutorialProgress, tutorial);
-			BackendCalls.instance.UpdateUserData(tutorialProgress: AllPersistentInfo.instance.userInfo.tutorialProgress);
-		}
+		GameAnalyticsSDK.GameAnalytics.NewDesignEvent("Tutorial:" + tutorial + ":_Done");
+		FlagsHelper.Set(ref AllPersistentInfo.instance.userInfo.tutorialProgress, tutorial);
+		BackendCalls.instance.UpdateUserData(tutorialProgress: AllPersistentInfo.instance.userInfo.tutorialProgress);
 	}
 
 	/// <summary>
@@ -327,6 +346,7 @@ public class TutorialManager : MonoBehaviour
 			}
 		}
 		_targets.Clear();
+		_pendingButtons = null;
 		_onClick = null;
 		if (_popup != null) {
 			_popup.Hide();
@@ -336,15 +356,38 @@ public class TutorialManager : MonoBehaviour
 
 	void Update()
 	{
-		// A hint whose buttons all went away with their screen is dropped.
-		if (_shown && !_areaMode && !_targets.Exists(t => t.button != null && t.button.gameObject.activeInHierarchy)) {
+		if (!active) {
+			return;
+		}
+		if (CurrentState() != _requestState) {
+			HideTutorial();
+		} else if (_shown && !_areaMode && !_targets.Exists(t => t.button != null && t.button.visible)) {
+			// e.g. the player's choice ended and the ability buttons were disabled
+			HideTutorial();
+		} else if (_pending != null && (Time.frameCount > _requestFrame && TouchBegan() || _pendingButtons != null && !_pendingButtons.Exists(b => b != null && b.gameObject.activeInHierarchy))) {
 			HideTutorial();
 		}
+	}
+
+	static bool AnyPressable(List<TouchableGameObject> buttons)
+	{
+		return buttons.Exists(b => b != null && b.visible);
+	}
+
+	static bool TouchBegan()
+	{
+		for (int i = 0; i < Input.touchCount; i++) {
+			if (Input.GetTouch(i).phase == TouchPhase.Began) {
+				return true;
+			}
+		}
+		return Input.GetMouseButtonDown(0);
 	}
 
 	void OnLevelWasLoaded(int level)
 	{
 		HideTutorial();
+		FinishFightTutorial();
 	}
 
 	/// <summary>

@@ -22,14 +22,16 @@ namespace Game.Tests
         const float frameTime = 1f / 30f;
         static List<Action> restoreStatics;
 
-        protected readonly GameServer.Server server;
+        /// <summary>One server for the run: each game is a new device to it, so games do not meet there.</summary>
+        static readonly GameServer.Server sharedServer = GameServer.Server.Start(0);
+
+        protected readonly GameServer.Server server = sharedServer;
         readonly string dataDir;
 
         protected GameHarness()
         {
             dataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
-            server = GameServer.Server.Start(0);
             Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.url);
             StartGame();
         }
@@ -43,13 +45,8 @@ namespace Game.Tests
             typeof(PlayerPrefs).GetField("loadedFrom", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             Player.Scenes.RegisterAll();
             Application.LoadLevel("MenuScene");
-            List<string> dbgLog = new List<string>();
-            Application.LogCallback dbg = (c, st, t) => { lock (dbgLog) dbgLog.Add(t + ": " + c); };
-            Application.logMessageReceived += dbg;
-            try {
-            if (waitForData) WaitFor(() => AllPersistentInfo.userDataStatus == AllPersistentInfo.UserDataStatus.UpToDate && State == MenuStates.i.title);
-            } catch (Exception e) { throw new Exception("DBGBOOT conn=" + InternetConnectivityManager.instance.currentState + " log: " + string.Join(" || ", dbgLog.Where(l => !l.Contains("AndroidJava") && !l.Contains("GameAnalytics"))), e); }
-            finally { Application.logMessageReceived -= dbg; }
+            // A stalled request is answered by the game's own recheck (20 s timeout, then a new check), so the start may take that long.
+            if (waitForData) WaitFor(() => AllPersistentInfo.userDataStatus == AllPersistentInfo.UserDataStatus.UpToDate && State == MenuStates.i.title, 45f);
         }
 
         /// <summary>Quits the game the way the player does (or, killed, without a word) and starts it again.</summary>
@@ -112,7 +109,6 @@ namespace Game.Tests
         public void Dispose()
         {
             EndGame();
-            server.Dispose();
             try { Directory.Delete(dataDir, true); } catch (IOException) { }
         }
 

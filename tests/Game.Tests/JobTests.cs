@@ -61,6 +61,34 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void J7_TheTutorialFightIsPlayedByTapsToTheMainScreen()
+        {
+            const string blocker = "/TutorialManager/TutorialPopup(Clone)/TutorialBlocker", actions = "/Fight/UserActionSelect/", catcher = actions + "SecondClickCatcher";
+            System.Func<string, bool> hint = key => Shows(TranslationManager.instance.GetTranslationString(key));
+            Do("tap /Menu/Title/Start", "tap /Menu/TutorialSelectMonster/Monster1", "tap " + dialog + "/ContentVisuals/ActionButton");
+            WaitFor(() => hint("TUTORIAL_FIGHT1_LUCK_ROLL"), 20f);
+            Do("tap " + blocker);
+            WaitFor(() => hint("TUTORIAL_FIGHT1_ABILITY"), 20f);
+            Do("tap " + actions + "AbilityButtons/Ability1Button");
+            WaitFor(() => hint("TUTORIAL_FIGHT1_POWER_BAR"));
+            Do("tap " + catcher);
+            WaitFor(() => hint("TUTORIAL_FIGHT1_ALLABILITIES1"), 20f);
+            Do("tap " + actions + "AbilityButtons/Ability2Button", "tap " + catcher);
+            WaitFor(() => hint("TUTORIAL_FIGHT1_ALLABILITIES2"), 20f);
+            Do("tap " + actions + "AbilityButtons/Ability1Button", "tap " + catcher);
+            for (int i = 0; i < 60 && GameObject.Find(dialog) == null; i++)
+            {
+                Assert.False(hint("TUTORIAL_FIGHT2_OPEN_COOKIE_BOX"), "the second fight's tutorial started in the first fight");
+                Do("tap " + actions + "SkipTurnButton", "wait 1");
+            }
+            Do("tap " + dialog + "/ContentVisuals/CancelButton");
+            WaitFor(() => State == S.fightTypeSelect);
+            Assert.Equal((long)TutorialManager.TutorialStates.Fight1, Info.userInfo.tutorialProgress);
+            Do("tap /Menu/FightTypeSelect/Back");
+            Assert.Same(S.main, State);
+        }
+
+        [Fact]
         public void J8_AboutShowsTheContactsAndOpensTheSite()
         {
             List<string> log = new List<string>();
