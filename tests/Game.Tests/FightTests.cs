@@ -157,6 +157,8 @@ namespace Game.Tests
         public void J36_AnAbilityOnCooldownIsRefusedAndItsCountdownRunsOnOwnTurnsEvenSkippedOnes()
         {
             ToMain();
+            // A hard skin so a strong random opponent does not end the fight before the checks.
+            Saved(r => Info.UpdateUserOwnedMonster(Mine.monsterId, defence: 1000, onResult: r));
             OwnedMonster enemy = QuickFight();
             Assert.Equal("0", Cooldown(1));
             Assert.Equal(Info.allAbilities[Mine.ability2FinalId].initCD.ToString(), Cooldown(2));
