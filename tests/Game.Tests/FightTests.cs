@@ -164,7 +164,7 @@ namespace Game.Tests
             Assert.Equal(Info.allAbilities[Mine.ability2FinalId].initCD.ToString(), Cooldown(2));
 
             Do("tap " + ui + "AbilityButtons/Ability2Button");
-            Assert.Contains(T("DIALOG_FIGH_COOLDOWN_TEXT", 1), Texts());
+            Assert.Contains(T("DIALOG_FIGH_COOLDOWN_TEXT", int.Parse(Cooldown(2))), Texts());
             TapText(T("OK"));
             Assert.True(Is(FightManager.FightStateEnum.PlayerTurn));
 

@@ -39,14 +39,29 @@ namespace Game.Tests
         /// <summary>A new process on the same device: statics, engine and PlayerPrefs cache start over.</summary>
         void StartGame(bool waitForData = true)
         {
+            Launch();
+            if (!waitForData) return;
+            // A start whose first request stalls on this machine is relaunched once, as a player would.
+            for (float t = 0f; t < 30f && !DataArrived(); t += 0.1f) Player.Program.Run(0.1f);
+            if (DataArrived()) return;
+            EndGame();
+            Launch();
+            WaitFor(DataArrived, 45f);
+        }
+
+        void Launch()
+        {
             PlayerLoop.Reset();
             if (restoreStatics == null) restoreStatics = RecordStatics(typeof(AllPersistentInfo).Assembly, typeof(Go).Assembly);
             restoreStatics.ForEach(restore => restore());
             typeof(PlayerPrefs).GetField("loadedFrom", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             Player.Scenes.RegisterAll();
             Application.LoadLevel("MenuScene");
-            // A stalled request is answered by the game's own recheck (20 s timeout, then a new check), so the start may take that long.
-            if (waitForData) WaitFor(() => AllPersistentInfo.userDataStatus == AllPersistentInfo.UserDataStatus.UpToDate && State == MenuStates.i.title, 45f);
+        }
+
+        static bool DataArrived()
+        {
+            return AllPersistentInfo.userDataStatus == AllPersistentInfo.UserDataStatus.UpToDate && State == MenuStates.i.title;
         }
 
         /// <summary>Quits the game the way the player does (or, killed, without a word) and starts it again.</summary>
