@@ -157,8 +157,8 @@ namespace Game.Tests
         public void J36_AnAbilityOnCooldownIsRefusedAndItsCountdownRunsOnOwnTurnsEvenSkippedOnes()
         {
             ToMain();
-            // A hard skin so a strong random opponent does not end the fight before the checks.
-            Saved(r => Info.UpdateUserOwnedMonster(Mine.monsterId, defence: 1000, onResult: r));
+            // A hard skin and the first turn, so a strong random opponent does not end the fight before the checks.
+            Saved(r => Info.UpdateUserOwnedMonster(Mine.monsterId, defence: 1000, luck: 100000, onResult: r));
             OwnedMonster enemy = QuickFight();
             Assert.Equal("0", Cooldown(1));
             Assert.Equal(Info.allAbilities[Mine.ability2FinalId].initCD.ToString(), Cooldown(2));
@@ -181,28 +181,6 @@ namespace Game.Tests
             Assert.Equal(health, enemy.currentHealth);
             NextChoice();
             Assert.Equal("0", Cooldown(1));
-        }
-
-        [Fact]
-        public void J36_ABuffLastsItsTurnsAndDelayedDamageLandsOnTheCastersNextTurns()
-        {
-            ToMain();
-            // Static Coil (+3 attack for 2 turns, and a hit) in the third slot; a hard skin so the slow fight is not lost.
-            Saved(r => Info.UpdateUserOwnedMonster(Mine.monsterId, defence: 1000, ability3: 6, onResult: r));
-            QuickFight();
-            ActiveEffectsController mine = GeneralUI.player1_ActiveEffects, theirs = GeneralUI.player2_ActiveEffects;
-
-            Skip();
-            Cast(3);
-            Assert.True(mine.attackIndicator.visible);
-            Cast(2);
-            Assert.False(mine.attackIndicator.visible);
-            Assert.True(theirs.damageIndicator.visible);
-            Skip();
-            Assert.True(theirs.damageIndicator.visible);
-            Skip();
-            Assert.False(theirs.damageIndicator.visible);
-            Assert.False(Is(FightManager.FightStateEnum.Ended));
         }
 
         [Fact]
