@@ -60,7 +60,7 @@ namespace Game.Tests
         [Fact]
         public void JenkinsHashHashesUtf16BytesAndSpreadsNearbyInputs()
         {
-            Assert.Equal(JenkinsOneAtATime.Hash("121"), JenkinsOneAtATime.Hash("121"));
+            Assert.Equal(1442201244u, JenkinsOneAtATime.Hash("a"));
             Assert.NotEqual(JenkinsOneAtATime.Hash("121"), JenkinsOneAtATime.Hash("122"));
             Assert.Equal(0u, JenkinsOneAtATime.Hash(""));
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -22,46 +23,41 @@ namespace Game.Tests
         const float frameTime = 1f / 30f;
         static List<Action> restoreStatics;
 
-        /// <summary>One server for the run: each game is a new device to it, so games do not meet there.</summary>
-        static readonly GameServer.Server sharedServer = GameServer.Server.Start(0);
-
-        protected readonly GameServer.Server server = sharedServer;
+        /// <summary>Each game its own server stand-in, run as the README runs it, so games meet neither there nor in its memory.</summary>
+        protected readonly ServerProcess server = new ServerProcess();
         readonly string dataDir;
+        readonly string[] environment = { Environment.GetEnvironmentVariable("GAME_DATA_DIR"), Environment.GetEnvironmentVariable("GAME_SERVER_URL") };
 
         protected GameHarness()
         {
             dataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
             Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.url);
-            StartGame();
+            try
+            {
+                StartGame();
+            }
+            catch
+            {
+                Dispose();
+                throw;
+            }
         }
 
         /// <summary>A new process on the same device: statics, engine and PlayerPrefs cache start over.</summary>
         void StartGame(bool waitForData = true)
         {
-            Launch();
-            if (!waitForData) return;
-            // A start whose first request stalls on this machine is relaunched once, as a player would.
-            for (float t = 0f; t < 30f && !DataArrived(); t += 0.1f) Player.Program.Run(0.1f);
-            if (DataArrived()) return;
-            EndGame();
-            Launch();
-            WaitFor(DataArrived, 45f);
-        }
-
-        void Launch()
-        {
             PlayerLoop.Reset();
             if (restoreStatics == null) restoreStatics = RecordStatics(typeof(AllPersistentInfo).Assembly, typeof(Go).Assembly);
-            restoreStatics.ForEach(restore => restore());
+            // Answers still coming in are queued under this lock, so the queues are emptied under it too.
+            lock (typeof(ixreLia.Internal.evriniaManagerMonoBehaviour).GetField("_queueLock", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))
+            {
+                restoreStatics.ForEach(restore => restore());
+            }
             typeof(PlayerPrefs).GetField("loadedFrom", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             Player.Scenes.RegisterAll();
             Application.LoadLevel("MenuScene");
-        }
-
-        static bool DataArrived()
-        {
-            return AllPersistentInfo.userDataStatus == AllPersistentInfo.UserDataStatus.UpToDate && State == MenuStates.i.title;
+            if (waitForData) WaitFor(() => AllPersistentInfo.userDataStatus == AllPersistentInfo.UserDataStatus.UpToDate && State == MenuStates.i.title, 30f);
         }
 
         /// <summary>Quits the game the way the player does (or, killed, without a word) and starts it again.</summary>
@@ -123,8 +119,38 @@ namespace Game.Tests
 
         public void Dispose()
         {
+            PlayerLoop.Reset();
+            server.Dispose();
             EndGame();
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", environment[0]);
+            Environment.SetEnvironmentVariable("GAME_SERVER_URL", environment[1]);
             try { Directory.Delete(dataDir, true); } catch (IOException) { }
+        }
+
+        /// <summary>The server stand-in's own program on a free port; killed with the game.</summary>
+        protected sealed class ServerProcess : IDisposable
+        {
+            readonly Process process;
+            public readonly string url;
+
+            public ServerProcess()
+            {
+                ProcessStartInfo start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
+                start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "GameServer.dll"));
+                start.ArgumentList.Add("--port");
+                start.ArgumentList.Add("0");
+                process = Process.Start(start);
+                string line = process.StandardOutput.ReadLine();
+                Assert.True(line != null && line.Contains("http://127.0.0.1:"), "the server stand-in did not start: " + line);
+                url = line.Substring(line.IndexOf("http://"));
+            }
+
+            public void Dispose()
+            {
+                process.Kill(true);
+                process.WaitForExit();
+                process.Dispose();
+            }
         }
 
         protected static StateMachine.State<GlobalGameStateManager> State { get { return GlobalGameStateManager.instance.stateMachine.State; } }

@@ -92,12 +92,19 @@ namespace Game.Tests
         public void J8_AboutShowsTheContactsAndOpensTheSite()
         {
             List<string> log = new List<string>();
-            Application.logMessageReceived += (text, stack, type) => log.Add(text);
-            Do("tap /Menu/Title/About");
-            Assert.True(Shows("support@"), string.Join(" | ", Texts()));
-            Do("tap " + dialog + "/ContentHolder/DialogContentAbout(Clone)/Www");
+            Application.LogCallback record = (text, stack, type) => log.Add(text);
+            Application.logMessageReceived += record;
+            try
+            {
+                Do("tap /Menu/Title/About");
+                Assert.True(Shows("support@"), string.Join(" | ", Texts()));
+                Do("tap " + dialog + "/ContentHolder/DialogContentAbout(Clone)/Www", "tap " + dialog + "/ContentHolder/DialogContentAbout(Clone)/Email");
+            }
+            finally
+            {
+                Application.logMessageReceived -= record;
+            }
             Assert.Contains(log, line => line.StartsWith("OpenURL: http://www.game-site.example"));
-            Do("tap " + dialog + "/ContentHolder/DialogContentAbout(Clone)/Email");
             Assert.Contains(log, line => line.StartsWith("OpenURL: mailto:support@") && line.Contains("1.21."));
         }
 
