@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using ixreLia;
 using ixreLia.Internal;
 using PersistentDataStructures;
 using RestSharp;
@@ -9,7 +10,8 @@ using UnityEngine;
 /// <summary>
 /// The game server's calls: each one posts a Request&lt;T&gt; as JSON to serverUrl + call name, checks
 /// the Response&lt;T&gt; hash and answers on the main thread. A call that fails ends in
-/// AllPersistentInfo.HandleTotalFail once the connection has been checked again.
+/// AllPersistentInfo.HandleTotalFail once the connection has been checked again, but one that could
+/// not reach the server while the data is up to date is sent again when the connection is back.
 /// </summary>
 public class BackendAPI
 {
@@ -194,15 +196,22 @@ public class BackendAPI
 					if (onFail != null) {
 						onFail();
 					} else {
-						queue.StartCoroutine(FailAfterCheck());
+						queue.StartCoroutine(FailAfterCheck(() => Send(call, payload, onResponse)));
 					}
 				}
 			}, null);
 		});
 	}
 
-	static System.Collections.IEnumerator FailAfterCheck() {
+	static System.Collections.IEnumerator FailAfterCheck(Action sendAgain) {
 		yield return evriniaManagerMonoBehaviour.instance.StartCoroutine(InternetConnectivityManager.instance.CheckConnectionState());
-		AllPersistentInfo.HandleTotalFail();
+		if (InternetConnectivityManager.instance.currentState != ConnectionState.NotConnected || AllPersistentInfo.userDataStatus != AllPersistentInfo.UserDataStatus.UpToDate) {
+			AllPersistentInfo.HandleTotalFail();
+			yield break;
+		}
+		while (InternetConnectivityManager.instance.currentState != ConnectionState.Connected) {
+			yield return null;
+		}
+		sendAgain();
 	}
 }

@@ -63,26 +63,25 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AnActionWhileTheServerIsDownIsRefusedWithTheNoInternetDialogUntilItIsBack()
+        public void AnActionWhileTheServerIsDownIsCarriedOutWhenItIsBackSoTheChooseScreenChooses()
         {
-            ToMain();
+            Do("tap /Menu/Title/Start");
             Environment.SetEnvironmentVariable("GAME_SERVER_URL", ClosedPortUrl());
-            string result = null;
-            BackendCalls.instance.BuyStoreOffer(Offer(1), r => result = r);
+            Do("tap /Menu/TutorialSelectMonster/Monster1");
+            TapText(T("DIALOG_FIRST_MONSTER_CHOOSE"));
             WaitFor(() => InternetConnectivityManager.instance.currentState == ConnectionState.NotConnected);
             Wait(0.5f);
-            Assert.Null(result);
             Assert.True(Shows(T("DIALOG_NO_INTERNET_TITLE")));
-            Assert.Contains(T("OK"), Texts());
-
+            TapText(T("OK"));
+            string result = null;
             BackendCalls.instance.BuyStoreOffer(Offer(1), r => result = r);
             Assert.Equal("no internet", result);
+            Assert.Empty(Info.userOwnedMonsters_list);
 
             Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.url);
-            WaitFor(() => InternetConnectivityManager.instance.currentState == ConnectionState.Connected);
-            Wait(0.5f);
-            Assert.False(Shows(T("DIALOG_NO_INTERNET_TITLE")));
-            Assert.Same(S.main, State);
+            WaitFor(() => State == S.fight);
+            Assert.Equal(new[] { Info.defaultMonster1Id }, Info.userOwnedMonsters_list.Select(m => m.monsterId));
+            Assert.Equal(new[] { Info.defaultMonster1Id }, ServerCopy().userOwnedMonsters.Select(m => m.monsterId));
         }
 
         [Fact]
