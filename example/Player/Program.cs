@@ -48,6 +48,13 @@ namespace Player
                 case "wait": Run(float.Parse(arg, CultureInfo.InvariantCulture)); break;
                 case "screen": PrintScreen(); break;
                 case "back": Input.SetKeyUp(KeyCode.Escape); Run(0.5f); break;
+                case "pause": PlayerLoop.SetPaused(true); Run(0.5f); break;
+                case "resume": PlayerLoop.SetPaused(false); Run(0.5f); break;
+                case "size":
+                    string[] wh = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    Screen.SetResolution(int.Parse(wh[0], CultureInfo.InvariantCulture), int.Parse(wh[1], CultureInfo.InvariantCulture), false);
+                    Run(0.5f);
+                    break;
                 case "quit": return false;
                 default: Console.WriteLine("unknown command: " + parts[0]); break;
             }

@@ -28,8 +28,7 @@ namespace Game.Tests
             ToMain();
             Info.musicVolume = 0.25f;
             // Paused, then killed in the background.
-            PlayerLoop.SetPaused(true);
-            Wait(0.2f);
+            Do("pause");
             Restart(killed: true);
             Assert.Equal(0.25f, Info.musicVolume);
 
@@ -39,32 +38,26 @@ namespace Game.Tests
             BackendAPI.instance.AddUserCurrencies(100, 0, r => added = true);
             WaitFor(() => added);
             Info.prevUserDataUpdateTimestamp = seen;
-            PlayerLoop.SetPaused(true);
-            Wait(0.2f);
-            PlayerLoop.SetPaused(false);
-            Wait(2f);
+            Do("pause", "resume", "wait 1.5");
             Assert.Equal(450, Info.currency1.intValue);
 
             // Away for 21 minutes: the save on pause is dated then.
-            PlayerLoop.SetPaused(true);
-            Wait(0.2f);
+            Do("pause");
             Info.timestampWhenWasPlayerPrefsWritten -= TimeSpan.FromMinutes(21).Ticks;
             while (Time.realtimeSinceStartup <= 30f) Wait(1f);
-            PlayerLoop.SetPaused(false);
+            Do("resume");
             WaitFor(() => Info.currency1.intValue == 550);
         }
 
         [Fact]
         public void J5_AScreenTooWideIsBlockedAndBackIsIgnoredUntilItFitsAgain()
         {
-            Screen.SetResolution(2000, 300, false);
-            Wait(0.2f);
+            Do("size 2000 300");
             Assert.True(ScreenBlockerOverlayController.isScreenBlocked);
             Assert.Contains(Tr("SCREENBLOCKER_EXPLANATION_WIDE_HIGH"), Texts());
             Do("back");
             Assert.Same(S.title, State);
-            Screen.SetResolution(1280, 720, false);
-            Wait(0.2f);
+            Do("size 1280 720");
             Assert.False(ScreenBlockerOverlayController.isScreenBlocked);
             Assert.Null(GameObject.Find("/ScreenBlocker/Overlay"));
             Assert.False(Player.Program.Execute("back"));
