@@ -79,6 +79,33 @@ namespace Game.Tests
             Assert.False(InventoryPopup.isAnyVisible);
         }
 
+        /// <summary>As a lost fight leaves it.</summary>
+        static void Hurt(OwnedMonster monster)
+        {
+            monster.currentHealth = 10;
+            monster.currentHealthSetTime = DateTime.UtcNow;
+            string hurt = null;
+            Info.UpdateUserOwnedMonster(monster.monsterId, currenthealth: 10f, currenthealthsettime: monster.currentHealthSetTime, onResult: r => hurt = r);
+            WaitFor(() => hurt != null);
+        }
+
+        [Fact]
+        public void J19_TheHealthRestoreTutorialLeadsAHurtMonsterFromTheHPBarToAHealingDrinkAndIsThenDone()
+        {
+            ToMain();
+            Hurt(Info.userOwnedMonsters_list[0]);
+            Info.userInfo.tutorialProgress &= ~(long)TutorialManager.TutorialStates.HealthRestore;
+            Do("tap /Menu/TopRow/Challenges", "back", "wait 1.5");
+            Assert.Contains(T("TUTORIAL_HEALTHRESTORE_CLICKONHPBAR"), Texts());
+            Do("tap /Menu/MonsterNameAndHP/HP/HpBar", "wait 1");
+            Assert.Contains(T("TUTORIAL_HEALTHRESTORE_SELECTDRINK"), Texts());
+            Tap(PopupSlot(1).gameObject);
+            Assert.True(Info.userInfo.tutorialProgress.IsSet(TutorialManager.TutorialStates.HealthRestore));
+            Assert.DoesNotContain(T("TUTORIAL_HEALTHRESTORE_SELECTDRINK"), Texts());
+            Wait(0.5f);
+            Assert.True(ServerCopy().userInfo.tutorialProgress.IsSet(TutorialManager.TutorialStates.HealthRestore));
+        }
+
         [Fact]
         public void J19_AHealingDrinkIsRefusedAtFullHealthAndHealsAHurtMonsterOnBothSides()
         {
@@ -89,12 +116,7 @@ namespace Game.Tests
             Assert.Equal(450, Info.currency1.intValue);
             TapText(T("OK"));
 
-            // As a lost fight leaves it.
-            monster.currentHealth = 10;
-            monster.currentHealthSetTime = DateTime.UtcNow;
-            string hurt = null;
-            Info.UpdateUserOwnedMonster(monster.monsterId, currenthealth: 10f, currenthealthsettime: monster.currentHealthSetTime, onResult: r => hurt = r);
-            WaitFor(() => hurt != null);
+            Hurt(monster);
             Do("tap /Menu/MonsterNameAndHP/HP/HpBar");
             Tap(PopupSlot(1).gameObject);
             TapText(T("BUY_AND_USE").Replace("{0}", TranslationManager.instance.adjustTranslationString("$s$")).Replace("{1}", Mathf.CeilToInt((float)Info.allItemDrinks[1].priceCurrency1).ToString()));
