@@ -65,6 +65,8 @@ namespace Player
             }
             Set(audioPlayer, "_audioEffects", sounds);
 
+            MenuSceneBuilder.BuildScreenBlocker();
+
             GameObject root = new GameObject("Fight");
             FightScreenToGameObjectLinker linker = root.AddComponent<FightScreenToGameObjectLinker>();
             FightManager fightManager = root.AddComponent<FightManager>();

@@ -97,7 +97,7 @@ namespace Player
             initializer.textureFont4 = font;
         }
 
-        static void BuildScreenBlocker()
+        internal static void BuildScreenBlocker()
         {
             GameObject root = new GameObject("ScreenBlocker");
             ScreenBlockerOverlayController blocker = root.AddComponent<ScreenBlockerOverlayController>();
