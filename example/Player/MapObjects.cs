@@ -83,7 +83,9 @@ namespace Player
             ARGyroCharacterPositioner positioner = arObjects.AddComponent<ARGyroCharacterPositioner>();
             positioner.ARGyroCamera = arCamera;
             positioner.noMonstersInRangeObject = Child(screen.transform, "NoMonstersInRange", new Vector3(0f, 1f, -2f));
-            positioner.noMonstersInRangeText = TextOn(positioner.noMonstersInRangeObject, "No monsters in range. Walk around and look again.");
+            positioner.noMonstersInRangeText = TextOn(positioner.noMonstersInRangeObject, "");
+            positioner.noMonstersInRangeText.textProvider = TTextProvider.Translation;
+            positioner.noMonstersInRangeText.text = "No monsters in range. Walk around and look again.";
             positioner.noMonstersInRangeObject.SetActive(false);
 
             Button(screen.transform, "BackButton", new Vector3(-2.5f, 4.2f, -3f), "Back", actions.BackClick);
