@@ -82,6 +82,9 @@ public class CameraScreenActions : MonoBehaviour
         }
 
         int monsterId = Place.GetPlaceObjectIdWithinTypeRangeForId(content.placeObjectId);
+        if (!AllPersistentInfo.instance.userDiscoveredMonsters.ContainsKey(monsterId)) {
+            AllPersistentInfo.instance.AddUserDiscoveredMonster(monsterId, null);
+        }
         if (content.interactionType != InteractionType.Fight) {
             DialogsManager.instance.ShowDialogConversation(monsterId, content.conversationIdBeforeFight, () => {
                 bool completed = ChallengesManager.instance.UserEndedConversation(place);
