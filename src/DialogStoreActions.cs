@@ -145,8 +145,8 @@ public class DialogStoreActions : MonoBehaviour, IDialogActions
                 {
                     // Guided first-slot purchase: fewer than 2 slots, the offer is one monster
                     // slot, and the BuySlot tutorial step is not yet done. This branch makes no
-                    // BuyStoreOffer call; it marks the step, saves progress to the backend, sends
-                    // an analytics event, refreshes the character list and shows a success dialog.
+                    // BuyStoreOffer call; it marks the step, saves progress to the backend, adds the
+                    // slot, sends an analytics event, refreshes the character list and shows a success dialog.
                     if (AllPersistentInfo.instance.userInfo.monsterSlots < 2 && storeOfferSlotItem.storeOffer.getStoreGoods is PersistentDataStructures.StoreGoodsMonsterSlot && storeOfferSlotItem.storeOffer.getStoreGoods.amount == 1 && FlagsHelper.IsSet(ref AllPersistentInfo.instance.userInfo.tutorialProgress, TutorialManager.TutorialStates.BuySlot) == false)
                     {
                         TutorialManager.instance.tutorialStep = 0;
@@ -154,6 +154,7 @@ public class DialogStoreActions : MonoBehaviour, IDialogActions
                         // BuySlot, and a second click takes the normal purchase path.
                         FlagsHelper.Set(ref AllPersistentInfo.instance.userInfo.tutorialProgress, TutorialManager.TutorialStates.BuySlot);
                         BackendCalls.instance.UpdateUserData(tutorialProgress: AllPersistentInfo.instance.userInfo.tutorialProgress);
+                        AllPersistentInfo.instance.AddSlots(1);
                         GameAnalyticsSDK.GameAnalytics.NewDesignEvent("Tutorial:" + TutorialManager.TutorialStates.BuySlot + ":_Done");
                         MenuScreenToGameObjectLinker.instance.screenMain.GetComponent<MainScreenActions>().CharSelect.UpdateList(AllPersistentInfo.instance.userInfo.monsterSlots);
                         DialogsManager.instance.ShowDialog(
