@@ -258,6 +258,21 @@ namespace Game.Tests
             Assert.Equal(25 - one.forStoreGoods.amount, copy.userCurrencies.currency2);
         }
 
+        [Fact]
+        public void J24_TheFirstSlotTheSlotTutorialSellsIsGivenOnBothSides()
+        {
+            ToMain();
+            Info.userInfo.tutorialProgress &= ~(long)TutorialManager.TutorialStates.BuySlot;
+            Do("tap /Menu/Main/CharSelect/Items/CharSelectBuy(Clone)/Button");
+            GameObject buy = UnityEngine.Object.FindObjectsOfType<StoreOfferSlotItem>().Single(s => s.storeOffer.getStoreGoods is StoreGoodsMonsterSlot && s.storeOffer.getStoreGoods.amount == 1).buyButton.gameObject;
+            Wait(1f);
+            Tap(buy);
+            Tap(buy);
+            Assert.True(Shows(T("DIALOG_BUY_SUCCESS_SUBTITLE")));
+            WaitFor(() => ServerCopy().userInfo.monsterSlots == 2);
+            Assert.Equal((2, 25), (Info.userInfo.monsterSlots, Info.currency2.intValue));
+        }
+
         static void LeaveAQuickFight()
         {
             Do("tap /Menu/FightTypeSelect/QuickFight");

@@ -131,7 +131,7 @@ namespace Game.Tests
         public void J31_TheSelectorSwapsTheCurrentMonsterForAnotherOwnedOne()
         {
             ToMain();
-            HireAnother(4);
+            HireAnother();
             Do("tap /Menu/Main/Fight", "tap /Menu/UserMonsterSelector/Swap");
             UserMonsterSelectorActions selector = MenuScreenToGameObjectLinker.instance.screenUserMonsterSelector.GetComponent<UserMonsterSelectorActions>();
             UserMonsterListItem other = selector.userMonstersList.listItems.Single().GetComponent<UserMonsterListItem>();

@@ -207,15 +207,37 @@ namespace Game.Tests
             WaitFor(() => State == S.main);
         }
 
-        /// <summary>One more monster slot, then this monster hired (it becomes the current one).</summary>
-        protected static void HireAnother(int monsterId)
+        /// <summary>
+        /// As a player finds and hires a monster: a scan near Paris, the camera at a spot of a monster not owned, a tap
+        /// on it (its fight is left at once), then in the monstropedia a slot from the store and the hire. Its id.
+        /// </summary>
+        protected static int HireAnother()
         {
-            string slot = null, bought = null;
-            Info.AddSlots(1, r => slot = r);
-            WaitFor(() => slot != null);
-            Info.BuyMonster(monsterId, r => bought = r);
-            WaitFor(() => bought != null);
-            Assert.Equal("", bought);
+            Do("tap /Menu/Main/Fight", "gps 48.8566 2.3522", "tap /Menu/FightTypeSelect/Seek", "tap /Menu/Scanner/ScanButton");
+            ScannerScreenActions scanner = MenuScreenToGameObjectLinker.instance.screenScanner.GetComponent<ScannerScreenActions>();
+            WaitFor(() => scanner.scanButtonCollider.enabled);
+            Func<PersistentDataStructures.Place, int> monster = p => ((PersistentDataStructures.IPlaceContent)p).placeObjectId;
+            PersistentDataStructures.Place place = ScannerScreenActions.allVisiblePlaces.First(p => PersistentDataStructures.Place.GetPlaceObjectTypeForId(monster(p)) == PersistentDataStructures.PlaceObjectType.Monster && !Info.userOwnedMonsters.ContainsKey(monster(p)));
+            int id = monster(place), index = ScannerScreenActions.allVisiblePlaces.IndexOf(place);
+            Tap(scanner.spotHolder.GetComponentsInChildren<MapVisualSpot>().Single(s => s.place == place).gameObject);
+            Do("tap /Menu/Scanner/Spots/MapSpotInfo(Clone)/SearchButton", FormattableString.Invariant($"gps {place.lat - 0.0003} {place.lon}"));
+            ARGyroObjectHolderController holder = MenuScreenToGameObjectLinker.instance.screenCamera.GetComponentsInChildren<ARGyroMonsterHolderController>().Single(h => h.chosenIndexInAllVisiblePlacesList == index);
+            Tap(holder.actionButtonHolder.GetComponentInChildren<GUIButton2D>().gameObject);
+            WaitFor(() => UnityEngine.Object.FindObjectOfType<FightManager>() != null && !LoadingScreenManager.instance.visible);
+            Do("back");
+            TapText(TranslationManager.instance.GetTranslationString("LEAVE"));
+            WaitFor(() => State == S.fightTypeSelect);
+            Do("tap /Menu/FightTypeSelect/Back", "tap /Menu/TopRow/Monstropedia");
+            Tap(MenuScreenToGameObjectLinker.instance.screenMonstropedia.GetComponentsInChildren<CreatureSlotItem>().Single(s => s.creatureId == id).gameObject);
+            Assert.Same(S.monsterInfo, State);
+            Do("tap /Menu/ManageMonster/Hire");
+            TapText(TranslationManager.instance.GetTranslationString("TO_STORE"));
+            Tap(UnityEngine.Object.FindObjectsOfType<StoreOfferSlotItem>().Single(o => o.storeOffer.getStoreGoods is PersistentDataStructures.StoreGoodsMonsterSlot && o.storeOffer.getStoreGoods.amount == 1).buyButton.gameObject);
+            WaitFor(() => Shows(TranslationManager.instance.GetTranslationString("NICE")));
+            TapText(TranslationManager.instance.GetTranslationString("NICE"));
+            Do("tap /DialogsManager/DialogStore(Clone)/CloseButton", "tap /Menu/ManageMonster/Hire");
+            WaitFor(() => State == S.main);
+            return id;
         }
     }
 }

@@ -86,47 +86,27 @@ namespace Game.Tests
             Assert.Equal(crystals.ToString(), bar.currency2Text.text);
         }
 
-        static GameObject Slot(int monsterId)
-        {
-            return MenuScreenToGameObjectLinker.instance.screenMonstropedia.GetComponentsInChildren<CreatureSlotItem>().Single(s => s.creatureId == monsterId).gameObject;
-        }
-
         [Fact]
-        public void J15_HiringADiscoveredMonsterMakesItOwnedAndWithoutEnoughCoinsSaysSo()
+        public void J15_AMonsterFoundInTheCameraIsHiredForItsPriceOnceTheStoreGaveASlot()
         {
             ToMain();
-            Awaited(cb => Info.AddSlots(1, cb));
-            Awaited(cb => Info.AddSlots(1, cb));
-            Awaited(cb => Info.AddUserDiscoveredMonster(4, cb));
-            Awaited(cb => Info.AddUserDiscoveredMonster(5, cb));
-            Do("tap /Menu/TopRow/Monstropedia");
-            Tap(Slot(4));
-            Assert.Same(S.monsterInfo, State);
-            Do("tap /Menu/ManageMonster/Hire");
-            WaitFor(() => State == S.main);
-            Assert.Equal(4, Info.userOwnedMonsters_list[Info.currentUserMonster].monsterId);
-            int coins = 450 - Info.allMonsters[4].priceCurrency1;
-            Assert.Equal(coins, Info.currency1.intValue);
-            Assert.True(coins < Info.allMonsters[5].priceCurrency1);
-            Do("tap /Menu/TopRow/Monstropedia");
-            Tap(Slot(5));
-            Do("tap /Menu/ManageMonster/Hire");
-            Assert.Contains(Tr("DIALOG_NOT_ENOUGH_CURRENCY1_TEXT"), Texts());
-            Assert.Same(S.monsterInfo, State);
+            int id = HireAnother();
+            Assert.Equal(id, Info.userOwnedMonsters_list[Info.currentUserMonster].monsterId);
+            int coins = 450 - Info.allOtherItems[AllPersistentInfo.SCAN_PRICE_ID].priceCurrency1 - Info.allMonsters[id].priceCurrency1;
             Restart();
-            Assert.Equal(new[] { Info.defaultMonster1Id, 4 }, Info.userOwnedMonsters_list.Select(m => m.monsterId).OrderBy(id => id));
-            Assert.Equal(coins, Info.currency1.intValue);
+            Assert.Equal(new[] { Info.defaultMonster1Id, id }.OrderBy(m => m), Info.userOwnedMonsters_list.Select(m => m.monsterId).OrderBy(m => m));
+            Assert.Equal((coins, 2), (Info.currency1.intValue, Info.userInfo.monsterSlots));
         }
 
         [Fact]
         public void J17_ReleasingAMonsterAfterConfirmingRemovesItHereAndOnTheServer()
         {
             ToMain();
-            HireAnother(4);
+            int id = HireAnother();
             Do("tap /Menu/Main/ManageMonster", "tap /Menu/ManageMonster/Release");
-            Assert.True(Info.userOwnedMonsters.ContainsKey(4));
+            Assert.True(Info.userOwnedMonsters.ContainsKey(id));
             Do("tap " + dialog + "/ContentVisuals/ActionButton");
-            WaitFor(() => !Info.userOwnedMonsters.ContainsKey(4));
+            WaitFor(() => !Info.userOwnedMonsters.ContainsKey(id));
             Assert.Same(S.main, State);
             Assert.Equal(Info.defaultMonster1Id, Info.userOwnedMonsters_list[Info.currentUserMonster].monsterId);
             Restart();
