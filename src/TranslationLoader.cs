@@ -10,13 +10,13 @@ using ixreLia.UI;
 public static class TranslationLoader
 {
     public static List<System.Tuple<string, string, string>> supportedLanguages = new List<System.Tuple<string, string, string>>() {
-        new System.Tuple<string, string, string>("English", "en", "English"),
-        new System.Tuple<string, string, string>("Español", "es", "Spanish"),
-        new System.Tuple<string, string, string>("Deutsch", "de", "German"),
-        new System.Tuple<string, string, string>("Русский", "ru", "Russian"),
-        new System.Tuple<string, string, string>("Italiano", "it", "Italian"),
-        new System.Tuple<string, string, string>("Français", "fr", "French"),
-        new System.Tuple<string, string, string>("Lietuvių", "lt", "Lithuanian")
+        new System.Tuple<string, string, string>("English", "EN", "English"),
+        new System.Tuple<string, string, string>("Español", "ES", "Spanish"),
+        new System.Tuple<string, string, string>("Deutsch", "DE", "German"),
+        new System.Tuple<string, string, string>("Русский", "RU", "Russian"),
+        new System.Tuple<string, string, string>("Italiano", "IT", "Italian"),
+        new System.Tuple<string, string, string>("Français", "FR", "French"),
+        new System.Tuple<string, string, string>("Lietuvių", "LT", "Lithuanian")
     };
 
     /// <summary>Code of the device's language when supported, else of the first language.</summary>

@@ -118,7 +118,7 @@ namespace Game.Tests
             TapText("Deutsch");
             Wait(1f);
             WaitFor(() => AllPersistentInfo.userDataStatus == AllPersistentInfo.UserDataStatus.UpToDate && State == S.title);
-            Assert.Equal("de", Info.language);
+            Assert.Equal("DE", Info.language);
             Assert.Equal("Abbrechen", TranslationManager.instance.GetTranslationString("CANCEL"));
         }
 
