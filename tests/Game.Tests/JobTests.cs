@@ -217,15 +217,17 @@ namespace Game.Tests
         public void J26_ChallengesListHasOneRowEachAndARowShowsItsProgress()
         {
             ToMain();
-            ChallengesManager.instance.UserPedometerCheck(30);
+            ChallengeFightInfo fight = new ChallengeFightInfo();
+            fight.player1Info.coinsCollected = 7;
+            ChallengesManager.instance.UserEndedFight(Info.userOwnedMonsters_list[0], Info.userOwnedMonsters_list[0], false, FightType.RandomPlayer, null, fight);
             Do("tap /Menu/TopRow/Challenges");
             ChallengesScreenActions screen = MenuScreenToGameObjectLinker.instance.screenChallenges.GetComponent<ChallengesScreenActions>();
             Assert.Equal(ChallengesManager.instance.activeChallenges.Count, screen.challengesList.listItems.Count);
-            int steps = ChallengesManager.instance.activeChallenges.FindIndex(c => c is ChallengeStepsWalked);
-            Tap(screen.challengesList.listItems[steps].GetComponent<ChallengesListItemInfo>().GetComponentInChildren<Collider>().gameObject);
-            ChallengeSingle challenge = ChallengesManager.instance.activeChallenges[steps].GetChallengeSingle();
+            int coins = ChallengesManager.instance.activeChallenges.FindIndex(c => c is ChallengeCoinsCollectedManyFights);
+            Tap(screen.challengesList.listItems[coins].GetComponent<ChallengesListItemInfo>().GetComponentInChildren<Collider>().gameObject);
+            ChallengeSingle challenge = ChallengesManager.instance.activeChallenges[coins].GetChallengeSingle();
             Assert.Equal(challenge.caption, screen.infoBox.infoBoxCaption.text);
-            Assert.Contains("30/" + challenge.targetCount, screen.infoBox.infoBoxNotCompletedStatus.text);
+            Assert.Contains("7/" + challenge.targetCount, screen.infoBox.infoBoxNotCompletedStatus.text);
         }
 
         [Fact]

@@ -99,11 +99,13 @@ namespace Game.Tests
         public void ChallengeProgressSurvivesQuittingAndStartingAgain()
         {
             ToMain();
-            ChallengesManager.instance.UserPedometerCheck(30);
-            long id = ChallengesManager.instance.activeChallenges.First(c => c is ChallengeStepsWalked).id;
+            ChallengeFightInfo fight = new ChallengeFightInfo();
+            fight.player1Info.coinsCollected = 7;
+            ChallengesManager.instance.UserEndedFight(Info.userOwnedMonsters_list[0], Info.userOwnedMonsters_list[0], false, FightType.RandomPlayer, null, fight);
+            long id = ChallengesManager.instance.activeChallenges.First(c => c is ChallengeCoinsCollectedManyFights).id;
             Restart();
-            ChallengeBase walk = ChallengesManager.instance.activeChallenges.Single(c => c.id == id);
-            Assert.Equal(30, walk.GetChallengeSingle().progressCount);
+            ChallengeBase coins = ChallengesManager.instance.activeChallenges.Single(c => c.id == id);
+            Assert.Equal(7, coins.GetChallengeSingle().progressCount);
         }
 
         [Fact]
