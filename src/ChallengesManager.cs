@@ -31,6 +31,7 @@ public class ChallengesManager {
 	public List<ChallengeBase> activeChallenges = new List<ChallengeBase>();
 
 	private ChallengeBase _lastCompletedChallenge;
+	private long _justCancelledId = -1;
 
 	#region reconstruction
 
@@ -220,11 +221,11 @@ public class ChallengesManager {
 	}
 
 	/// <summary>
-	/// Not active already, level reached, completion limit not used up (0 means no limit), device
+	/// Not active already nor just cancelled, level reached, completion limit not used up (0 means no limit), device
 	/// features present and, for a monster's challenge, that monster owned.
 	/// </summary>
 	private bool CanActivate(ChallengeBase challenge, int maxMonsterLevel) {
-		if (activeChallenges.Any(active => active.id == challenge.id)) {
+		if (challenge.id == _justCancelledId || activeChallenges.Any(active => active.id == challenge.id)) {
 			return false;
 		}
 		if (challenge.requiredLvl > maxMonsterLevel) {
@@ -329,7 +330,9 @@ public class ChallengesManager {
 			return;
 		}
 		GameAnalytics.NewDesignEvent("Challenges:Cancelled:" + challenge.analyticsName);
+		_justCancelledId = challenge.id;
 		FillToFiveChallenges(false);
+		_justCancelledId = -1;
 		SyncWithBackend();
 		if (GlobalGameStateManager.instance.stateMachine.State == MenuStates.i.challenges) {
 			ChallengesScreenActions screen = MenuScreenToGameObjectLinker.instance.screenChallenges.GetComponent<ChallengesScreenActions>();

@@ -96,6 +96,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ACancelledChallengeIsLeftOutOfTheRefillThatFollowsOnly()
+        {
+            ToMain();
+            ChallengesManager challenges = ChallengesManager.instance;
+            List<ChallengeBase> catalogue = new List<ChallengeBase> {
+                new ChallengeRestoreMonsterHealth { id = 92, caption = "Heal", description = "Heal", chanceToGenerate = 1, targetCount = 3, rewardCurrency1 = 10, canCancel = true },
+            };
+            challenges.ReconstructAll(ChallengeBase.SerializeList(ref catalogue), "[]", "[]");
+            challenges.activeChallenges.Clear();
+            challenges.FillToFiveChallenges(false);
+            Do("tap /Menu/TopRow/Challenges", "tap /Menu/Challenges/List/Items/ChallengeRow(Clone)/Cancel");
+            TapText(TranslationManager.instance.GetTranslationString("YES"));
+            Assert.Empty(challenges.activeChallenges);
+            challenges.FillToFiveChallenges(false);
+            Assert.Single(challenges.activeChallenges);
+        }
+
+        [Fact]
         public void ChallengeProgressSurvivesQuittingAndStartingAgain()
         {
             ToMain();
