@@ -96,14 +96,34 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ACancelledChallengeIsLeftOutOfTheRefillThatFollowsOnly()
+        {
+            ToMain();
+            ChallengesManager challenges = ChallengesManager.instance;
+            List<ChallengeBase> catalogue = new List<ChallengeBase> {
+                new ChallengeRestoreMonsterHealth { id = 92, caption = "Heal", description = "Heal", chanceToGenerate = 1, targetCount = 3, rewardCurrency1 = 10, canCancel = true },
+            };
+            challenges.ReconstructAll(ChallengeBase.SerializeList(ref catalogue), "[]", "[]");
+            challenges.activeChallenges.Clear();
+            challenges.FillToFiveChallenges(false);
+            Do("tap /Menu/TopRow/Challenges", "tap /Menu/Challenges/List/Items/ChallengeRow(Clone)/Cancel");
+            TapText(TranslationManager.instance.GetTranslationString("YES"));
+            Assert.Empty(challenges.activeChallenges);
+            challenges.FillToFiveChallenges(false);
+            Assert.Single(challenges.activeChallenges);
+        }
+
+        [Fact]
         public void ChallengeProgressSurvivesQuittingAndStartingAgain()
         {
             ToMain();
-            ChallengesManager.instance.UserPedometerCheck(30);
-            long id = ChallengesManager.instance.activeChallenges.First(c => c is ChallengeStepsWalked).id;
+            ChallengeFightInfo fight = new ChallengeFightInfo();
+            fight.player1Info.coinsCollected = 7;
+            ChallengesManager.instance.UserEndedFight(Info.userOwnedMonsters_list[0], Info.userOwnedMonsters_list[0], false, FightType.RandomPlayer, null, fight);
+            long id = ChallengesManager.instance.activeChallenges.First(c => c is ChallengeCoinsCollectedManyFights).id;
             Restart();
-            ChallengeBase walk = ChallengesManager.instance.activeChallenges.Single(c => c.id == id);
-            Assert.Equal(30, walk.GetChallengeSingle().progressCount);
+            ChallengeBase coins = ChallengesManager.instance.activeChallenges.Single(c => c.id == id);
+            Assert.Equal(7, coins.GetChallengeSingle().progressCount);
         }
 
         [Fact]
