@@ -440,8 +440,9 @@ public class FightManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Leaving counts as a loss and gives no rewards; leaving too early also keeps the next quick
-    /// fight from offering an easy local monster.
+    /// Leaving counts as a loss and gives no rewards, unless a side's health already reached 0: then
+    /// the fight ends as decided. Leaving too early also keeps the next quick fight from offering
+    /// an easy local monster.
     /// </summary>
     public void OnQuitFightInTheMiddle(bool leavingTooEarly)
     {
@@ -451,6 +452,11 @@ public class FightManager : MonoBehaviour
         }
 
         StopAllCoroutines();
+        if (IsOver())
+        {
+            StartCoroutine(EndFight(_enemy.currentHealth <= 0f && _player.currentHealth > 0f));
+            return;
+        }
         _fightSubState = FightStateEnum.Ended;
         AllPersistentInfo.instance.quitFromPreviousFight = leavingTooEarly;
 
@@ -584,6 +590,10 @@ public class FightManager : MonoBehaviour
 
         if (!showRewards)
         {
+            if (levelsGained > 0)
+            {
+                ShowLevelup(monster, oldLevel + levelsGained, levelsGained, false);
+            }
             return;
         }
 
@@ -592,7 +602,7 @@ public class FightManager : MonoBehaviour
             _rewardsDialog = null;
             if (levelsGained > 0)
             {
-                ShowLevelup(monster, oldLevel + levelsGained, levelsGained);
+                ShowLevelup(monster, oldLevel + levelsGained, levelsGained, true);
             }
             else
             {
@@ -653,7 +663,7 @@ public class FightManager : MonoBehaviour
     /// <summary>
     /// One skill point per level gained; the points are saved once all are spent.
     /// </summary>
-    private void ShowLevelup(OwnedMonster monster, int level, int skillPoints)
+    private void ShowLevelup(OwnedMonster monster, int level, int skillPoints, bool leaveFight)
     {
         bool saved = false;
         IDialog levelupDialog = null;
@@ -667,7 +677,10 @@ public class FightManager : MonoBehaviour
 
             AllPersistentInfo.instance.UpdateUserOwnedMonster(monster.monsterId, attack: monster.attack + attackInc, defence: monster.defence + defenceInc, luck: monster.luck + luckInc);
             DialogsManager.instance.HideDialog(levelupDialog);
-            LeaveFight();
+            if (leaveFight)
+            {
+                LeaveFight();
+            }
         });
     }
 

@@ -209,6 +209,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void J38_LeavingAfterTheKillingBlowBeforeTheEndStillCountsTheWinAndItsRewards()
+        {
+            ToMain();
+            // The first turn, so a strong random opponent cannot win first.
+            Saved(r => Info.UpdateUserOwnedMonster(Mine.monsterId, attack: 5000, luck: 100000, onResult: r));
+            int coins = Info.currency1.intValue, xp = Mine.experience;
+            OwnedMonster enemy = QuickFight();
+
+            Do("tap " + ui + "AbilityButtons/Ability1Button", "tap " + ui + "SecondClickCatcher");
+            Until(() => enemy.currentHealth <= 0);
+            Assert.False(Is(FightManager.FightStateEnum.Ended));
+            Do("back");
+            TapText(T("LEAVE"));
+            WaitFor(() => State == S.fightTypeSelect && Info.userInfo.totalWonFights == 1);
+            Assert.Equal(1, Info.rateWins);
+            Assert.False(Info.quitFromPreviousFight);
+            Assert.True(Mine.experience > xp);
+            Assert.Equal(coins + 5 + 2 * enemy.level, Info.currency1.intValue);
+        }
+
+        [Fact]
         public void J40_ALostFightThatCrossesALevelShowsTheLevelUpAndSavesTheSpentPoint()
         {
             ToMain();
@@ -240,6 +261,28 @@ namespace Game.Tests
             Restart();
             Assert.Equal(attack + 1, Mine.attack);
             Assert.Equal(xp + xpGained, Mine.experience);
+        }
+
+        [Fact]
+        public void J40_BackRightAfterAFightThatCrossesALevelStillShowsTheLevelUpAndSavesThePoint()
+        {
+            ToMain();
+            Saved(r => Info.UpdateUserOwnedMonster(Mine.monsterId, attack: 5000, addExperience: OwnedMonster.GetNeededXPAtLevel(2) - 1, onResult: r));
+            QuickFight();
+
+            Do("tap " + ui + "AbilityButtons/Ability1Button", "tap " + ui + "SecondClickCatcher");
+            Until(() => Is(FightManager.FightStateEnum.Ended));
+            Do("back");
+            WaitFor(() => State == S.fightTypeSelect);
+            Assert.Equal(2, Mine.level);
+            Assert.Contains(T("DIALOG_LEVELUP_CAPTION"), Texts());
+            Do("tap /DialogsManager/DialogWithFancyHeader(Clone)/ContentHolder/DialogContentLevelup(Clone)/AttackAdd");
+            WaitFor(() => Mine.attack == 5001);
+            Assert.DoesNotContain(T("DIALOG_LEVELUP_CAPTION"), Texts());
+            Assert.Equal(S.fightTypeSelect, State);
+            Wait(0.5f);
+            Restart();
+            Assert.Equal(5001, Mine.attack);
         }
 
         // The rules the fight rests on, on fighters of the catalogue's first monster (attack 11, defence 9, 100 health).
