@@ -212,8 +212,7 @@ namespace Game.Tests
         public void J38_LeavingAfterTheKillingBlowBeforeTheEndStillCountsTheWinAndItsRewards()
         {
             ToMain();
-            // The first turn, so a strong random opponent cannot win first.
-            Saved(r => Info.UpdateUserOwnedMonster(Mine.monsterId, attack: 5000, luck: 100000, onResult: r));
+            Saved(r => Info.UpdateUserOwnedMonster(Mine.monsterId, attack: 5000, onResult: r));
             int coins = Info.currency1.intValue, xp = Mine.experience;
             OwnedMonster enemy = QuickFight();
 
