@@ -44,7 +44,8 @@ namespace Game.Tests
         {
             ToMain();
             Assert.True(MenuScreenToGameObjectLinker.instance.screenMain.activeInHierarchy);
-            int random = ChallengesManager.instance.allChallenges.Count(c => c is IActivateChallengeRandomly r && r.chanceToGenerate > 0);
+            // No step counter on this device, so the step challenges are not offered.
+            int random = ChallengesManager.instance.allChallenges.Count(c => c is IActivateChallengeRandomly r && r.chanceToGenerate > 0 && !c.requiredFeatures.Contains(DeviceFeatures.Pedometer));
             Assert.Equal(System.Math.Min(5, random), ChallengesManager.instance.activeChallenges.Count);
         }
 
