@@ -170,22 +170,23 @@ public class BackendAPI
 		request.AddStringBody(body, DataFormat.Json);
 		RestClient restClient = client;
 		lastCall = lastCall.ContinueWith(previous => restClient.ExecuteAsync(request)).Unwrap().ContinueWith(task => {
-			Response<TResp> response = null;
-			string error = null;
-			try {
-				if (task.IsFaulted || !task.Result.IsSuccessful) {
-					error = task.IsFaulted ? task.Exception.GetBaseException().Message : task.Result.StatusCode + " " + task.Result.ErrorMessage;
-				} else {
-					response = SerializationHelper.DeserializeObject<Response<TResp>>(task.Result.Content);
-					if (response == null || !response.IsHashValid()) {
-						error = "bad answer";
-						response = null;
-					}
-				}
-			} catch (Exception e) {
-				error = e.Message;
-			}
+			// Read on the main thread too: the answer's setters read AllPersistentInfo.
 			evriniaManagerMonoBehaviour.StaticQueueEvent(delegate {
+				Response<TResp> response = null;
+				string error = null;
+				try {
+					if (task.IsFaulted || !task.Result.IsSuccessful) {
+						error = task.IsFaulted ? task.Exception.GetBaseException().Message : task.Result.StatusCode + " " + task.Result.ErrorMessage;
+					} else {
+						response = SerializationHelper.DeserializeObject<Response<TResp>>(task.Result.Content);
+						if (response == null || !response.IsHashValid()) {
+							error = "bad answer";
+							response = null;
+						}
+					}
+				} catch (Exception e) {
+					error = e.Message;
+				}
 				if (response != null) {
 					if (response.prevUpdateTimestamp > 0 && AllPersistentInfo.isInstanceLoaded == true) {
 						AllPersistentInfo.instance.prevUserDataUpdateTimestamp = response.prevUpdateTimestamp;
