@@ -47,13 +47,15 @@ namespace Game.Tests
         /// <summary>A new process on the same device: statics, engine and PlayerPrefs cache start over.</summary>
         void StartGame(bool waitForData = true)
         {
-            PlayerLoop.Reset();
             if (restoreStatics == null) restoreStatics = RecordStatics(typeof(AllPersistentInfo).Assembly, typeof(Go).Assembly);
-            // Answers still coming in are queued under this lock, so the queues are emptied under it too.
-            lock (typeof(ixreLia.Internal.evriniaManagerMonoBehaviour).GetField("_queueLock", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))
-            {
-                restoreStatics.ForEach(restore => restore());
-            }
+            PlayerLoop.Reset();
+            RestoreStatics();
+            // The last game's AllPersistentInfo reads evriniaManagerMonoBehaviour.instance in its finalizer, which builds
+            // one where none is set: let it run now, and clear what it built, not while this game builds its scene.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            PlayerLoop.Reset();
+            RestoreStatics();
             typeof(PlayerPrefs).GetField("loadedFrom", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             Player.Scenes.RegisterAll();
             Application.LoadLevel("MenuScene");
@@ -70,6 +72,15 @@ namespace Game.Tests
             }
             EndGame();
             StartGame(waitForData);
+        }
+
+        static void RestoreStatics()
+        {
+            // Answers still coming in are queued under this lock, so the queues are emptied under it too.
+            lock (typeof(ixreLia.Internal.evriniaManagerMonoBehaviour).GetField("_queueLock", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))
+            {
+                restoreStatics.ForEach(restore => restore());
+            }
         }
 
         /// <summary>
