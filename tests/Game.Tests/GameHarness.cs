@@ -130,9 +130,8 @@ namespace Game.Tests
 
         public void Dispose()
         {
-            PlayerLoop.Reset();
-            server.Dispose();
             EndGame();
+            server.Dispose();
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", environment[0]);
             Environment.SetEnvironmentVariable("GAME_SERVER_URL", environment[1]);
             try { Directory.Delete(dataDir, true); } catch (IOException) { }
