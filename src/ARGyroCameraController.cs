@@ -200,7 +200,7 @@ public class ARGyroCameraController : MonoBehaviour
                         ARCameraObject.transform.LookAt(_currClosestMonster.transform, ARCameraObject.transform.up);
                     }
                 }
-			    if(Screen.orientation == ScreenOrientation.LandscapeRight || orientation == ScreenOrientation.LandscapeRight)
+			    if(Input.accelerationEventCount > 0 && (Screen.orientation == ScreenOrientation.LandscapeRight || orientation == ScreenOrientation.LandscapeRight))
                 {
 				    ARCameraObject.transform.Rotate(new Vector3(0, 0, 180), Space.Self);
 			    }
