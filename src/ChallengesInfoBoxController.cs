@@ -34,25 +34,26 @@ public class ChallengesInfoBoxController : MonoBehaviour {
 				buttonCollider.enabled = false;
 			}
 			
-			// Index is read again inside the callback, so if the shown challenge changes before
-			// the callback runs, a different entry gets logged and completed.
-			PersistentDataStructures.ChallengeSingle challengeToComplete = ChallengesManager.instance.activeChallenges[_challengeIdInList].GetChallengeSingle();
+			// Index is captured here, so the callback logs and completes the entry that was clicked
+			// even if the shown challenge changes before it runs.
+			int challengeIdInList = _challengeIdInList;
+			PersistentDataStructures.ChallengeSingle challengeToComplete = ChallengesManager.instance.activeChallenges[challengeIdInList].GetChallengeSingle();
 			AllPersistentInfo.instance.AddCurrencies(challengeToComplete.rewardCurrency1, 0, (string result) => {
 				// Resource event is sent whether or not adding currency succeeded; only the steps
 				// below need an empty result.
-				GameAnalytics.NewResourceEvent(GAResourceFlowType.Source, "Coins", challengeToComplete.rewardCurrency1, "Challenge", ChallengesManager.instance.activeChallenges[_challengeIdInList] is PersistentDataStructures.ChallengeSingle ? "Single" : "Continuous");
+				GameAnalytics.NewResourceEvent(GAResourceFlowType.Source, "Coins", challengeToComplete.rewardCurrency1, "Challenge", ChallengesManager.instance.activeChallenges[challengeIdInList] is PersistentDataStructures.ChallengeSingle ? "Single" : "Continuous");
 
 				if (string.IsNullOrEmpty(result))
 				{
 					// A true result switches back to the generic info box, otherwise this entry is
 					// shown again at the same index.
-					if (ChallengesManager.instance.CompleteActiveChallenge(_challengeIdInList))
+					if (ChallengesManager.instance.CompleteActiveChallenge(challengeIdInList))
 					{
 						ShowGenericInfo();
 					}
 					else
 					{
-						ShowChallengeInfo(_challengeIdInList);
+						ShowChallengeInfo(challengeIdInList);
 					}
 					
 					listToUpdate.UpdateList(-1);

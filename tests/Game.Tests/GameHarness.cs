@@ -206,8 +206,8 @@ namespace Game.Tests
             return Texts().Any(t => t.Contains(text));
         }
 
-        /// <summary>A tap on this object, as the start's tap does for a path (for rows that share a name).</summary>
-        protected static void Tap(GameObject target)
+        /// <summary>A tap on this object, as the start's tap does for a path (for rows that share a name); then frames run for thenWait seconds.</summary>
+        protected static void Tap(GameObject target, float thenWait = 0.5f)
         {
             Assert.True(target != null && target.activeInHierarchy, "nothing to tap");
             Vector2 p = Player.Program.ScreenPointOf(target);
@@ -217,7 +217,7 @@ namespace Game.Tests
                 PlayerLoop.Tick(frameTime);
             }
             Input.SetTouches();
-            Wait(0.5f);
+            if (thenWait > 0f) Wait(thenWait);
         }
 
         /// <summary>Taps the touchable that holds the active text.</summary>

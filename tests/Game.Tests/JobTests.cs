@@ -239,6 +239,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void J26_CollectingCompletesTheCollectedChallengeWhenAnotherIsPickedBeforeTheAnswer()
+        {
+            ToMain();
+            ChallengeFightInfo fight = new ChallengeFightInfo();
+            fight.player1Info.coinsCollected = 10;
+            ChallengesManager.instance.UserEndedFight(Info.userOwnedMonsters_list[0], Info.userOwnedMonsters_list[0], false, FightType.RandomPlayer, null, fight);
+            Do("tap /Menu/TopRow/Challenges");
+            ChallengesScreenActions screen = MenuScreenToGameObjectLinker.instance.screenChallenges.GetComponent<ChallengesScreenActions>();
+            ChallengeBase coins = ChallengesManager.instance.activeChallenges.First(c => c is ChallengeCoinsCollectedManyFights), other = ChallengesManager.instance.activeChallenges.First(c => c != coins);
+            System.Func<ChallengeBase, GameObject> row = c => screen.challengesList.listItems[ChallengesManager.instance.activeChallenges.IndexOf(c)].GetComponentInChildren<Collider>().gameObject;
+            Tap(row(coins));
+            int money = Info.currency1.intValue;
+            Tap(screen.infoBox.infoBoxCompletedButton.gameObject, 0f);
+            Tap(row(other));
+            WaitFor(() => !ChallengesManager.instance.activeChallenges.Contains(coins));
+            Assert.Contains(other, ChallengesManager.instance.activeChallenges);
+            Assert.Equal(money + coins.GetChallengeSingle().rewardCurrency1, Info.currency1.intValue);
+        }
+
+        [Fact]
         public void J41_AccountNameRefusesEmptyAndTooLongNamesAndSavesAGoodOne()
         {
             ToMain();
