@@ -29,8 +29,8 @@ public class CraftingScreenActions : MonoBehaviour
 	protected List<PersistentDataStructures.Recipe> _cookieRecipes = new List<PersistentDataStructures.Recipe>();
 	protected List<PersistentDataStructures.Recipe> _drinkRecipes = new List<PersistentDataStructures.Recipe>();
 	/// <summary>
-	/// Starts at 0, so the first rebuild happens only once the max monster level and the recipes
-	/// version are both above 0.
+	/// Starts at 0, so the first rebuild happens only once the max monster level or the recipes
+	/// version is above 0.
 	/// </summary>
 	protected int _prevMaxUserOwnedMonsterLevel;
 	protected int _prevRecipesVersion;
@@ -59,10 +59,9 @@ public class CraftingScreenActions : MonoBehaviour
 
 	protected void UpdateRecipesLists()
 	{
-		// Both must have grown since the last build; a new recipes version with no level increase,
-		// or the reverse, keeps the old lists.
+		// Either one growing since the last build triggers a rebuild of the lists.
 		if (this._prevMaxUserOwnedMonsterLevel < AllPersistentInfo.instance.userInfo.maxMonsterLevel
-			&& this._prevRecipesVersion < AllPersistentInfo.instance.allRecipesVersion)
+			|| this._prevRecipesVersion < AllPersistentInfo.instance.allRecipesVersion)
 		{
 			this._ingredientRecipes.Clear();
 			this._cookieRecipes.Clear();

@@ -202,6 +202,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void J21_ARecipeOfTheNextLevelIsListedOnceAMonsterReachesIt()
+        {
+            ToMain();
+            Func<bool> listed = () => MenuScreenToGameObjectLinker.instance.screenCrafting.GetComponentsInChildren<CraftingSlotItem>().Any(s => s.recipe.id == 3);
+            Do("tap /Menu/TopRow/Crafting", "tap /Menu/Crafting/Tabs/Cookies");
+            Assert.False(listed());
+            Do("back");
+            string result = null;
+            Info.UpdateUserOwnedMonster(Info.userOwnedMonsters_list[0].monsterId, addExperience: OwnedMonster.GetNeededXPAtLevel(2), onResult: r => result = r);
+            WaitFor(() => result != null);
+            Do("tap /Menu/TopRow/Crafting", "tap /Menu/Crafting/Tabs/Cookies");
+            Assert.True(listed());
+        }
+
+        [Fact]
         public void J21_ANewKindOfDrinkWithTheBoxFullOffersTwoSlotsAndIsCraftedOnceBought()
         {
             ToMain();
