@@ -308,14 +308,14 @@ public class DialogStoreActions : MonoBehaviour, IDialogActions
 
     /// <summary>
     /// Lays the currencies out right to left from x = 0. With a currency2 width of 2 its icon is at
-    /// -2.35, the currency1 text anchor is at -3.25 and the text at -5.25, and with a currency1
+    /// -2.35, the currency1 text is at -3.25, and with a currency1
     /// width of 1.5 its icon is at -5.1.
     /// </summary>
     void UpdateCurrencyPositions()
     {
         currency2Icon.transform.localPosition = new Vector3(-currency2Text.MeasureStringWidth() - 0.35f, currency2Icon.transform.localPosition.y, currency2Icon.transform.localPosition.z);
         var currency1TextPositionX = currency2Icon.transform.localPosition.x - 0.9f;
-        currency1Text.transform.localPosition = new Vector3(currency1TextPositionX - 2f, currency1Text.transform.localPosition.y, currency1Text.transform.localPosition.z);
+        currency1Text.transform.localPosition = new Vector3(currency1TextPositionX, currency1Text.transform.localPosition.y, currency1Text.transform.localPosition.z);
         currency1Icon.transform.localPosition = new Vector3(currency1TextPositionX - currency1Text.MeasureStringWidth() - 0.35f, currency1Icon.transform.localPosition.y, currency1Icon.transform.localPosition.z);
     }
 
