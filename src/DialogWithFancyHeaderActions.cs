@@ -122,7 +122,7 @@ public class DialogWithFancyHeaderActions : DialogActionsBase
 
         // Insets the box by the margin on both sides; a width of 16 gives 15.5.
         var contentBoxWidth = dialogWidth - ContentBoxMarginToHeader_width * 2;
-        contentBox.transform.localPosition = new Vector3(ContentBoxMarginToHeader_width, -contentVisuals.transform.localPosition.y - Header_visual_height, contentBox.transform.localPosition.z);
+        contentBox.transform.localPosition = new Vector3(ContentBoxMarginToHeader_width, -Header_visual_height, contentBox.transform.localPosition.z);
         contentBox.GetComponent<SpriteSliced>().width = contentBoxWidth;
         // The height is measured from the header's bottom edge down to the content origin.
         contentBox.GetComponent<SpriteSliced>().height = -contentVisuals.transform.localPosition.y - Header_visual_height;
