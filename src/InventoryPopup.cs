@@ -116,6 +116,10 @@ public class InventoryPopup : MonoBehaviour, IDialog
     {
         // Hiding first clears the static lists and deregisters from DialogsManager before they are
         // refilled.
+        if (_activeInventoryPopup != null && _activeInventoryPopup != this)
+        {
+            _activeInventoryPopup.HideInventory();
+        }
         if (_isVisible)
         {
             HideInventory();
