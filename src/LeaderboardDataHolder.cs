@@ -468,7 +468,7 @@ public class LeaderboardDataHolder : MonoBehaviour
                             }
                             else
                             {
-                                if (entry.Value.isFriend)
+                                if (entry.Value != null && entry.Value.isFriend)
                                 {
                                     myEntry = false;
                                 }
