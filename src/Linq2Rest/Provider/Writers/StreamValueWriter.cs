@@ -16,8 +16,12 @@ namespace Linq2Rest.Provider.Writers
                 stream.Seek(0, SeekOrigin.Begin);
             }
 
-            var bytes = new byte[stream.Length];
-            stream.Read(bytes, 0, bytes.Length);
+            byte[] bytes;
+            using (var buffer = new MemoryStream())
+            {
+                stream.CopyTo(buffer);
+                bytes = buffer.ToArray();
+            }
             var base64 = Convert.ToBase64String(bytes);
             return string.Format("X'{0}'", base64);
         }
