@@ -539,7 +539,7 @@ namespace PersistentDataStructures {
 			ChallengeBase curChallenge = currentChallenge;
 			for (; !(curChallenge is ChallengeSingle); curChallenge = ((ChallengeContinuous)curChallenge).currentChallenge) {
 				if (!(curChallenge is ChallengeContinuous)) {
-					Debug.LogError("No ChallengeSingle found... " + curChallenge.ToString());
+					Debug.LogError("No ChallengeSingle found... " + curChallenge);
 					return null;
 				}
 			}
