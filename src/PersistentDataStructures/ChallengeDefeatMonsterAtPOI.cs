@@ -50,6 +50,8 @@ namespace PersistentDataStructures
 			POIPlace placeToAdd = monsterAtPlace as POIPlace;
 			if (placeToAdd == null)
 			{
+				if (monsterAtPlace == null)
+					return null;
 				placeToAdd = new POIPlace();
 				placeToAdd.lon = monsterAtPlace.lon;
 				placeToAdd.lat = monsterAtPlace.lat;
