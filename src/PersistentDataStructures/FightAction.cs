@@ -520,7 +520,7 @@ namespace PersistentDataStructures
 								// If the indicator never reached half scale during the animation,
 								// the projectile is still fired afterwards so an effect always
 								// appears.
-								if (!hasInstantiatedProjectile) {
+								if (!hasInstantiatedProjectile && attacker.attackEffectIndicator != null) {
 									projectile = InstantiateRangeParticleEffect(attacker.attackEffectIndicator, abilityTypeName);
 								}
 
