@@ -9,19 +9,24 @@ public class TextFadeOut : MonoBehaviour
     public ixreLia.UI.Text2D text;
     private Color vissibleColor;
     private Color invisibleColor;
+    private bool colorsTaken;
 
     private GoTweenConfig _scaleUpConfig = new GoTweenConfig().setEaseType(GoEaseType.BackOut);
     private GoTweenConfig _scaleDownConfig = new GoTweenConfig().setEaseType(GoEaseType.CubicIn);
     private GoTweenChain chainTween;
 
     /// <summary>
-    /// Takes the authored color on every enable, then starts transparent. FadeInOut uses the colors
+    /// Takes the authored color on the first enable, then starts transparent on every enable. FadeInOut uses the colors
     /// taken here.
     /// </summary>
     private void OnEnable()
     {
-        vissibleColor = text.color;
-        invisibleColor = text.color;
+        if (!colorsTaken)
+        {
+            vissibleColor = text.color;
+            colorsTaken = true;
+        }
+        invisibleColor = vissibleColor;
         invisibleColor.a = 0;
         text.color = invisibleColor;
     }
