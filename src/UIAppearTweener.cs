@@ -77,7 +77,7 @@ public class UIAppearTweener : MonoBehaviour {
         }
         // Skip re-enabling in the same frame as a disable, which would restart the animation on a
         // quick off/on toggle.
-        if (!Mathf.Approximately(_disableTime, Time.unscaledTime))
+        if (!Mathf.Approximately(_disableTime, Time.unscaledTime) && _tweenConfig != null)
         {
             if (onlyStartTweenIfTime == -1 || onlyStartTweenIfTime == Time.unscaledTime)
             {
@@ -150,6 +150,7 @@ public class UIAppearTweener : MonoBehaviour {
         if (_tween != null)
         {
 
+            _initialScale = transform.localScale;
             OnReposition();
         }
         else
