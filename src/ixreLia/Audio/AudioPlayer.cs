@@ -173,7 +173,7 @@ namespace ixreLia.Audio
                 return 0;
             }
             else
-                return audio.clip.length;
+                return audio.source.clip.length;
         }
 
         public void PlaySound(string soundName, float delay)
