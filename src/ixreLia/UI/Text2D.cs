@@ -1047,7 +1047,8 @@ namespace ixreLia.UI
                             int countJ = _lineWrapsPositions[ currentBreakLineInfoIdx ].lineStartPosition ;
                             for( ; countJ <= _lineWrapsPositions[ currentBreakLineInfoIdx ].lineEndPosition ; countJ ++ )
                             {
-                                textSymbolSprites_[ countJ ].transform.localPosition = new Vector3( textSymbolSprites_[ countJ ].transform.localPosition.x + ( addedPerWhiteSpace * numberOfWhiteSpaces ), textSymbolSprites_[ countJ ].transform.localPosition.y , 0.0f ) ;
+                                if( textSymbolSprites_[ countJ ] != null )
+                                    textSymbolSprites_[ countJ ].transform.localPosition = new Vector3( textSymbolSprites_[ countJ ].transform.localPosition.x + ( addedPerWhiteSpace * numberOfWhiteSpaces ), textSymbolSprites_[ countJ ].transform.localPosition.y , 0.0f ) ;
                                 
                                 if( isWhitespacePerCharInText[ countJ ] )
                                 {
@@ -1070,7 +1071,8 @@ namespace ixreLia.UI
                     int countJ = _lineWrapsPositions[ currentBreakLineInfoIdx ].lineStartPosition ;
                     for( ; countJ <= _lineWrapsPositions[ currentBreakLineInfoIdx ].lineEndPosition ; countJ ++ )
                     {
-                        textSymbolSprites_[ countJ ].transform.localPosition = new Vector3( textSymbolSprites_[ countJ ].transform.localPosition.x + addedPerLine , textSymbolSprites_[ countJ ].transform.localPosition.y , 0.0f ) ;
+                        if( textSymbolSprites_[ countJ ] != null )
+                            textSymbolSprites_[ countJ ].transform.localPosition = new Vector3( textSymbolSprites_[ countJ ].transform.localPosition.x + addedPerLine , textSymbolSprites_[ countJ ].transform.localPosition.y , 0.0f ) ;
                     }
                 }
             }
@@ -1085,7 +1087,8 @@ namespace ixreLia.UI
                     int countJ = _lineWrapsPositions[ currentBreakLineInfoIdx ].lineStartPosition ;
                     for( ; countJ <= _lineWrapsPositions[ currentBreakLineInfoIdx ].lineEndPosition ; countJ ++ )
                     {
-                        textSymbolSprites_[ countJ ].transform.localPosition = new Vector3( textSymbolSprites_[ countJ ].transform.localPosition.x + addedPerLine , textSymbolSprites_[ countJ ].transform.localPosition.y , 0.0f ) ;
+                        if( textSymbolSprites_[ countJ ] != null )
+                            textSymbolSprites_[ countJ ].transform.localPosition = new Vector3( textSymbolSprites_[ countJ ].transform.localPosition.x + addedPerLine , textSymbolSprites_[ countJ ].transform.localPosition.y , 0.0f ) ;
                     }
                 }
             }
