@@ -108,7 +108,7 @@ namespace Game.Tests
             // J37: the hit dropped coins and a bomb; one coin is picked, then the bomb takes the rest.
             CoinDropController drop = GeneralUI.coinDropController;
             Until(() => Dropped<Coin>().Count >= 2 && Dropped<Bomb>().Count == 1, 1.5f);
-            Tap(Dropped<Coin>()[0].gameObject);
+            Tap(Dropped<Coin>().OrderByDescending(c => (c.transform.position - Dropped<Bomb>()[0].transform.position).sqrMagnitude).First().gameObject);
             Assert.Equal(1, drop.coinsCollected);
             Tap(Dropped<Bomb>()[0].gameObject);
             Assert.Equal(1, drop.bombsCollected);

@@ -122,7 +122,10 @@ namespace Game.Tests
             Do("tap /Fight/UserActionSelect/AbilityButtons/Ability1Button", "tap /Fight/UserActionSelect/SecondClickCatcher");
             CoinDropController drop = FightScreenToGameObjectLinker.instance.screenGeneralUI.GetComponent<GeneralUIActions>().coinDropController;
             Vector3 pool = drop.droppableObjectPoolHolder.position;
-            Func<Coin> coin = () => UnityEngine.Object.FindObjectsOfType<Coin>().FirstOrDefault(c => c.GetComponent<DroppableObject>().currentState == DroppableObject.DropState.Enabled && c.transform.position != pool);
+            bool Landed(Component d) => d.GetComponent<DroppableObject>().currentState == DroppableObject.DropState.Enabled && d.transform.position != pool;
+            Func<Bomb> bomb = () => UnityEngine.Object.FindObjectsOfType<Bomb>().FirstOrDefault(Landed);
+            // The coin farthest from the bomb: drops may overlap, and a tap where both lie takes the bomb.
+            Func<Coin> coin = () => bomb() == null ? null : UnityEngine.Object.FindObjectsOfType<Coin>().Where(Landed).OrderByDescending(c => (c.transform.position - bomb().transform.position).sqrMagnitude).FirstOrDefault();
             WaitFor(() => coin() != null);
             Tap(coin().gameObject);
             Assert.Equal(1, drop.coinsCollected);
