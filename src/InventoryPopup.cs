@@ -353,12 +353,6 @@ public class InventoryPopup : MonoBehaviour, IDialog
             }
         }
 
-        // Hides any other open popup. If the previous active popup is this one, it is hidden
-        // again, and the flags set above are reset.
-        if (_activeInventoryPopup != null)
-        {
-            _activeInventoryPopup.HideInventory();
-        }
         // Becomes the single active popup checked by isAnyVisible.
         _activeInventoryPopup = this;
     }
