@@ -81,13 +81,6 @@ namespace Game.Tests
             return new[] { actions.ability1CooldownMarker, actions.ability2CooldownMarker, actions.ability3CooldownMarker }[slot - 1].cooldownText.text;
         }
 
-        /// <summary>Coins or bombs lying on the ground ready to be picked (the pool keeps the others out of sight).</summary>
-        static List<DroppableObject> Dropped<T>() where T : Component
-        {
-            Vector3 pool = GeneralUI.coinDropController.droppableObjectPoolHolder.position;
-            return UnityEngine.Object.FindObjectsOfType<DroppableObject>().Where(d => d.GetComponent<T>() != null && d.currentState == DroppableObject.DropState.Enabled && d.transform.position != pool).ToList();
-        }
-
         static int Number(Text2D text) { return int.Parse(text.text.TrimStart('+')); }
 
         [Fact]
@@ -108,7 +101,7 @@ namespace Game.Tests
             // J37: the hit dropped coins and a bomb; one coin is picked, then the bomb takes the rest.
             CoinDropController drop = GeneralUI.coinDropController;
             Until(() => Dropped<Coin>().Count >= 2 && Dropped<Bomb>().Count == 1, 1.5f);
-            Tap(Dropped<Coin>().OrderByDescending(c => (c.transform.position - Dropped<Bomb>()[0].transform.position).sqrMagnitude).First().gameObject);
+            Tap(CoinAwayFromTheBomb());
             Assert.Equal(1, drop.coinsCollected);
             Tap(Dropped<Bomb>()[0].gameObject);
             Assert.Equal(1, drop.bombsCollected);

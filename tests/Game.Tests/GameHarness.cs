@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using ixreLia.UI;
+using PersistentDataStructures;
 using UnityEngine;
 using Xunit;
 
@@ -218,6 +219,28 @@ namespace Game.Tests
             }
             Input.SetTouches();
             if (thenWait > 0f) Wait(thenWait);
+        }
+
+        /// <summary>A lost quick fight of the first monster in which this many coins were picked up, reported to the challenges as the fight does.</summary>
+        protected static void FightEndedWithCoins(int coins)
+        {
+            ChallengeFightInfo fight = new ChallengeFightInfo();
+            fight.player1Info.coinsCollected = coins;
+            ChallengesManager.instance.UserEndedFight(Info.userOwnedMonsters_list[0], Info.userOwnedMonsters_list[0], false, FightType.RandomPlayer, null, fight);
+        }
+
+        /// <summary>Coins or bombs lying on the ground ready to be picked (the pool keeps the others out of sight).</summary>
+        protected static List<DroppableObject> Dropped<T>() where T : Component
+        {
+            Vector3 pool = FightScreenToGameObjectLinker.instance.screenGeneralUI.GetComponent<GeneralUIActions>().coinDropController.droppableObjectPoolHolder.position;
+            return UnityEngine.Object.FindObjectsOfType<DroppableObject>().Where(d => d.GetComponent<T>() != null && d.currentState == DroppableObject.DropState.Enabled && d.transform.position != pool).ToList();
+        }
+
+        /// <summary>The landed coin farthest from the landed bomb (drops may overlap, and a tap where both lie takes the bomb); null before both have landed.</summary>
+        protected static GameObject CoinAwayFromTheBomb()
+        {
+            List<DroppableObject> bombs = Dropped<Bomb>();
+            return bombs.Count == 0 ? null : Dropped<Coin>().OrderByDescending(c => (c.transform.position - bombs[0].transform.position).sqrMagnitude).FirstOrDefault()?.gameObject;
         }
 
         /// <summary>Taps the touchable that holds the active text.</summary>

@@ -225,9 +225,7 @@ namespace Game.Tests
         public void J26_ChallengesListHasOneRowEachAndARowShowsItsProgress()
         {
             ToMain();
-            ChallengeFightInfo fight = new ChallengeFightInfo();
-            fight.player1Info.coinsCollected = 7;
-            ChallengesManager.instance.UserEndedFight(Info.userOwnedMonsters_list[0], Info.userOwnedMonsters_list[0], false, FightType.RandomPlayer, null, fight);
+            FightEndedWithCoins(7);
             Do("tap /Menu/TopRow/Challenges");
             ChallengesScreenActions screen = MenuScreenToGameObjectLinker.instance.screenChallenges.GetComponent<ChallengesScreenActions>();
             Assert.Equal(ChallengesManager.instance.activeChallenges.Count, screen.challengesList.listItems.Count);
@@ -242,9 +240,7 @@ namespace Game.Tests
         public void J26_CollectingCompletesTheCollectedChallengeWhenAnotherIsPickedBeforeTheAnswer()
         {
             ToMain();
-            ChallengeFightInfo fight = new ChallengeFightInfo();
-            fight.player1Info.coinsCollected = 10;
-            ChallengesManager.instance.UserEndedFight(Info.userOwnedMonsters_list[0], Info.userOwnedMonsters_list[0], false, FightType.RandomPlayer, null, fight);
+            FightEndedWithCoins(10);
             Do("tap /Menu/TopRow/Challenges");
             ChallengesScreenActions screen = MenuScreenToGameObjectLinker.instance.screenChallenges.GetComponent<ChallengesScreenActions>();
             ChallengeBase coins = ChallengesManager.instance.activeChallenges.First(c => c is ChallengeCoinsCollectedManyFights), other = ChallengesManager.instance.activeChallenges.First(c => c != coins);

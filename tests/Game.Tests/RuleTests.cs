@@ -117,9 +117,7 @@ namespace Game.Tests
         public void ChallengeProgressSurvivesQuittingAndStartingAgain()
         {
             ToMain();
-            ChallengeFightInfo fight = new ChallengeFightInfo();
-            fight.player1Info.coinsCollected = 7;
-            ChallengesManager.instance.UserEndedFight(Info.userOwnedMonsters_list[0], Info.userOwnedMonsters_list[0], false, FightType.RandomPlayer, null, fight);
+            FightEndedWithCoins(7);
             long id = ChallengesManager.instance.activeChallenges.First(c => c is ChallengeCoinsCollectedManyFights).id;
             Restart();
             ChallengeBase coins = ChallengesManager.instance.activeChallenges.Single(c => c.id == id);

@@ -121,13 +121,8 @@ namespace Game.Tests
             int enemy = Info.chosenEnemyMonster.monsterId;
             Do("tap /Fight/UserActionSelect/AbilityButtons/Ability1Button", "tap /Fight/UserActionSelect/SecondClickCatcher");
             CoinDropController drop = FightScreenToGameObjectLinker.instance.screenGeneralUI.GetComponent<GeneralUIActions>().coinDropController;
-            Vector3 pool = drop.droppableObjectPoolHolder.position;
-            bool Landed(Component d) => d.GetComponent<DroppableObject>().currentState == DroppableObject.DropState.Enabled && d.transform.position != pool;
-            Func<Bomb> bomb = () => UnityEngine.Object.FindObjectsOfType<Bomb>().FirstOrDefault(Landed);
-            // The coin farthest from the bomb: drops may overlap, and a tap where both lie takes the bomb.
-            Func<Coin> coin = () => bomb() == null ? null : UnityEngine.Object.FindObjectsOfType<Coin>().Where(Landed).OrderByDescending(c => (c.transform.position - bomb().transform.position).sqrMagnitude).FirstOrDefault();
-            WaitFor(() => coin() != null);
-            Tap(coin().gameObject);
+            WaitFor(() => CoinAwayFromTheBomb() != null);
+            Tap(CoinAwayFromTheBomb());
             Assert.Equal(1, drop.coinsCollected);
             WaitFor(() => GameObject.Find(dialog) != null);
             Assert.Equal(1, coins.progressCount);
