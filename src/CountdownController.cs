@@ -22,7 +22,7 @@ public class CountdownController : MonoBehaviour
         set{_audioPlayer = value;}
     }
 
-    public float lifetime = 3f;
+    public float lifetime = 5.2f;
     public float firstEffectDelay = 0.5f;
     public float thirdEffectDelay = 2.5f;
     public float secondEffectDelay = 1.5f;
@@ -42,8 +42,8 @@ public class CountdownController : MonoBehaviour
     
     /// <summary>
     /// Delays add up. With the defaults, the first effect appears at 0.5 s, the third at 3.0 s, the
-    /// tutorial check runs at 3.75 s, and the second effect appears at 4.5 s. Destroy stops the
-    /// coroutine when lifetime runs out.
+    /// tutorial check runs at 3.75 s, and the second effect appears at 4.5 s. The default lifetime
+    /// outlasts them and the luck roll (3.0 s + 2.1 s); Destroy stops the coroutine when it runs out.
     /// </summary>
     IEnumerator ActivateEffectsWithDelays(int player1Luck, int player2Luck, int whoStarts, float player1LuckChanse, float rotationEndValue)  
     {

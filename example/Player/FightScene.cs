@@ -370,8 +370,6 @@ namespace Player
         {
             GameObject go = new GameObject("Countdown");
             CountdownController countdown = go.AddComponent<CountdownController>();
-            // Long enough for all three effects (4.5 s) and the luck roll's spin and fade.
-            countdown.lifetime = 5.2f;
             countdown.firstEffect = Hidden(Label(go.transform, "FirstEffect", new Vector3(0f, 1f, 0f), "Ready").gameObject);
             countdown.thirdEffect = Hidden(Label(go.transform, "ThirdEffect", new Vector3(0f, 1f, 0f), "Who starts?").gameObject);
             countdown.secondEffect = Hidden(Label(go.transform, "SecondEffect", new Vector3(0f, 1f, 0f), "Fight!").gameObject);
