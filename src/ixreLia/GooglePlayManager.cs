@@ -317,17 +317,6 @@ namespace ixreLia
 
             PlayGamesPlatform.Instance.LoadMoreScores(token, rowCount, (LeaderboardScoreData data) => {
 
-                // Same queue handling as GetScores. The next page-turn starts before this caller's
-                // callback runs.
-                currentQueryItem = null;
-
-                if (googlePlayLeaderboardQuery.Count > 0)
-                {
-                    tmpLeaderboardItem = googlePlayLeaderboardQuery[0];
-                    googlePlayLeaderboardQuery.Remove(tmpLeaderboardItem);
-                    GetNextScorePage(tmpLeaderboardItem.leaderboardID, tmpLeaderboardItem.rowCount, tmpLeaderboardItem.needNextPage, tmpLeaderboardItem.leaderboardScoreDataCallback);
-                }
-
                 if (leaderboardScoreDataCallback != null)
                 {
                     bool isFromCache = (data != null && (data.Status == ResponseStatus.InternalError || data.Status == ResponseStatus.Timeout)) ? true : false;
@@ -353,6 +342,17 @@ namespace ixreLia
                     {
                         leaderboardScoreDataCallback(null, null, 0, false, false);
                     }
+                }
+
+                // Same queue handling as GetScores, but after the page is stored: the next
+                // page-turn reads its token from the page just loaded.
+                currentQueryItem = null;
+
+                if (googlePlayLeaderboardQuery.Count > 0)
+                {
+                    tmpLeaderboardItem = googlePlayLeaderboardQuery[0];
+                    googlePlayLeaderboardQuery.Remove(tmpLeaderboardItem);
+                    GetNextScorePage(tmpLeaderboardItem.leaderboardID, tmpLeaderboardItem.rowCount, tmpLeaderboardItem.needNextPage, tmpLeaderboardItem.leaderboardScoreDataCallback);
                 }
             });
         }
